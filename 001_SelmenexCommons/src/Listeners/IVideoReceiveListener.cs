@@ -1,0 +1,9 @@
+namespace Selmenex.Commons.Listeners {
+  /// <summary>
+  /// onVideoStart passes the stream URI.
+  /// </summary>
+  public interface IVideoReceiveListener {
+    void onVideoStart(string uri);
+    void onVideoStop();
+  }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading.Tasks;
+using Selmenex.Util;
+
+namespace Selmenex.Commons.Util
+{
+	/// <summary>
+	/// Runs each submitted item in order on one long-running background task.
+	/// </summary>
+	public class SingleThreadExecutor<T> : IDisposable
+	{
+		private static Log LOG;
+		private bool disposed;
+		private readonly Action<T> toDo;
+		private volatile bool active;
+		private BlockingCollection<T> collection;
+		private Task task;
+
+		public SingleThreadExecutor(Action<T> work)
+		{
+			toDo = work;
+			if (LOG == null)
+			{
+				LOG = LogFactory.Create("SingleThreadExecutor", LogFactory.CreateType);
+			}
+		}
+
+		public bool Ready => active;
+
+	    public void Start()
+		{
+			if (disposed)
+			{
+				throw new ObjectDisposedException("SingleThreadExecutor", "Object has been disposed.");
+			}
+
+			if (!active)
+			{
+				collection = new BlockingCollection<T>();
+
+			    // Active is set inside the task, so Ready can be false for a short time after
+			    // Start returns.
+			    task = Task.Factory.StartNew(() =>
+			    {
+			        active = true;
+			        try
+			        {
+			            while (true)
+			            {
+			                try
+			                {
+			                    T message = collection.Take();
+			                    toDo(message);
+			                }
+			                catch (OperationCanceledException)
+			                {
+			                    break;
+			                }
+			                catch (Exception e)
+			                when (!(e is InvalidOperationException) || e.TargetSite.ToString() != "T Take()")
+			                {
+			                    LOG.Write(LogLevel.ERROR, "Exception processing queue", e);
+			                }
+			            }
+			        }
+			        catch (InvalidOperationException)
+			        {
+			            Trace.WriteLine("SingleThreadExecutor is shutting down");
+			        }
+			    },
+			        TaskCreationOptions.LongRunning);
+			}
+		}
+
+		public void Submit(T message)
+		{
+			if (disposed)
+			{
+				throw new ObjectDisposedException("SingleThreadExecutor", "Object has been disposed.");
+			}
+			// Items are refused until the worker task has started.
+			if (!active)
+			{
+				throw new InvalidOperationException("You can't sumit an item until Start is called, and even then, you might have to wait a few milliseconds before you can Submit. The Ready property will tell you when the queue is ready.");
+			}
+			collection.Add(message);
+		}
+
+		public void Stop()
+		{
+			if (active)
+			{
+			    active = false;
+
+			    // Items already queued still run before the worker stops; WaitAll blocks until the
+			    // last one is done.
+			    collection.CompleteAdding();
+			    Task.WaitAll(task);
+			    collection.Dispose();
+			    collection = null;
+			}
+
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposing && active)
+			{
+				Stop();
+			}
+		}
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+            // Set after Stop, so Start and Submit refuse to run on a disposed executor.
+            disposed = true;
+        }
+    }
+}

@@ -1,0 +1,82 @@
+namespace Selmenex.Commons.Xml
+{
+    /// <summary>
+    /// Kinds of XML messages exchanged. None marks the absence of a type, and Other covers messages
+    /// outside the named kinds. The G_ prefixed members and the PRODUCED_ prefixed members form
+    /// separate groups from the plain message names. Because the members take implicit sequential
+    /// values, inserting or reordering entries shifts every later value, so any stored or
+    /// transmitted numeric value would map to a different type.
+    /// </summary>
+    public enum MessageType
+    {
+        None,
+        AcceptInvitation,
+        BinaryCntrl,
+        Challenge,
+        ChallengeResponse,
+        Connect,
+        ConduitAssociateControl,
+        ConduitDisassociateControl,
+        ConduitControlAssociationStatus,
+        ConduitFlowStatus,
+        CreateGlobalConduit,
+        CreateIncidentNet,
+        CreateIncidentNetConduit,
+        ConduitDatagram,
+        DatabaseTransferBegin,
+        DatabaseTransferComplete,
+        DefineEndpoint,
+        DefineIncidentNet,
+        DeleteIncidentNetConduit,
+        DeviceControlRequest,
+        Disconnect,
+        InviteMember,
+        KeepAliveRequest,
+        KeepAliveResponse,
+        MoveMember,
+        RegisteredExtApp,
+        RejectInvitation,
+        RemoveEndpoint,
+        RemoveIncidentNet,
+        RemoveIncidentNetConduit,
+        RemoveIncidentNetMember,
+        RemoveMember,
+        ReportEndpoint,
+        RequestExternalChannelSelection,
+        Response,
+        SelectExternalChannel,
+        SendDTMFDigits,
+        UpdateEndpoint,
+        UpdateIncidentNetConduit,
+        UpdateIncidentNetMember,
+        UserMessage,
+        Hierarchy,
+        Attr,
+        FileAvailableNotification,
+        FileUnavailableNotification,
+        FileCancelDownloadResponse,
+        FileCancelDownloadRequest,
+        FileDownloadResponse,
+        FileDownloadRequest,
+        FileShareRequest,
+        FileShareResponse,
+        FileUnshareRequest,
+        FileUnshareResponse,
+        G_INVITATION,
+        G_DISCONNECT,
+        G_TALKGROUP_ONL,
+        G_SIP_ADDR_RECEIVED,
+        G_FTP_ADDR_RECEIVED,
+        G_AUDIO_RECEIVING,
+        G_AUDIO_TRANSMITTING,
+        PRODUCED_RemoveEndpoint,
+        PRODUCED_RemoveIncidentMember,
+        PRODUCED_UpdateEndpoint,
+        PRODUCED_DefineIncident,
+        PRODUCED_ClientReconnecting,
+        PRODUCED_ClientReconnected,
+        PRODUCED_TextMessage,
+        Other
+    }
+
+}

@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using System.Xml;
+using Selmenex.Commons.Xml.Message;
+using Selmenex.Commons.Service;
+
+namespace Selmenex.Commons.Xml.Parser.Readers
+{
+	public class ChallengeReader : IReader
+    {
+        /// <summary>
+        /// Reads one Challenge element. If there is no Nonce child, Nonce keeps the value it had
+        /// after construction.
+        /// </summary>
+        public IMessage Read(XmlPullParser parser) {
+            var message = new Message.Challenge();
+            try {
+                // The tag name is the enum member name, so it must match the message type
+                // spelling.
+                parser.Require(XmlPullParser.NodeType.StartTag, MessageType.Challenge.ToString());
+                while ( parser.NextTag() != XmlPullParser.NodeType.EndTag ) {
+                    var name = parser.GetName();
+                    if ( "Nonce".Equals(name, StringComparison.OrdinalIgnoreCase) ) {
+                        message.Nonce = Parser.ReadText(parser);
+                    }
+                    else {
+                        // skip unknown tags
+                        Parser.Skip(parser);
+                    }
+                }
+                parser.Require(XmlPullParser.NodeType.EndTag, MessageType.Challenge.ToString());
+            } catch ( XmlException e ) {
+                throw new ServiceException(e);
+            } catch ( IOException e ) {
+                throw new ServiceException(e);
+            }
+            return message;
+        }
+    }
+}
