@@ -86,6 +86,10 @@ namespace Selmenex.Util {
             return enabledLevels.HasFlag(level);
         }
 
+        public bool IsDebugEnabled {
+            get { return IsLevelEnabled(LogLevel.Debug); }
+        }
+
         public static void EnableLevels(LogLevel levels, bool enabled) {
             if (enabled) {
                 enabledLevels |= levels;

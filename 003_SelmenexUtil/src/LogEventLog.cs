@@ -58,9 +58,9 @@ namespace Selmenex.Util
             // output rather than lost.
             if ( retries == 0 )
             {
-                Trace.WriteLine( "Selmenex.Commons was unable to write to the event log. The entry that failed will follow." );
-                Trace.WriteLine( level + ": " + message );
-                Trace.WriteLine( string.Empty );
+                System.Diagnostics.Trace.WriteLine( "Selmenex.Commons was unable to write to the event log. The entry that failed will follow." );
+                System.Diagnostics.Trace.WriteLine( level + ": " + message );
+                System.Diagnostics.Trace.WriteLine( string.Empty );
             }
         }
 

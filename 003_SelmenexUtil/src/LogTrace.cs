@@ -20,8 +20,8 @@ namespace Selmenex.Util
             // Debug messages are dropped here, but Trace-level messages are still written.
             if ( level != LogLevel.Debug )
             {
-                Trace.WriteLine( string.Format( "{0}: {1}", level, message ) );
-                Trace.WriteLine( string.Empty );
+                System.Diagnostics.Trace.WriteLine( string.Format( "{0}: {1}", level, message ) );
+                System.Diagnostics.Trace.WriteLine( string.Empty );
             }
         }
     }

@@ -41,7 +41,7 @@ namespace Selmenex.Commons.Ftp
             }
             catch (UriFormatException e)
             {
-                LOG.Write(LogLevel.ERROR, "Failed to register FtpClientImpl", e);
+                LOG.Write(LogLevel.Error, "Failed to register FtpClientImpl", e);
             }
         }
 

@@ -29,9 +29,9 @@ namespace Selmenex.Commons.Ftp
             }
             catch (Exception e) when (e is FormatException || e is OverflowException)
             {
-                if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.ERROR))
+                if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.Error))
                 {
-                    LOG.Write(Selmenex.Util.LogLevel.ERROR, "FtpCopyStreamRetrieveImpl - failed to get a valid file size for " + mIncidentFile + " using 0", e);
+                    LOG.Write(Selmenex.Util.LogLevel.Error, "FtpCopyStreamRetrieveImpl - failed to get a valid file size for " + mIncidentFile + " using 0", e);
                 }
                 mFileSize = 0;
             }
@@ -57,9 +57,9 @@ namespace Selmenex.Commons.Ftp
                 }
                 catch (Exception e)
                 {
-                    if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.ERROR))
+                    if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.Error))
                     {
-                        LOG.Write(Selmenex.Util.LogLevel.ERROR, "FtpCopyStreamRetrieveImpl - failed to update file progress on " + mFileProgress, e);
+                        LOG.Write(Selmenex.Util.LogLevel.Error, "FtpCopyStreamRetrieveImpl - failed to update file progress on " + mFileProgress, e);
                     }
                 }
             }

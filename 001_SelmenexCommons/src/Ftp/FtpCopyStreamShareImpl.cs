@@ -43,9 +43,9 @@ namespace Selmenex.Commons.Ftp
                 }
                 catch (Exception e)
                 {
-                    if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.ERROR))
+                    if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.Error))
                     {
-                        LOG.Write(Selmenex.Util.LogLevel.ERROR, "FtpCopyStreamShareImpl - failed to update file progress on " + mFileProgress, e);
+                        LOG.Write(Selmenex.Util.LogLevel.Error, "FtpCopyStreamShareImpl - failed to update file progress on " + mFileProgress, e);
                     }
                 }
             }

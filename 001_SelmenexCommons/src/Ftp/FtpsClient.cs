@@ -42,7 +42,7 @@ namespace Selmenex.Commons.Ftp
             }
             catch (Exception e)
             {
-                LOG.Write(Selmenex.Util.LogLevel.ERROR, "FtpClientImpl - Failed to send file", e);
+                LOG.Write(Selmenex.Util.LogLevel.Error, "FtpClientImpl - Failed to send file", e);
             }
             finally
             {
@@ -74,7 +74,7 @@ namespace Selmenex.Commons.Ftp
             }
             catch (IOException e)
             {
-                LOG.Write(Selmenex.Util.LogLevel.ERROR, "FtpClient failed to download file!", e);
+                LOG.Write(Selmenex.Util.LogLevel.Error, "FtpClient failed to download file!", e);
             }
             finally
             {
@@ -92,9 +92,9 @@ namespace Selmenex.Commons.Ftp
                 if (isRetrieved && destinationFile.Exists)
                 {
                     destinationFile.Delete();
-                    if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.INFO))
+                    if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.Info))
                     {
-                        LOG.Write(Selmenex.Util.LogLevel.INFO, "destination file already exists. Removing for new file", null);
+                        LOG.Write(Selmenex.Util.LogLevel.Info, "destination file already exists. Removing for new file", null);
                     }
                     System.IO.File.Move(file.FullName, destinationFile.FullName);
                 }

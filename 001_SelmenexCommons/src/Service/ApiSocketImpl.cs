@@ -137,7 +137,7 @@ namespace Selmenex.Commons.Service
                 }
                 else
                 {
-                    mLog.Write(LogLevel.Critical, $"Couldn't connect socket: address = {ipAddress}, timed out = {!success} in {Info.Timeout}ms, mSocket.Connected = {mSocket.Connected}.", null);
+                    mLog.Write(LogLevel.Fatal, $"Couldn't connect socket: address = {ipAddress}, timed out = {!success} in {Info.Timeout}ms, mSocket.Connected = {mSocket.Connected}.", null);
                     Running = false;
                     // Only Running is cleared here; the check after the try raises the error and
                     // exception.
@@ -146,7 +146,7 @@ namespace Selmenex.Commons.Service
             }
             catch (Exception e)
             {
-                mLog.Write(LogLevel.Critical, "Can't initialize socket", e);
+                mLog.Write(LogLevel.Fatal, "Can't initialize socket", e);
                 var ex = new ServiceException("Client Socket was unable to be established!", e);
                 setErrorListenerMessage("Client Socket was unable to be established!", ex, 1);
 

@@ -35,7 +35,7 @@ namespace Selmenex.Commons.Session
         /// <exception cref="LoginException"></exception>
         public IEPSession connect(String username, String password, String loginServerURL)
         {
-            LOG.Write(Selmenex.Util.LogLevel.INFO, "Connecting to EPSW... ", null);
+            LOG.Write(Selmenex.Util.LogLevel.Info, "Connecting to EPSW... ", null);
             if(mSessionListener != null)
             {
                 mSessionListener.OnStatusChange(SessionStatus.AUTHENTICATING);
@@ -70,8 +70,8 @@ namespace Selmenex.Commons.Session
 
         public void sendPasswordReset(string username, string loginServerURL)
         {
-            if (Log.IsLevelEnabled(Selmenex.Util.LogLevel.INFO))
-                LOG.Write(Selmenex.Util.LogLevel.INFO, "Sending password reset to CS", null);
+            if (Log.IsLevelEnabled(Selmenex.Util.LogLevel.Info))
+                LOG.Write(Selmenex.Util.LogLevel.Info, "Sending password reset to CS", null);
             try
             {
                 ConnectionServerAuthentication authentication = new ConnectionServerAuthenticationBuilder

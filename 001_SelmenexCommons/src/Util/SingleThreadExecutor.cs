@@ -61,7 +61,7 @@ namespace Selmenex.Commons.Util
 			                catch (Exception e)
 			                when (!(e is InvalidOperationException) || e.TargetSite.ToString() != "T Take()")
 			                {
-			                    LOG.Write(LogLevel.ERROR, "Exception processing queue", e);
+			                    LOG.Write(LogLevel.Error, "Exception processing queue", e);
 			                }
 			            }
 			        }

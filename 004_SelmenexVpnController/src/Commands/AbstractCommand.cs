@@ -50,8 +50,8 @@ namespace Selmenex.Vpn.Controller.Commands
 			}
 			catch (System.IO.IOException e) 
 			{
-				if (Log.IsLevelEnabled(LogLevel.WARNING))
-					LOG.Write(LogLevel.WARNING, "Failed to execute VPN CLI command", e);
+				if (Log.IsLevelEnabled(LogLevel.Warning))
+					LOG.Write(LogLevel.Warning, "Failed to execute VPN CLI command", e);
 			}
 			return success;
 		}

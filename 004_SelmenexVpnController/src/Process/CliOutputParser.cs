@@ -84,7 +84,7 @@ namespace Selmenex.Vpn.Controller.Process
 					}
 				}
 
-				LOG.Write(LogLevel.INFO, "VPN CLI parser closing", null);
+				LOG.Write(LogLevel.Info, "VPN CLI parser closing", null);
 			} 
 			catch (System.IO.IOException e) 
 			{
@@ -92,11 +92,11 @@ namespace Selmenex.Vpn.Controller.Process
 				// is logged at info level rather than as a warning.
 				if (e.Message.Contains("Stream closed"))
 				{
-					LOG.Write(LogLevel.INFO, "VPN CLI parser stream closed", null);
+					LOG.Write(LogLevel.Info, "VPN CLI parser stream closed", null);
 				}
 				else
 				{
-					LOG.Write(LogLevel.WARNING, "Error while attempting to parser VPN CLI output: " + this.toString(), e);		
+					LOG.Write(LogLevel.Warning, "Error while attempting to parser VPN CLI output: " + this.toString(), e);		
 				}
 			}
 		}

@@ -45,9 +45,9 @@ namespace Selmenex.Commons.Dao.Impl
             }
             catch (Exception e)
             {
-                if (Log.IsLevelEnabled(LogLevel.ERROR))
+                if (Log.IsLevelEnabled(LogLevel.Error))
                 {
-                    logger.Write(LogLevel.ERROR, "ExecuteNonQuery: " + CommandText, e);
+                    logger.Write(LogLevel.Error, "ExecuteNonQuery: " + CommandText, e);
                 }
                 throw new DaoException(e);
             }
@@ -61,9 +61,9 @@ namespace Selmenex.Commons.Dao.Impl
             }
             catch (Exception e)
             {
-                if (Log.IsLevelEnabled(LogLevel.ERROR))
+                if (Log.IsLevelEnabled(LogLevel.Error))
                 {
-                    logger.Write(LogLevel.ERROR, "ExecuteScalar: " + CommandText, e);
+                    logger.Write(LogLevel.Error, "ExecuteScalar: " + CommandText, e);
                 }
                 throw new DaoException(e);
             }
@@ -79,9 +79,9 @@ namespace Selmenex.Commons.Dao.Impl
             }
             catch (Exception e)
             {
-                if (Log.IsLevelEnabled(LogLevel.ERROR))
+                if (Log.IsLevelEnabled(LogLevel.Error))
                 {
-                    logger.Write(LogLevel.ERROR, "ExecuteQuery: " + CommandText, e);
+                    logger.Write(LogLevel.Error, "ExecuteQuery: " + CommandText, e);
                 }
                 throw new DaoException(e);
             }
