@@ -141,7 +141,7 @@ namespace Selmenex.Commons.Data
 				dest.IncidentId = source.IncidentId;
 			}
 
-			if (source.DownloadState != EState.UNKNOWN)
+			if (source.DownloadState != EDownloadState.UNKNOWN)
 			{
 				dest.DownloadState = source.DownloadState;
 			}

@@ -8,7 +8,6 @@ using Selmenex.Commons.Service;
 using Selmenex.Commons.Session.Listeners;
 using Selmenex.Commons.Listeners;
 using Selmenex.Commons.Util;
-using Selmenex.Commons.Data.Station;
 using Selmenex.Commons.Xml.Message.Client;
 using Selmenex.Commons.Session;
 

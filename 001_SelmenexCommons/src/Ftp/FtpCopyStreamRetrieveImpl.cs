@@ -10,7 +10,7 @@ namespace Selmenex.Commons.Ftp
 
         private int mPreviousProgress;
         private float mFileSize;
-        private Selmenex.Commons.IFileProgress mFileProgress;
+        private IFileProgress mFileProgress;
         private IncidentFile mIncidentFile;
 
         private FtpCopyStreamRetrieveImpl(IncidentFile incidentFile, IFileProgress fileProgress)

@@ -1,13 +1,12 @@
 using Selmenex.Commons.Http;
 using Selmenex.Commons.Http.Message;
 using Selmenex.Commons.Session;
-using Selmenex.Commons.Session.Message;
 using Selmenex.Commons.Util;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Selmenex.Commons.Data.Incident;
+using static Selmenex.Commons.Data.Incident;
 
 namespace Selmenex.Commons.Service
 {

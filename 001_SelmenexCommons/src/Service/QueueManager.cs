@@ -156,7 +156,7 @@ namespace Selmenex.Commons.Service
             lock (this)
             {
                 // Messages with no payload or of UNKNOWN type reach only unfiltered listeners.
-                if (message.Message != null && message.Message.getMessageType() != MessageType.UNKNOWN)
+                if (message.Message != null && message.Message.getMessageType() != MessageType.None)
                 {
                     List<WeakReference<IXmlMessageEventListener>> listeners = null;
                     if(mTypeMessageListeners.TryGetValue(message.Message.getMessageType(), out listeners))

@@ -187,9 +187,9 @@ namespace Selmenex.Commons.Session
 		    }
 			else {
 			  // Command takes priority over Team when the requested role is NONE.
-			  if (availableRoles.Command && (mRequestedRole == Role.COMMAND || mRequestedRole == Role.NONE)) { 
+			  if (availableRoles.Command && (mRequestedRole == Role.COMMAND || mRequestedRole == Role.ANY)) { 
 				     sb.Append("@Command/");
-			  } else if (availableRoles.Team && (mRequestedRole == Role.TEAM || mRequestedRole == Role.NONE)) { 
+			  } else if (availableRoles.Team && (mRequestedRole == Role.TEAM || mRequestedRole == Role.ANY)) { 
 							sb.Append("@Team/");
 			  }
 			}
@@ -208,7 +208,7 @@ namespace Selmenex.Commons.Session
 			    foreach (Role rt in r) {
 				    // A requested role of NONE matches any role the user has, but an empty role
 				    // list still fails.
-				    if (rt == mRequestedRole || mRequestedRole == Role.NONE) {
+				    if (rt == mRequestedRole || mRequestedRole == Role.ANY) {
 					    found = false;
 					    break;
 				    }     

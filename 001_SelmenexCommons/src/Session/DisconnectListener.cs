@@ -1,4 +1,3 @@
-using Selmenex.Commons.Api;
 using Selmenex.Commons.Xml;
 using Selmenex.Commons.Xml.Message;
 using Selmenex.Commons.Xml.Message.Client;

@@ -2,7 +2,6 @@ using Selmenex.Commons.Dao;
 using Selmenex.Commons.Data;
 using Selmenex.Commons.Listeners;
 using Selmenex.Commons.Service;
-using Selmenex.Commons.Util.LogUtil;
 using System.Collections.Generic;
 
 namespace Selmenex.Commons.Session

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Threading;
 using Selmenex.Commons.Service;
 using Selmenex.Commons.Util;
-using IListener = Selmenex.Commons.Service.IListener;
 
 namespace Selmenex.Commons.Session {
     /// <summary>
@@ -91,7 +90,7 @@ namespace Selmenex.Commons.Session {
         public void Publish(bool success, int msTimeout = 1000) {            
             // msTimeout is in milliseconds. Queuing SUCCESS or ERROR ends the wait in handshake.
             mQueue.TryAdd(success 
-                ? HandshakeState.SUCCESS 
+                ? HandshakeState.COMPLETED 
                 : HandshakeState.ERROR, msTimeout);
         }
 

@@ -56,6 +56,30 @@ namespace Selmenex.Commons.Session
         public const int MODES_INVALID = 10;
         public const int LOGIN_PROCESS_FAILURE = 11;
         public const int SERVER_FATAL_ERROR = 12;
+        public const int BAD_REQUEST = 13;
+
+        /// <summary>
+        /// Codes of a failed sign-in, by what the connection server answered.
+        /// </summary>
+        public static class Code
+        {
+            public const int UNKNOWN = GENERAL_ERROR;
+            public const int BASIC_AUTHORIZATION = UNAUTHORIZED;
+            public const int NO_MODES = MODES_INVALID;
+            public const int INCORRECT_MODE = MODES_INVALID;
+            public const int NO_SERVER = INVALID_URL;
+            public const int BAD_REQUEST = LoginException.BAD_REQUEST;
+        }
+
+        /// <summary>
+        /// Codes of a connection server answer that could not be read.
+        /// </summary>
+        public static class LoginError
+        {
+            public const int ERROR_PARSE = UNREADABLE_RESPONSE;
+            public const int ERROR_JSON = RESPONSE_MISSING;
+        }
+
         public LoginErrorResponse ServerError { get; private set; }
 
         public override void GetObjectData(SerializationInfo info, StreamingContext context)

@@ -6,7 +6,6 @@ using System;
 using Selmenex.Util;
 using Selmenex.Commons.Http;
 using Selmenex.Commons.Listeners;
-using Selmenex.Commons.Session.Response;
 namespace Selmenex.Commons.Session
 {
     /// <summary>

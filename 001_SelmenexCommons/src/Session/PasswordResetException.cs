@@ -16,6 +16,14 @@ namespace Selmenex.Commons.Session
         public const int SERVER_NOT_CONFIGURED = 3;
         public const int PARSE_ERROR = 4;
 
+        public static class Code
+        {
+            public const int UNKNOWN = GENERAL_ERROR;
+            public const int UNKNOWN_USER = INVALID_USER;
+            public const int SERVER_NOT_CONFIGURED_FOR_EMAIL = SERVER_NOT_CONFIGURED;
+            public const int UNEXPECTED_RESPONSE = PARSE_ERROR;
+        }
+
         public PasswordResetException(int type, string message) : base(message)
         {
             ErrorCode = type;

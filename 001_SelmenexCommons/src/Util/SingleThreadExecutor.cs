@@ -59,7 +59,7 @@ namespace Selmenex.Commons.Util
 			                    break;
 			                }
 			                catch (Exception e)
-			                when (!(e is InvalidOperationException) || e.TargetSite.ToString() != "T Take()")
+			                when (!(e is InvalidOperationException) || !collection.IsCompleted)
 			                {
 			                    LOG.Write(LogLevel.Error, "Exception processing queue", e);
 			                }

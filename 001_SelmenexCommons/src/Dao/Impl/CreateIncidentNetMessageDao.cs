@@ -3,7 +3,6 @@ using System;
 using Selmenex.Commons.Data;
 using Selmenex.Commons.Xml;
 using Selmenex.Commons.Xml.Message;
-using Selmenex.Commons.Xml.Message.Internal;
 
 namespace Selmenex.Commons.Dao.Impl {
 	/// <summary>

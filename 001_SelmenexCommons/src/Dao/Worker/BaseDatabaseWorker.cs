@@ -49,6 +49,30 @@ namespace Selmenex.Commons.Dao.Worker
 
         private const String LOWER = "LOWER(";
 
+        /// <summary>
+        /// A column name as written in a statement's column list.
+        /// </summary>
+        public static string key(string column)
+        {
+            return column;
+        }
+
+        /// <summary>
+        /// A column compared with a bound parameter, for a WHERE clause.
+        /// </summary>
+        public static string where(string column)
+        {
+            return column + EQUALS_QUESTION;
+        }
+
+        /// <summary>
+        /// A column set from a bound parameter, for an UPDATE's SET clause.
+        /// </summary>
+        public static string setKey(string column)
+        {
+            return column + EQUALS_QUESTION;
+        }
+
 
         /// <summary>
         /// This method returns true if a record based on the prepared statement exists. If an exception occurs a DaoException is thrown.

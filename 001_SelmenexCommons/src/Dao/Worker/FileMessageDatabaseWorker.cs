@@ -362,7 +362,7 @@ namespace Selmenex.Commons.Dao.Worker
             }
             // Unknown marks an unset state, so the stored value is kept; an update can never set a
             // state back to Unknown.
-            if (incidentFile.DownloadState != IncidentFile.FileState.Unknown)
+            if (incidentFile.DownloadState != IncidentFile.EDownloadState.UNKNOWN)
             {
                 statement.AddParameter(incidentFile.DownloadState.ToString());
             }
@@ -370,7 +370,7 @@ namespace Selmenex.Commons.Dao.Worker
             {
                 statement.AddParameter(incidentFile.Status);
             }
-            if (incidentFile.State != IncidentFile.FileState.Unknown)
+            if (incidentFile.State != IncidentFile.EState.UNKNOWN)
             {
                 statement.AddParameter(incidentFile.State.ToString());
             }
@@ -449,7 +449,7 @@ namespace Selmenex.Commons.Dao.Worker
             }
 
             //download_state
-            if (incidentFile.DownloadState != IncidentFile.FileState.Unknown)
+            if (incidentFile.DownloadState != IncidentFile.EDownloadState.UNKNOWN)
             {
                 builder.Append(COMMA);
                 builder.Append(SET_DL_STATE);
@@ -463,7 +463,7 @@ namespace Selmenex.Commons.Dao.Worker
             }
 
             // state
-            if (incidentFile.State != IncidentFile.FileState.Unknown)
+            if (incidentFile.State != IncidentFile.EState.UNKNOWN)
             {
                 builder.Append(COMMA);
                 builder.Append(SET_STATE);

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 
 using Selmenex.Commons.Data;
 using Selmenex.Commons.Dao.Worker.Prep;
-using Selmenex.Commons.Database;
-using Selmenex.Commons.Database.Api;
-using Selmenex.Commons.Database.Sqlite;
 using Selmenex.Commons.Http.Message;
 
 namespace Selmenex.Commons.Dao.Worker
@@ -820,7 +817,7 @@ namespace Selmenex.Commons.Dao.Worker
         {
 
             // Each node gets the NAV type, and its label is the agency name.
-            INavigationNode node = new NavigationNodeImpl();
+            NavigationNodeImpl node = new NavigationNodeImpl();
 
             node.Type=(NodeType.NAV);
             // If the agency column is NULL, or holds something other than a string, the label is

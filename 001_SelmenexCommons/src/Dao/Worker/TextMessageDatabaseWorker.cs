@@ -1,6 +1,4 @@
 using Selmenex.Commons.Data;
-using Selmenex.Commons.Database;
-using Selmenex.Commons.Database.Api;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 using System;
-using Selmenex.Commons.Data.Incident;
+using static Selmenex.Commons.Data.Incident;
 
 namespace Selmenex.Commons.Http.Message
 {

@@ -5,6 +5,7 @@ using Selmenex.Commons.Xml.Message;
 using Selmenex.Commons.Xml.Message.Client;
 using Selmenex.Commons.Service;
 using Selmenex.Commons.Dao;
+using Selmenex.Commons.Http.Message;
 
 namespace Selmenex.Commons.Session.Listeners
 {

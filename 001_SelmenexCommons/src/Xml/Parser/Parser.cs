@@ -36,6 +36,8 @@ namespace Selmenex.Commons.Xml.Parser
                 return new ChallengeResponseReader();
             case MessageType.ConduitAssociateControl:
                 return new ConduitAssociateControlReader();
+            case MessageType.ConduitDisassociateControl:
+                return new ConduitDisassociateControlReader();
             case MessageType.ConduitControlAssociationStatus:
                 return new ConduitControlAssociationStatusReader();
             case MessageType.ConduitDatagram:
@@ -92,6 +94,8 @@ namespace Selmenex.Commons.Xml.Parser
 				return new ResponseReader();
 			case MessageType.SelectExternalChannel:
 				return new SelectExternalChannelReader();
+			case MessageType.SendDTMFDigits:
+				return new SendDtmfDigitReader();
 			case MessageType.UpdateIncidentNetConduit:
                 return new UpdateIncidentNetConduitReader();
 			case MessageType.UpdateIncidentNetMember:

@@ -1,8 +1,5 @@
 using System;
 using System.Text;
-using Selmenex.Commons.Database;
-using Selmenex.Commons.Database.Api;
-using Selmenex.Commons.Database.Sqlite;
 using Selmenex.Commons.Http.Message;
 
 namespace Selmenex.Commons.Dao.Worker.Prep

@@ -82,7 +82,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				statement.AddParameter(mEndpoint.Controllable.Value ? 1 : 0);
 			}
 
-			if (Endpoint.EStatus.NONE != mEndpoint.Status) {
+			if (Endpoint.EStatus.UNKNOWN != mEndpoint.Status) {
 				statement.AddParameter(mEndpoint.Status.ToString());
 			}
 
@@ -94,7 +94,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				statement.AddParameter(mEndpoint.Secured.Value ? 1 : 0);
 			}
 
-			if (Endpoint.EType.NONE != mEndpoint.Type) {
+			if (Endpoint.EType.UNKNOWN != mEndpoint.Type) {
 				statement.AddParameter(mEndpoint.Type.ToString());
 			}
 
@@ -158,7 +158,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				set.Append(SET_CONTROLLABLE);
 			}
 
-			if (Endpoint.EStatus.NONE != mEndpoint.Status) {
+			if (Endpoint.EStatus.UNKNOWN != mEndpoint.Status) {
 				set.Append(",");
 				set.Append(SET_STATUS);
 			}
@@ -173,7 +173,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				set.Append(SET_SECURED);
 			}
 
-			if (Endpoint.EType.NONE != mEndpoint.Type) {
+			if (Endpoint.EType.UNKNOWN != mEndpoint.Type) {
 				set.Append(",");
 				set.Append(SET_TYPE);
 			}
@@ -234,12 +234,12 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 			statement.AddParameter(mEndpoint.Agency);
 			statement.AddParameter(mEndpoint.Name);
 			// NONE is stored as NULL, not as the text "NONE".
-			statement.AddParameter(mEndpoint.Status == Endpoint.EStatus.NONE ? null : mEndpoint.Status.ToString());
+			statement.AddParameter(mEndpoint.Status == Endpoint.EStatus.UNKNOWN ? null : mEndpoint.Status.ToString());
 			statement.AddParameter(mEndpoint.IconIndex);
 			// Nullable booleans are stored as 1, 0 or NULL.
 			statement.AddParameter(mEndpoint.Secured == null ? null : (int?)(mEndpoint.Secured.Value ? 1 : 0));
 			statement.AddParameter(mEndpoint.Controllable == null ? null : (int?)(mEndpoint.Controllable.Value ? 1 : 0));
-			statement.AddParameter(mEndpoint.Type == Endpoint.EType.NONE ? null : mEndpoint.Type.ToString());
+			statement.AddParameter(mEndpoint.Type == Endpoint.EType.UNKNOWN ? null : mEndpoint.Type.ToString());
 			statement.AddParameter(mEndpoint.Capability);
 			statement.AddParameter(mEndpoint.GroupId);
 			statement.AddParameter(mEndpoint.GroupName);

@@ -51,7 +51,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				statement.AddParameter(mIncidentMember.Destination);
 			}
 
-			if (IncidentMember.EStatus.NONE != mIncidentMember.Status) {
+			if (IncidentMember.EStatus.NULL != mIncidentMember.Status) {
 				statement.AddParameter(mIncidentMember.Status.ToString());
 			}
 
@@ -85,7 +85,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				set.Append(SET_DESTINATION);
 			}
 
-			if (IncidentMember.EStatus.NONE != mIncidentMember.Status) {
+			if (IncidentMember.EStatus.NULL != mIncidentMember.Status) {
 				set.Append(",");
 				set.Append(SET_STATUS);
 			}

@@ -58,7 +58,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				statement.AddParameter(mIncident.IncidentNetName);
 			}
 
-			if (Incident.EType.NONE != mIncident.Type) {
+			if (Incident.EType.UNKNOWN != mIncident.Type) {
 				statement.AddParameter(mIncident.Type.ToString());
 			}
 
@@ -106,7 +106,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				set.Append(SET_INCIDENT_NAME);
 			}
 
-			if (Incident.EType.NONE != mIncident.Type) {
+			if (Incident.EType.UNKNOWN != mIncident.Type) {
 				set.Append(",");
 				set.Append(SET_INCIDENT_TYPE);
 			}

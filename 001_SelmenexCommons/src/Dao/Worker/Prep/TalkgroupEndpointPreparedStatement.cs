@@ -1,7 +1,4 @@
 using Selmenex.Commons.Dao.Worker;
-using Selmenex.Commons.Database;
-using Selmenex.Commons.Database.Api;
-using Selmenex.Commons.Database.Sqlite;
 using Selmenex.Commons.Http.Message;
 using System;
 using System.Text;

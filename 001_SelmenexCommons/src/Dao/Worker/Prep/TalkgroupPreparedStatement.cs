@@ -68,7 +68,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				statement.AddParameter(mTalkgroup.Name);
 			}
 
-			if (Talkgroup.EType.NONE != mTalkgroup.Type) {
+			if (Incident.EType.UNKNOWN != mTalkgroup.Type) {
 				statement.AddParameter(mTalkgroup.Type.ToString());
 			}
 
@@ -91,7 +91,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 			StringBuilder set = new StringBuilder(" SET ");
 			set.Append(SET_TALKGROUP_NAME);
 
-			if (Talkgroup.EType.NONE != mTalkgroup.Type) {
+			if (Incident.EType.UNKNOWN != mTalkgroup.Type) {
 				set.Append(",");
 				set.Append(SET_TYPE);
 			}

@@ -1,4 +1,3 @@
-using Selmenex.Commons.Api;
 using Selmenex.Commons.Data;
 using Selmenex.Commons.Session;
 using Selmenex.Commons.Xml.Marshall;

@@ -1,0 +1,7 @@
+namespace Selmenex.Commons.Http.Message.Incidents {
+  /// <summary>
+  /// The outcome of an incident request for one party (see IIncidentResult).
+  /// </summary>
+  public class MemberResult {
+  }
+}
