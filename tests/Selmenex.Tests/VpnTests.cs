@@ -75,7 +75,8 @@ namespace Selmenex.Tests
             client.addVpnInfoListener(listener);
 
             Assert.False(client.connect(new VpnConnectionSettings("vpnuser", password, url)));
-            Assert.Contains(expected, listener.Errors);
+            // The controller releases connect before it tells the listeners of the error.
+            Assert.True(ServerStandIn.Eventually(() => { lock (listener) return listener.Errors.Contains(expected); }));
             Assert.NotEqual(VpnStatus.CONNECTED, client.getStatus());
             client.disconnect();
         }

@@ -77,7 +77,10 @@ namespace Selmenex.Commons.Service
             try
             {
                 if (mRunnerThread != null) {
-                    mRunnerThread.Abort();
+                    // A reconnect runs on the socket's own thread once its stream closed; that
+                    // thread ends by itself when this returns, so it is not aborted.
+                    if (mRunnerThread != Thread.CurrentThread)
+                        mRunnerThread.Abort();
                     mRunnerThread = null;
                 }
             }

@@ -45,6 +45,7 @@ namespace Selmenex.Commons.Session
                 {
                     Username = username,
                     Password = password,
+                    RequestedRole = mClientRole,
                     Url = new RestUrlImpl(loginServerURL)
                 }
                 .createConnectionServerAuthentication().getInfo();

@@ -140,6 +140,18 @@ namespace Selmenex.Commons.Util
 
                 HwRpns.Close();
             }
+            catch (WebException ex) when (ex.Response is HttpWebResponse)
+            {
+                // The server answered with an error status: its code and body are kept for the
+                // caller, as for any other status.
+                using (var response = (HttpWebResponse)ex.Response)
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    ResponseCode = response.StatusCode;
+                    ErrorResponse = reader.ReadToEnd();
+                }
+                closedError = false;
+            }
             catch (WebException ex)
             {
                 // The first WebException resends the request once; a second failure in a row is

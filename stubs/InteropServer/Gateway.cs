@@ -1,0 +1,282 @@
+// Part of the interoperability server stand-in (see Program.cs): the XML gateway. Each message on
+// the TCP stream is framed "MLAPI/1.0", "Content-Length: n", a blank line, then <Message>...</Message>.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+
+namespace Selmenex.Stubs.InteropServer
+{
+    public class Gateway : IDisposable
+    {
+        internal readonly InteropServer Server;
+        private readonly TcpListener mListener;
+        private readonly ConcurrentDictionary<string, string> mPasswords = new ConcurrentDictionary<string, string>();
+        private readonly List<GatewaySession> mSessions = new List<GatewaySession>();
+        private int mKeepAliveRequests;
+
+        /// <summary>
+        /// The users whose clients sent Disconnect, in order.
+        /// </summary>
+        public readonly ConcurrentQueue<string> Disconnects = new ConcurrentQueue<string>();
+
+        public Gateway(InteropServer server, IPAddress address, int port)
+        {
+            Server = server;
+            mListener = new TcpListener(address, port);
+            mListener.Start();
+            new Thread(Accept) { IsBackground = true, Name = "Gateway" + Port }.Start();
+        }
+
+        public int Port => ((IPEndPoint)mListener.LocalEndpoint).Port;
+
+        /// <summary>
+        /// How many KeepAliveRequest messages the clients have sent.
+        /// </summary>
+        public int KeepAliveRequests => mKeepAliveRequests;
+
+        /// <summary>
+        /// The names of the users whose sessions are registered now.
+        /// </summary>
+        public List<string> SignedIn
+        {
+            get { lock (mSessions) return mSessions.Where(s => s.User != null).Select(s => s.User.Name).ToList(); }
+        }
+
+        /// <summary>
+        /// A fresh gateway password for the user's next ChallengeResponse.
+        /// </summary>
+        public string IssuePassword(string user)
+        {
+            return mPasswords[user] = Guid.NewGuid().ToString("N");
+        }
+
+        internal bool CheckResponse(string user, string nonce, string response)
+        {
+            string password;
+            if (user == null || !mPasswords.TryGetValue(user, out password)) return false;
+            byte[] hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(user + ":" + nonce + ":" + password));
+            return Convert.ToBase64String(hash) == response;
+        }
+
+        internal void CountKeepAlive()
+        {
+            Interlocked.Increment(ref mKeepAliveRequests);
+        }
+
+        /// <summary>
+        /// Sends a message to every registered session but one.
+        /// </summary>
+        internal void Broadcast(XElement message, GatewaySession except)
+        {
+            GatewaySession[] sessions;
+            lock (mSessions) sessions = mSessions.ToArray();
+            foreach (GatewaySession session in sessions)
+            {
+                if (session != except && session.User != null) session.Send(message);
+            }
+        }
+
+        internal void Remove(GatewaySession session)
+        {
+            lock (mSessions) mSessions.Remove(session);
+        }
+
+        /// <summary>
+        /// Closes every client socket without a goodbye, as a failing network would.
+        /// </summary>
+        public void DropConnections()
+        {
+            GatewaySession[] sessions;
+            lock (mSessions) sessions = mSessions.ToArray();
+            foreach (GatewaySession session in sessions) session.Close();
+        }
+
+        private void Accept()
+        {
+            try
+            {
+                while (true)
+                {
+                    var session = new GatewaySession(this, mListener.AcceptTcpClient());
+                    lock (mSessions) mSessions.Add(session);
+                    new Thread(session.Run) { IsBackground = true, Name = "GatewaySession" }.Start();
+                }
+            }
+            catch (SocketException) { }
+            catch (ObjectDisposedException) { }
+        }
+
+        public void Dispose()
+        {
+            mListener.Stop();
+            DropConnections();
+        }
+    }
+
+    /// <summary>
+    /// One client's connection to the gateway.
+    /// </summary>
+    public class GatewaySession
+    {
+        private const string MESSAGE_START = "<Message>";
+        private const string MESSAGE_END = "</Message>";
+
+        private readonly Gateway mGateway;
+        private readonly TcpClient mClient;
+        private readonly StreamWriter mOut;
+        private string mUserName;
+        private string mCapabilities;
+        private string mNonce;
+
+        /// <summary>
+        /// Set once the ChallengeResponse is right.
+        /// </summary>
+        public UserData User { get; private set; }
+
+        internal GatewaySession(Gateway gateway, TcpClient client)
+        {
+            mGateway = gateway;
+            mClient = client;
+            mOut = new StreamWriter(client.GetStream(), new UTF8Encoding(false));
+        }
+
+        private ServerData Data => mGateway.Server.Data;
+
+        internal void Run()
+        {
+            try
+            {
+                var reader = new StreamReader(mClient.GetStream(), Encoding.UTF8);
+                var text = new StringBuilder();
+                int c;
+                while ((c = reader.Read()) != -1)
+                {
+                    text.Append((char)c);
+                    if (text.Length >= MESSAGE_END.Length && text.ToString(text.Length - MESSAGE_END.Length, MESSAGE_END.Length) == MESSAGE_END)
+                    {
+                        string all = text.ToString();
+                        text.Length = 0;
+                        XElement message = XElement.Parse(all.Substring(all.IndexOf(MESSAGE_START, StringComparison.Ordinal)));
+                        foreach (XElement element in message.Elements()) Handle(element);
+                    }
+                }
+            }
+            catch (IOException) { }
+            catch (ObjectDisposedException) { }
+            finally
+            {
+                Close();
+            }
+        }
+
+        private void Handle(XElement message)
+        {
+            switch (message.Name.LocalName)
+            {
+                case "Connect":
+                    mUserName = (string)message.Element("Username");
+                    mCapabilities = (string)message.Element("RequestedCapabilities");
+                    mNonce = Guid.NewGuid().ToString("N");
+                    Send(new XElement("Challenge", new XElement("Nonce", mNonce)));
+                    break;
+                case "ChallengeResponse":
+                    if (mGateway.CheckResponse(mUserName, mNonce, (string)message.Element("Response")))
+                    {
+                        Register(Data.User(mUserName), mCapabilities);
+                    }
+                    else
+                    {
+                        Send(new XElement("Disconnect", new XElement("Cause", "Authentication failed")));
+                        Close();
+                    }
+                    break;
+                case "KeepAliveRequest":
+                    mGateway.CountKeepAlive();
+                    Send(new XElement("KeepAliveResponse"));
+                    break;
+                case "Disconnect":
+                    mGateway.Disconnects.Enqueue(mUserName);
+                    Close();
+                    break;
+            }
+        }
+
+        private void Register(UserData user, string capabilities)
+        {
+            EndpointData own = Data.Endpoint(user.EndpointId);
+            own.Status = "UP";
+            Send(new XElement("RegisteredExtApp",
+                new XElement("Id", own.Id),
+                new XElement("Type", own.Type),
+                new XElement("Agency", own.Agency),
+                new XElement("Name", own.Name),
+                new XElement("KeepAliveWait", Data.KeepAliveWait),
+                new XElement("KeepAliveTimeout", Data.KeepAliveTimeout),
+                new XElement("AllowedCapabilities", capabilities),
+                new XElement("ApiVersion", "1.0")));
+            Send(new XElement("DatabaseTransferBegin"));
+            foreach (EndpointData endpoint in Data.Endpoints.ToArray()) Send(DefineEndpoint("DefineEndpoint", endpoint));
+            foreach (IncidentData incident in Data.Incidents.ToArray()) Send(DefineIncidentNet(incident));
+            Send(new XElement("DatabaseTransferComplete"));
+            User = user;
+            mGateway.Broadcast(DefineEndpoint("UpdateEndpoint", own), this);
+        }
+
+        internal static XElement DefineEndpoint(string kind, EndpointData endpoint)
+        {
+            return new XElement(kind,
+                new XElement("EndpointId", endpoint.Id),
+                new XElement("Type", endpoint.Type),
+                new XElement("Agency", endpoint.Agency),
+                new XElement("Name", endpoint.Name),
+                new XElement("Status", endpoint.Status));
+        }
+
+        internal static XElement DefineIncidentNet(IncidentData incident)
+        {
+            return new XElement("DefineIncidentNet",
+                new XElement("IncidentNetId", incident.Id),
+                new XElement("Agency", incident.Agency),
+                new XElement("IncidentNetName", Uri.EscapeDataString(incident.Name)),
+                new XElement("Secure", "false"),
+                new XElement("Talkgroup", incident.Talkgroup ? "true" : "false"));
+        }
+
+        internal void Send(XElement message)
+        {
+            string xml = new XElement("Message", message).ToString(SaveOptions.DisableFormatting);
+            lock (mOut)
+            {
+                try
+                {
+                    mOut.Write("MLAPI/1.0\r\nContent-Length: " + Encoding.UTF8.GetByteCount(xml) + "\r\n\r\n" + xml);
+                    mOut.Flush();
+                }
+                catch (IOException) { }
+                catch (ObjectDisposedException) { }
+            }
+        }
+
+        internal void Close()
+        {
+            mGateway.Remove(this);
+            mClient.Close();
+            UserData user = User;
+            User = null;
+            if (user != null)
+            {
+                EndpointData own = Data.Endpoint(user.EndpointId);
+                own.Status = "DOWN";
+                mGateway.Broadcast(DefineEndpoint("UpdateEndpoint", own), this);
+            }
+        }
+    }
+}

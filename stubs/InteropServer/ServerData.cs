@@ -1,0 +1,65 @@
+// Part of the interoperability server stand-in (see Program.cs): the state it serves, loaded from
+// its data file and changed by what the clients send.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace Selmenex.Stubs.InteropServer
+{
+    public class UserData
+    {
+        public string Name { get; set; }
+        public string Password { get; set; }
+        public List<string> Roles { get; set; } = new List<string>();
+        public string EndpointId { get; set; }
+    }
+
+    public class EndpointData
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Agency { get; set; }
+        public string Type { get; set; }
+        public string Status { get; set; }
+    }
+
+    public class IncidentData
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Agency { get; set; }
+        public string Creator { get; set; }
+        public bool Talkgroup { get; set; }
+        public List<string> Members { get; set; } = new List<string>();
+    }
+
+    public class ServerData
+    {
+        public string Address { get; set; } = "127.0.0.1";
+        public int ConnectionServerPort { get; set; }
+        public int GatewayPort { get; set; }
+        public int TimPort { get; set; }
+        public bool MailConfigured { get; set; }
+        public int KeepAliveWait { get; set; } = 30;
+        public int KeepAliveTimeout { get; set; } = 10;
+        public List<UserData> Users { get; set; } = new List<UserData>();
+        public List<EndpointData> Endpoints { get; set; } = new List<EndpointData>();
+        public List<IncidentData> Incidents { get; set; } = new List<IncidentData>();
+
+        public static ServerData Load(string path)
+        {
+            return JsonConvert.DeserializeObject<ServerData>(File.ReadAllText(path));
+        }
+
+        public UserData User(string name)
+        {
+            return Users.FirstOrDefault(u => u.Name == name);
+        }
+
+        public EndpointData Endpoint(string id)
+        {
+            return Endpoints.FirstOrDefault(e => e.Id == id);
+        }
+    }
+}

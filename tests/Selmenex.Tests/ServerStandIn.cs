@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Selmenex.Commons;
+using Selmenex.Commons.Listeners;
+using Selmenex.Commons.Service;
+using Selmenex.Commons.Session;
+using Selmenex.Commons.Xml.Message;
+using Selmenex.Commons.Xml.Message.Client;
+using Selmenex.Stubs.InteropServer;
+
+namespace Selmenex.Tests
+{
+    /// <summary>
+    /// The server stand-in (stubs/InteropServer) with its own data file, on free loopback ports,
+    /// and sign-in through LoginImplBuilder as a caller does it.
+    /// </summary>
+    public class ServerStandIn : IDisposable
+    {
+        public readonly InteropServer Server;
+
+        public ServerStandIn(Action<ServerData> change = null)
+        {
+            ServerData data = ServerData.Load("server-data.json");
+            data.ConnectionServerPort = data.GatewayPort = data.TimPort = 0;
+            change?.Invoke(data);
+            Server = new InteropServer(data);
+        }
+
+        public IEPSession SignIn(string user, string password, Role role, ISessionListener listener = null, IApiErrorListener errors = null)
+        {
+            ILogin login = new LoginImplBuilder { Role = role, SessionListener = listener, ApiErrorListener = errors }.createLoginImpl();
+            return login.connect(user, password, Server.LoginAddress);
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+
+        /// <summary>
+        /// Waits until the condition holds, at most ten seconds.
+        /// </summary>
+        public static bool Eventually(Func<bool> condition)
+        {
+            return SpinWait.SpinUntil(condition, 10000);
+        }
+    }
+
+    /// <summary>
+    /// Records what a session tells its listener.
+    /// </summary>
+    public class RecordingSessionListener : ISessionListener
+    {
+        public readonly List<SessionStatus> Statuses = new List<SessionStatus>();
+
+        public void OnStatusChange(SessionStatus status) { lock (Statuses) Statuses.Add(status); }
+
+        public void OnSipAddrReceived(SipAddrReceived message) { }
+
+        public void OnConduitControlAssociation(ConduitControlAssociationStatus conduit) { }
+
+        public void OnUserMessage(UserMessage message) { }
+
+        public void OnInvite(Invitation invitation) { }
+
+        public void OnMissedInvite(string incidentId) { }
+
+        public void OnCanceledInvite(string incidentId) { }
+
+        public void OnDisconnect(DisconnectReason reason, string suggestedMessage) { }
+
+        public void OnReconnecting() { }
+
+        public void OnReconnected() { }
+    }
+}
