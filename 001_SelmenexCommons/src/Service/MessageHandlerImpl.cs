@@ -30,6 +30,7 @@ namespace Selmenex.Commons.Service
         private MessageParserImpl mParser;
         private IMessageFactoryDao mDaoFactory;
         private SingleThreadExecutor<string> mExecutor;
+        private Thread mWorker;
 
         /// <summary>
         /// Throws InvalidCastException unless the session also implements IInternalSession.
@@ -54,9 +55,16 @@ namespace Selmenex.Commons.Service
             return SpinWait.SpinUntil(() => mExecutor.Ready, START_WAIT_MILLIS);
         }
 
+        /// <summary>
+        /// A message handled here may end the session itself; the worker then stops after that
+        /// message rather than wait for itself.
+        /// </summary>
         public void stop()
         {
-            mExecutor?.Stop();
+            if (Thread.CurrentThread == mWorker)
+                ThreadPool.QueueUserWorkItem(_ => mExecutor.Stop());
+            else
+                mExecutor?.Stop();
         }
 
         /// <summary>
@@ -74,6 +82,7 @@ namespace Selmenex.Commons.Service
 
         private void handle(string message)
         {
+            mWorker = Thread.CurrentThread;
             try
             {
                 mParser.parse(message);

@@ -12,6 +12,7 @@ using Selmenex.Milestone.Sharing.Client;
 using VideoOS.Platform;
 using VideoOS.Platform.Admin;
 using VideoOS.Platform.Client;
+using Background = VideoOS.Platform.Background;
 
 using Selmenex.Milestone.Sharing.Properties;
 

@@ -57,7 +57,7 @@ namespace Selmenex.Milestone.Sharing.Client
             {
                 // Notifies only when the account was taken elsewhere and the disconnect is
                 // intentional.
-                if (suggestedMessage.Contains("connected from elsewhere") && reason == Commons.DisconnectReason.Intentional) // account taken while user logged in here
+                if (suggestedMessage.Contains("connected from elsewhere") && reason == Commons.DisconnectReason.EPSW_MESSAGE) // account taken while user logged in here
                 {
                     // Runs off this thread so the notification does not delay LogOff and
                     // UninitializePanel.

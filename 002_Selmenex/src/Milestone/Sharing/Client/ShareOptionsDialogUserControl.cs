@@ -54,7 +54,7 @@ namespace Selmenex.Milestone.Sharing.Client
                     return;
                 }
                 labelStatus.Text = ShareSidePanelPlugin.Session.SessionStatus.ToString();
-                if (ShareSidePanelPlugin.Session.SessionStatus == SessionStatus.Ready)
+                if (ShareSidePanelPlugin.Session.SessionStatus == SessionStatus.CONNECTED)
                 {
                     Cursor = Cursors.WaitCursor;
                     // The side panel is prepared only for a Ready session. The wait cursor stays
@@ -94,11 +94,11 @@ namespace Selmenex.Milestone.Sharing.Client
             {
                 // Known states map to progress texts, e.g. Reconnect gives "Reconnecting...". Any
                 // other value shows its enum name.
-                var text = value == SessionStatus.Reconnect   ? "Reconnecting..."
-                         : value == SessionStatus.Initial     ? "Connecting..."
-                         : value == SessionStatus.Ready       ? "Loading system..."
-                         : value == SessionStatus.Stopping    ? "Stopping..."
-                         : value == SessionStatus.Authenticating      ? "Authenticating..."
+                var text = value == SessionStatus.RECONNECTING   ? "Reconnecting..."
+                         : value == SessionStatus.CONNECTING     ? "Connecting..."
+                         : value == SessionStatus.CONNECTED       ? "Loading system..."
+                         : value == SessionStatus.STOPPING    ? "Stopping..."
+                         : value == SessionStatus.AUTHENTICATING      ? "Authenticating..."
                          : value.ToString();
                 // The setter can be called from the login worker thread, so the label change is
                 // posted with BeginInvoke, which needs the control's handle to exist. Update
@@ -114,7 +114,7 @@ namespace Selmenex.Milestone.Sharing.Client
 
         public override void Init()
         {
-            if (ShareSidePanelPlugin.Session != null && ShareSidePanelPlugin.Session.SessionStatus == SessionStatus.Ready)
+            if (ShareSidePanelPlugin.Session != null && ShareSidePanelPlugin.Session.SessionStatus == SessionStatus.CONNECTED)
             {
                 buttonLogin.Text = Resources.LogoutButton;
                 labelStatus.Text = ShareSidePanelPlugin.Session.SessionStatus.ToString();
@@ -235,8 +235,8 @@ namespace Selmenex.Milestone.Sharing.Client
             // only resets the cursor, and no new logon starts from this click.
             if (ShareSidePanelPlugin.Session != null)
             {
-                if (ShareSidePanelPlugin.Session.SessionStatus != SessionStatus.Stopped 
-                 && ShareSidePanelPlugin.Session.SessionStatus != SessionStatus.Stopping)
+                if (ShareSidePanelPlugin.Session.SessionStatus != SessionStatus.STOPPED 
+                 && ShareSidePanelPlugin.Session.SessionStatus != SessionStatus.STOPPING)
                 {
                     // The panel is taken down before LogOff. A LogOff failure is only logged, and
                     // the page still shows the logged-off state.
@@ -250,13 +250,13 @@ namespace Selmenex.Milestone.Sharing.Client
                         EnvironmentManager.Instance.Log(true, nameof(ButtonLogin_Click), Resources.ShutdownFailure + ex1);
                     }
                     buttonLogin.Text = Resources.LoginButton;
-                    labelStatus.Text = SessionStatus.None.ToString();
+                    labelStatus.Text = SessionStatus.DISCONNECTED.ToString();
                 }
                 Cursor = Cursors.Default;
                 return;
             }
             var props = CollectLogonProps();
-            Uri server = ShareSidePanelPlugin.ValidateUri(props.Server);
+            Uri server = ShareSidePanelPlugin.ValidateUri(props.Server, false);
             if (server == null) {
                 Cursor = Cursors.Default;
                 return;

@@ -212,7 +212,7 @@ namespace Selmenex.Milestone.Sharing.Client
 
                 var loginMgr = new LoginImplBuilder
                 {
-                    Role = Role.User,
+                    Role = Role.ANY,
                     ApiErrorListener = new GlobalApiErrorListener(Instance),
                     InitialMessageListeners = new List<IXmlMessageEventListener> { new TestListener(Instance) },
                     SessionListener = new SessionEavesdropper(displayer)
@@ -227,22 +227,22 @@ namespace Selmenex.Milestone.Sharing.Client
                 if (ip == null) Instance.SipInitialize(Session.LocalAddress.ToString());
                 if (Instance.SipInitialized == false) { LogOff(); return; }
 
-                // A session still in COMPUTE or CONNECTING gets 8 polls of 500 ms, about 4
-                // seconds, to reach LOGGED_IN. After that the login is abandoned with error 11.
-                if (Session.SessionStatus == SessionStatus.COMPUTE || Session.SessionStatus == SessionStatus.CONNECTING)
+                // A session still in AUTHENTICATING or CONNECTING gets 8 polls of 500 ms, about 4
+                // seconds, to reach CONNECTED. After that the login is abandoned with error 11.
+                if (Session.SessionStatus == SessionStatus.AUTHENTICATING || Session.SessionStatus == SessionStatus.CONNECTING)
                 {
                     for (var i = 0; i < 8; ++i)
                     {
-                        if (Session.SessionStatus == SessionStatus.LOGGED_IN) break;
+                        if (Session.SessionStatus == SessionStatus.CONNECTED) break;
                         Thread.Sleep(500);
                     }
-                    if (Session.SessionStatus != SessionStatus.LOGGED_IN)
+                    if (Session.SessionStatus != SessionStatus.CONNECTED)
                     {
                         LogOff();
                         throw new LoginException(11, "The login timed out in the CONNECTING state.");
                     }
                 }
-                else if (Session.SessionStatus != SessionStatus.LOGGED_IN)
+                else if (Session.SessionStatus != SessionStatus.CONNECTED)
                 {
                     LogOff();
                     throw new LoginException(11, "The login failed.");
@@ -251,7 +251,7 @@ namespace Selmenex.Milestone.Sharing.Client
                 // A null displayer happens on the automatic sign-in from Init, so no status is
                 // shown there.
                 if (displayer == null) return;
-                displayer.Display(SessionStatus.LOGGED_IN.ToString());
+                displayer.Display(SessionStatus.CONNECTED.ToString());
             }
         }
 
@@ -293,14 +293,14 @@ namespace Selmenex.Milestone.Sharing.Client
 
         /// <summary>
         /// Blocks, polling every 100 ms, while the session is CONNECTING, with no upper bound.
-        /// Returns false when there is no session or the session never reached LOGGED_IN.
+        /// Returns false when there is no session or the session never reached CONNECTED.
         /// </summary>
         internal static bool InitializePanel()
         {
             if (Session != null)
             {
                 while (Session.SessionStatus == SessionStatus.CONNECTING) Thread.Sleep(100);
-                if (Session.SessionStatus == SessionStatus.LOGGED_IN)
+                if (Session.SessionStatus == SessionStatus.CONNECTED)
                 {
                     return Instance.userControl.PanelSetup();
                 }

@@ -122,7 +122,7 @@ namespace Selmenex.Milestone.Sharing.Client
                     // naming the same talkgroup finds nothing, because the first match was already
                     // removed.
                     var incident = incidents.FirstOrDefault(i => i.IncidentNetName.Equals(item.Talkgroup, StringComparison.CurrentCultureIgnoreCase));
-                    if (incident != null && incident.Type == Incident.EType.Talkgroup)
+                    if (incident != null && incident.Type == Incident.EType.TALKGROUP_MANAGED)
                     {
                         // associate talkgroup with a tile
                         var tile = new CameraTile(item.BaseItem);
@@ -386,7 +386,7 @@ namespace Selmenex.Milestone.Sharing.Client
         private void ShareSidePanelUserControl_Load(object sender, EventArgs e)
         {
             // Tiles are built on load only for an already connected session.
-            if (ShareSidePanelPlugin.Session != null && ShareSidePanelPlugin.Session.SessionStatus == SessionStatus.Connected)
+            if (ShareSidePanelPlugin.Session != null && ShareSidePanelPlugin.Session.SessionStatus == SessionStatus.CONNECTED)
             {
                 PanelSetup();
             }

@@ -28,22 +28,22 @@ namespace Selmenex.Milestone.Sharing.Client
             string message;
             switch (vpnError)
             {
-                case VpnError.InstanceAlreadyRunning:
+                case VpnError.VPN_ALREADY_RUNNING:
                     message = "Another instance of the Cisco AnyConnect client is running.\nPlease stop the client before logging in to Selmenex.";
                     break;
-                case VpnError.ConnectionFailed:
+                case VpnError.VPN_FAILED_TRY_AGAIN:
                     message = "Connection to the VPN failed. Please try again.";
                     break;
-                case VpnError.CommunicationError:
+                case VpnError.GENERAL_ERROR:
                     message = "The VPN can not connect, possibly because the VPN URL is incorrect.";
                     break;
-                case VpnError.InvalidCredentials:
+                case VpnError.VPN_LOGIN_FAILED:
                     message = "Logging in to the VPN failed. Your server URL or credentials or VPN URL or credentials may be invalid.";
                     break;
-                case VpnError.ConnectionUnavailable:
+                case VpnError.VPN_NOT_AVAILABLE:
                     message = "The VPN is not available at this time.";
                     break;
-                case VpnError.HostnameConnectFailed:
+                case VpnError.VPN_NO_GATEWAY:
                     // The same error is worded differently depending on whether a log-on is in
                     // progress, because outside a log-on the host name is not the likely cause.
                     if (ShareSidePanelPlugin.LogOnBusy)
@@ -57,13 +57,13 @@ namespace Selmenex.Milestone.Sharing.Client
                         message = "VPN failure from unknown cause.";
                     }
                     break;
-                case VpnError.TimeoutAuthenticatingCredentials:
+                case VpnError.VPN_AUTHENTICATION_TIMEOUT:
                     message = "Timed out authenticating VPN credentials.";
                     break;
-                case VpnError.ProcessStartFailed:
+                case VpnError.VPN_CLI_NOT_STARTED:
                     message = "The Cisco AnyConnect client failed to start.";
                     break;
-                case VpnError.TimeoutConnecting:
+                case VpnError.VPN_CONNECTION_TIMEOUT:
                     message = "Timed out while attempting to connect to the VPN.";
                     break;
                 default:
@@ -84,22 +84,22 @@ namespace Selmenex.Milestone.Sharing.Client
             string message;
             switch (vpnStatus)
             {
-                case VpnStatus.Connected:
+                case VpnStatus.CONNECTED:
                     message = "VPN Connected";
                     break;
-                case VpnStatus.Connecting:
+                case VpnStatus.CONNECTING:
                     message = "VPN Connecting";
                     break;
-                case VpnStatus.Disconnected:
+                case VpnStatus.DISCONNECTED:
                     message = "VPN Disconnected";
                     break;
-                case VpnStatus.Downloading:
+                case VpnStatus.DOWNLOADING_UPDATE:
                     message = "VPN Downloading";
                     break;
-                case VpnStatus.Reconnecting:
+                case VpnStatus.RECONNECTING:
                     message = "VPN Reconnecting";
                     break;
-                case VpnStatus.Updating:
+                case VpnStatus.PERFORMING_UPDATE:
                     message = "VPN Updating";
                     break;
                 default:
