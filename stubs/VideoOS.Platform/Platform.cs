@@ -304,13 +304,12 @@ namespace VideoOS.Platform
 
         private IEnumerable<Item> AllItems()
         {
-            var pending = new Stack<Item>(GetItems());
-            while (pending.Count > 0)
-            {
-                Item item = pending.Pop();
-                yield return item;
-                foreach (Item child in item.GetChildren()) pending.Push(child);
-            }
+            return GetItems().SelectMany(Tree);
+        }
+
+        private static IEnumerable<Item> Tree(Item item)
+        {
+            return new[] { item }.Concat(item.GetChildren().SelectMany(Tree));
         }
 
         /// <summary>

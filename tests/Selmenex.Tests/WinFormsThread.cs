@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Concurrent;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Selmenex.Tests
+{
+    /// <summary>
+    /// One thread for every Windows Forms test, as a host has one UI thread; tests run their body
+    /// on it and pump its messages while they wait.
+    /// </summary>
+    public static class WinFormsThread
+    {
+        private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+
+        static WinFormsThread()
+        {
+            var thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        public static void Run(Action body)
+        {
+            ExceptionDispatchInfo failure = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    try { body(); }
+                    catch (Exception e) { failure = ExceptionDispatchInfo.Capture(e); }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            failure?.Throw();
+        }
+
+        /// <summary>
+        /// Pumps messages until the condition holds, at most twenty seconds.
+        /// </summary>
+        public static bool PumpUntil(Func<bool> condition, int millis = 20000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(millis);
+            while (!condition())
+            {
+                if (DateTime.Now > end) return false;
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Closes the next message box that opens and gives back its text.
+        /// </summary>
+        public static Func<string> CatchMessageBox()
+        {
+            string text = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.GetType().Name != "MessageBoxForm") continue;
+                    text = (string)form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(form) ?? form.Text;
+                    timer.Stop();
+                    form.Close();
+                    break;
+                }
+            };
+            timer.Start();
+            return () => text;
+        }
+    }
+}
