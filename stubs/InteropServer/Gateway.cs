@@ -90,6 +90,22 @@ namespace Selmenex.Stubs.InteropServer
         }
 
         /// <summary>
+        /// Tells every session of an incident that is defined or back online.
+        /// </summary>
+        internal void Announce(IncidentData incident)
+        {
+            Broadcast(GatewaySession.DefineIncidentNet(incident, Server.Data), null);
+        }
+
+        /// <summary>
+        /// Tells every session that an incident is gone or offline.
+        /// </summary>
+        internal void Withdraw(IncidentData incident)
+        {
+            Broadcast(new XElement("RemoveIncidentNet", new XElement("IncidentNetId", incident.Id)), null);
+        }
+
+        /// <summary>
         /// Closes every client socket without a goodbye, as a failing network would.
         /// </summary>
         public void DropConnections()
@@ -224,7 +240,7 @@ namespace Selmenex.Stubs.InteropServer
                 new XElement("ApiVersion", "1.0")));
             Send(new XElement("DatabaseTransferBegin"));
             foreach (EndpointData endpoint in Data.Endpoints.ToArray()) Send(DefineEndpoint("DefineEndpoint", endpoint));
-            foreach (IncidentData incident in Data.Incidents.ToArray()) Send(DefineIncidentNet(incident));
+            foreach (IncidentData incident in Data.Incidents.ToArray().Where(i => i.Active)) Send(DefineIncidentNet(incident, Data));
             Send(new XElement("DatabaseTransferComplete"));
             User = user;
             mGateway.Broadcast(DefineEndpoint("UpdateEndpoint", own), this);
@@ -240,11 +256,12 @@ namespace Selmenex.Stubs.InteropServer
                 new XElement("Status", endpoint.Status));
         }
 
-        internal static XElement DefineIncidentNet(IncidentData incident)
+        internal static XElement DefineIncidentNet(IncidentData incident, ServerData data)
         {
             return new XElement("DefineIncidentNet",
                 new XElement("IncidentNetId", incident.Id),
                 new XElement("Agency", incident.Agency),
+                new XElement("EndpointName", data.Endpoint(incident.Creator)?.Name),
                 new XElement("IncidentNetName", Uri.EscapeDataString(incident.Name)),
                 new XElement("Secure", "false"),
                 new XElement("Talkgroup", incident.Talkgroup ? "true" : "false"));

@@ -11,16 +11,18 @@ namespace Selmenex.Stubs.InteropServer
         public readonly IPAddress Address;
         public readonly Gateway Gateway;
         public readonly ConnectionServer ConnectionServer;
+        public readonly TimService Tim;
 
         public InteropServer(ServerData data)
         {
             Data = data;
             Address = IPAddress.Parse(data.Address);
             Gateway = new Gateway(this, Address, data.GatewayPort);
+            Tim = new TimService(this, Address, data.TimPort);
             ConnectionServer = new ConnectionServer(this, Address, data.ConnectionServerPort);
         }
 
-        public int TimPort => Data.TimPort;
+        public int TimPort => Tim.Port;
 
         /// <summary>
         /// The address a client signs in at, "ip:port" of the connection server.
@@ -30,6 +32,7 @@ namespace Selmenex.Stubs.InteropServer
         public void Dispose()
         {
             ConnectionServer.Dispose();
+            Tim.Dispose();
             Gateway.Dispose();
         }
     }

@@ -5,7 +5,8 @@
 // - the connection server (HTTP, JSON, under /cs/rest/...): sign-in, web session, logout and
 //   password reset (ConnectionServer.cs);
 // - the XML gateway (XML over TCP): challenge and handshake, the endpoint and incident directory,
-//   keep-alive and disconnect (Gateway.cs).
+//   keep-alive and disconnect (Gateway.cs);
+// - the TIM service (HTTP PUT of JSON commands): talkgroups, their members, blocks (TimService.cs).
 // Start: InteropServer.exe [data file] [--cs-port N] [--gateway-port N] [--tim-port N]; a port of
 // 0 takes a free one. It prints the ports it listens on and runs until its input ends.
 using System;
@@ -36,7 +37,7 @@ namespace Selmenex.Stubs.InteropServer
 
             using (var server = new InteropServer(data))
             {
-                Console.WriteLine("connection server http://{0}:{1}, gateway {0}:{2}", server.Address, server.ConnectionServer.Port, server.Gateway.Port);
+                Console.WriteLine("connection server http://{0}:{1}, gateway {0}:{2}, TIM http://{0}:{3}", server.Address, server.ConnectionServer.Port, server.Gateway.Port, server.TimPort);
                 while (Console.ReadLine() != null) { }
             }
             return 0;

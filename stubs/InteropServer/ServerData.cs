@@ -24,6 +24,10 @@ namespace Selmenex.Stubs.InteropServer
         public string Status { get; set; }
     }
 
+    /// <summary>
+    /// An incident; a talkgroup is one too, with its type (MANAGED or ADHOC) and whether it is
+    /// online.
+    /// </summary>
     public class IncidentData
     {
         public string Id { get; set; }
@@ -31,7 +35,18 @@ namespace Selmenex.Stubs.InteropServer
         public string Agency { get; set; }
         public string Creator { get; set; }
         public bool Talkgroup { get; set; }
+        public string Type { get; set; }
+        public bool Active { get; set; } = true;
         public List<string> Members { get; set; } = new List<string>();
+    }
+
+    /// <summary>
+    /// An endpoint that blocked another from inviting it.
+    /// </summary>
+    public class BlockData
+    {
+        public string Blocker { get; set; }
+        public string Blocked { get; set; }
     }
 
     public class ServerData
@@ -46,6 +61,7 @@ namespace Selmenex.Stubs.InteropServer
         public List<UserData> Users { get; set; } = new List<UserData>();
         public List<EndpointData> Endpoints { get; set; } = new List<EndpointData>();
         public List<IncidentData> Incidents { get; set; } = new List<IncidentData>();
+        public List<BlockData> Blocks { get; set; } = new List<BlockData>();
 
         public static ServerData Load(string path)
         {
@@ -60,6 +76,11 @@ namespace Selmenex.Stubs.InteropServer
         public EndpointData Endpoint(string id)
         {
             return Endpoints.FirstOrDefault(e => e.Id == id);
+        }
+
+        public IncidentData Talkgroup(string name)
+        {
+            return Incidents.FirstOrDefault(i => i.Talkgroup && i.Name == name);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Selmenex.Tests
             try
             {
                 Assert.Equal(SessionStatus.CONNECTED, session.SessionStatus);
-                Assert.Equal("ep-bob", session.SessionData.EndpointId);
+                Assert.Equal("iws/Police/Bob", session.SessionData.EndpointId);
                 Assert.Equal("Police", session.SessionData.Agency);
                 Assert.Equal("Bob", session.SessionData.Name);
                 Assert.Equal(new List<SessionStatus> { SessionStatus.AUTHENTICATING, SessionStatus.CONNECTING, SessionStatus.CONNECTED },
@@ -72,7 +72,7 @@ namespace Selmenex.Tests
                 Assert.Equal(new[] { "Bob", "Unit 7" }, endpoints.getEndpointsInAgency("Police", null, byName).Select(e => e.Name));
                 var chanInFire = new EndpointFilter().addAgencyFilter("fire", FilterMatcher.EXACT, Operator.AND);
                 Assert.Equal("Engine 1", Assert.Single(endpoints.getAllEndpointsByType(Endpoint.EType.CHAN, chanInFire)).Name);
-                Assert.Equal(Endpoint.EStatus.UP, endpoints.getEndpointById("ep-bob").Status);
+                Assert.Equal(Endpoint.EStatus.UP, endpoints.getEndpointById("iws/Police/Bob").Status);
                 Assert.Subset(new HashSet<string>(endpoints.getAllAgencies().Select(a => a.Label)), new HashSet<string> { "Fire", "Police", "EMS" });
                 Assert.Equal("Police", Assert.Single(endpoints.advancedSearchAgencies(new List<string> { "po" }, null)).Label);
                 Assert.Contains(bob.IncidentManager.getAllIncidents(), i => i.IncidentNetName == "Harbor Fire");
@@ -82,8 +82,8 @@ namespace Selmenex.Tests
                 IEPSession dan = mStandIn.SignIn("dan", "dan-pw", Role.COMMAND);
                 try
                 {
-                    Assert.True(ServerStandIn.Eventually(() => { lock (listener.Updated) return listener.Updated.Any(e => e.EndpointId == "ep-dan"); }));
-                    Assert.Equal(Endpoint.EStatus.UP, endpoints.getEndpointById("ep-dan").Status);
+                    Assert.True(ServerStandIn.Eventually(() => { lock (listener.Updated) return listener.Updated.Any(e => e.EndpointId == "iws/EMS/Dan"); }));
+                    Assert.Equal(Endpoint.EStatus.UP, endpoints.getEndpointById("iws/EMS/Dan").Status);
                 }
                 finally
                 {
@@ -136,7 +136,7 @@ namespace Selmenex.Tests
                     standIn.Server.Gateway.DropConnections();
                     Assert.True(ServerStandIn.Eventually(() => { lock (listener.Statuses) return listener.Statuses.Contains(SessionStatus.RECONNECTING); }));
                     Assert.True(ServerStandIn.Eventually(() => bob.SessionStatus == SessionStatus.CONNECTED && standIn.Server.Gateway.SignedIn.Contains("bob")));
-                    Assert.True(ServerStandIn.Eventually(() => bob.EndpointManager.getEndpointById("ep-unit7") != null));
+                    Assert.True(ServerStandIn.Eventually(() => bob.EndpointManager.getEndpointById("chan/Police/Unit 7") != null));
                 }
                 finally
                 {

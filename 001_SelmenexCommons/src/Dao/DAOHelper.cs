@@ -379,7 +379,7 @@ namespace Selmenex.Commons.Dao
             var orderCriteria = new OrderCriteria()
             {
                 Order = orderBy,
-                Column = "talkgroup.endpoint_name"
+                Column = "talkgroup_endpoint.endpoint_name"
             };
             Criteria.Add(orderCriteria);
             return this;
@@ -390,7 +390,7 @@ namespace Selmenex.Commons.Dao
             var orderCriteria = new OrderCriteria()
             {
                 Order = orderBy,
-                Column = "talkgroup.agency"
+                Column = "talkgroup_endpoint.agency"
             };
             Criteria.Add(orderCriteria);
             return this;
