@@ -20,6 +20,7 @@ namespace Selmenex.Stubs.InteropServer
         private readonly TcpListener mListener;
         private readonly ConcurrentDictionary<string, string> mPasswords = new ConcurrentDictionary<string, string>();
         private readonly List<GatewaySession> mSessions = new List<GatewaySession>();
+        internal readonly IncidentMessages Incidents;
         private int mKeepAliveRequests;
 
         /// <summary>
@@ -27,9 +28,15 @@ namespace Selmenex.Stubs.InteropServer
         /// </summary>
         public readonly ConcurrentQueue<string> Disconnects = new ConcurrentQueue<string>();
 
+        /// <summary>
+        /// Every message the clients sent, in order.
+        /// </summary>
+        public readonly ConcurrentQueue<XElement> Received = new ConcurrentQueue<XElement>();
+
         public Gateway(InteropServer server, IPAddress address, int port)
         {
             Server = server;
+            Incidents = new IncidentMessages(this);
             mListener = new TcpListener(address, port);
             mListener.Start();
             new Thread(Accept) { IsBackground = true, Name = "Gateway" + Port }.Start();
@@ -69,6 +76,14 @@ namespace Selmenex.Stubs.InteropServer
         internal void CountKeepAlive()
         {
             Interlocked.Increment(ref mKeepAliveRequests);
+        }
+
+        /// <summary>
+        /// The registered session of an endpoint, or null.
+        /// </summary>
+        internal GatewaySession SessionOf(string endpointId)
+        {
+            lock (mSessions) return mSessions.FirstOrDefault(s => s.User != null && s.User.EndpointId == endpointId);
         }
 
         /// <summary>
@@ -195,6 +210,11 @@ namespace Selmenex.Stubs.InteropServer
 
         private void Handle(XElement message)
         {
+            mGateway.Received.Enqueue(message);
+            if (User != null)
+            {
+                lock (Data) Incidents.Handle(this, message);
+            }
             switch (message.Name.LocalName)
             {
                 case "Connect":
@@ -242,6 +262,9 @@ namespace Selmenex.Stubs.InteropServer
             foreach (EndpointData endpoint in Data.Endpoints.ToArray()) Send(DefineEndpoint("DefineEndpoint", endpoint));
             foreach (IncidentData incident in Data.Incidents.ToArray().Where(i => i.Active)) Send(DefineIncidentNet(incident, Data));
             Send(new XElement("DatabaseTransferComplete"));
+            // Where the session's audio goes: a SIP address of this server for its endpoint.
+            Send(new XElement("CreateGlobalConduit", new XElement("Name", "sip"), new XElement("Type", "audio"),
+                new XElement("Flow", "sip:" + Uri.EscapeDataString(user.Name) + "@" + mGateway.Server.Address + ":5060;udp")));
             User = user;
             mGateway.Broadcast(DefineEndpoint("UpdateEndpoint", own), this);
         }
@@ -255,6 +278,8 @@ namespace Selmenex.Stubs.InteropServer
                 new XElement("Name", endpoint.Name),
                 new XElement("Status", endpoint.Status));
         }
+
+        internal IncidentMessages Incidents => mGateway.Incidents;
 
         internal static XElement DefineIncidentNet(IncidentData incident, ServerData data)
         {

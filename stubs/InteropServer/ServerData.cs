@@ -38,6 +38,22 @@ namespace Selmenex.Stubs.InteropServer
         public string Type { get; set; }
         public bool Active { get; set; } = true;
         public List<string> Members { get; set; } = new List<string>();
+        public List<string> Invited { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Its conduits by name, each with its type (video, ...).
+        /// </summary>
+        public Dictionary<string, string> Conduits { get; set; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The text messages sent in it, "sender: text".
+        /// </summary>
+        public List<string> Texts { get; set; } = new List<string>();
+
+        /// <summary>
+        /// The endpoint talking on its radio conduit now, or null.
+        /// </summary>
+        public string Talker { get; set; }
     }
 
     /// <summary>
@@ -76,6 +92,11 @@ namespace Selmenex.Stubs.InteropServer
         public EndpointData Endpoint(string id)
         {
             return Endpoints.FirstOrDefault(e => e.Id == id);
+        }
+
+        public IncidentData Incident(string id)
+        {
+            return Incidents.FirstOrDefault(i => i.Id == id);
         }
 
         public IncidentData Talkgroup(string name)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using Selmenex.Commons;
@@ -53,22 +54,36 @@ namespace Selmenex.Tests
     public class RecordingSessionListener : ISessionListener
     {
         public readonly List<SessionStatus> Statuses = new List<SessionStatus>();
+        public readonly BlockingCollection<object> Heard = new BlockingCollection<object>();
 
         public void OnStatusChange(SessionStatus status) { lock (Statuses) Statuses.Add(status); }
 
-        public void OnSipAddrReceived(SipAddrReceived message) { }
+        public void OnSipAddrReceived(SipAddrReceived message) { Heard.Add(message); }
 
         public void OnConduitControlAssociation(ConduitControlAssociationStatus conduit) { }
 
         public void OnUserMessage(UserMessage message) { }
 
-        public void OnInvite(Invitation invitation) { }
+        public void OnInvite(Invitation invitation) { Heard.Add(invitation); }
 
         public void OnMissedInvite(string incidentId) { }
 
         public void OnCanceledInvite(string incidentId) { }
 
-        public void OnDisconnect(DisconnectReason reason, string suggestedMessage) { }
+        public void OnDisconnect(DisconnectReason reason, string suggestedMessage) { Heard.Add(reason + ": " + suggestedMessage); }
+
+        /// <summary>
+        /// The next callback of the given kind, waiting at most ten seconds.
+        /// </summary>
+        public T Next<T>() where T : class
+        {
+            object heard;
+            while (Heard.TryTake(out heard, 10000))
+            {
+                if (heard is T wanted) return wanted;
+            }
+            return null;
+        }
 
         public void OnReconnecting() { }
 

@@ -3,6 +3,7 @@ using Selmenex.Commons.Xml.Message;
 using Selmenex.Commons.Listeners;
 using Selmenex.Commons.Service;
 using System;
+using System.Collections.Generic;
 using System.Xml.Serialization;
 
 namespace Selmenex.Commons.Session.Listeners
@@ -21,11 +22,18 @@ namespace Selmenex.Commons.Session.Listeners
         private WeakReference mReference;
         private string mIncidentName;
 
+        /// <summary>
+        /// The session holds its listeners weakly; a listener waiting for its reply is kept here
+        /// until the reply arrives.
+        /// </summary>
+        private static readonly HashSet<CreateIncidentMessageListener> waiting = new HashSet<CreateIncidentMessageListener>();
+
         public CreateIncidentMessageListener(IEPSession session, ICreateIncidentListener listener, string incidentName)
         {
             mSession = (IInternalSession)session;
             mReference = new WeakReference(listener);
             mIncidentName = incidentName;
+            lock (waiting) waiting.Add(this);
         }
 
         public IMessageFilter Filter()
@@ -59,6 +67,7 @@ namespace Selmenex.Commons.Session.Listeners
                 // Removed before the callback is invoked, so a callback that throws or fires again
                 // still cannot deliver twice.
                 mSession.removeListener(this);
+                lock (waiting) waiting.Remove(this);
                 try
                 {
                     if (mReference.Target is ICreateIncidentListener listener)
@@ -80,6 +89,7 @@ namespace Selmenex.Commons.Session.Listeners
             if (message.Type.Equals("Error", StringComparison.OrdinalIgnoreCase))
             {
                 mSession.removeListener(this);
+                lock (waiting) waiting.Remove(this);
                 try
                 {
                     if (mReference.Target is ICreateIncidentListener listener)
