@@ -247,6 +247,13 @@ namespace Selmenex.Stubs.InteropServer
 
         private void Register(UserData user, string capabilities)
         {
+            // One session a user: signing in elsewhere ends the older one.
+            GatewaySession older = mGateway.SessionOf(user.EndpointId);
+            if (older != null)
+            {
+                older.Send(new XElement("Disconnect", new XElement("Cause", "User connected from elsewhere")));
+                older.Close();
+            }
             EndpointData own = Data.Endpoint(user.EndpointId);
             own.Status = "UP";
             Send(new XElement("RegisteredExtApp",

@@ -7,6 +7,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace Selmenex.Stubs.InteropServer
@@ -103,7 +104,8 @@ namespace Selmenex.Stubs.InteropServer
             }
             string[] lines = head.ToString().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             string[] start = lines[0].Split(' ');
-            var request = new HttpRequest { Method = start[0], Path = start[1].Split('?')[0] };
+            // Repeated slashes count as one, as web servers take them.
+            var request = new HttpRequest { Method = start[0], Path = Regex.Replace(start[1].Split('?')[0], "/{2,}", "/") };
             for (int i = 1; i < lines.Length; i++)
             {
                 int colon = lines[i].IndexOf(':');

@@ -116,6 +116,22 @@ namespace Selmenex.Stubs.InteropServer
             }
         }
 
+        /// <summary>
+        /// Takes a talkgroup offline, as an operator of the server would.
+        /// </summary>
+        public void Offline(string name)
+        {
+            lock (Data) SetActive(Data.Talkgroup(name), false);
+        }
+
+        /// <summary>
+        /// Brings a talkgroup back online, as an operator of the server would.
+        /// </summary>
+        public void Online(string name)
+        {
+            lock (Data) SetActive(Data.Talkgroup(name), true);
+        }
+
         private void SetActive(IncidentData talkgroup, bool active)
         {
             if (talkgroup.Active == active) return;

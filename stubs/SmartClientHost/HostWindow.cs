@@ -1,5 +1,5 @@
-// Part of the host stand-in (see Program.cs): its one window, with a tab for each page the
-// plug-in gives and the list of SDK messages the plug-in sent.
+// Part of the host stand-in (see Program.cs): its one window, with the plug-in's side panel, a tab
+// for each of its other pages and the list of SDK messages the plug-in sent.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -30,7 +30,7 @@ namespace Selmenex.Stubs.SmartClientHost
         {
             Definition = definition;
             Text = "Smart Client host stand-in: " + definition.Name + " " + definition.VersionString;
-            Size = new Size(900, 650);
+            Size = new Size(1000, 650);
             var tabs = new TabControl { Dock = DockStyle.Fill };
             var messages = new ListBox { Dock = DockStyle.Bottom, Height = 90 };
             Controls.Add(tabs);
@@ -56,9 +56,11 @@ namespace Selmenex.Stubs.SmartClientHost
 
             SidePanelPlugin side = definition.SidePanelPlugins.First();
             side.Init();
+            // The side panel stays in view beside the pages, as in the Live workspace.
             SidePanel = side.GenerateUserControl();
-            SidePanel.Dock = DockStyle.Fill;
-            AddTab(tabs, side.Name + " side panel", SidePanel);
+            SidePanel.Dock = DockStyle.Right;
+            SidePanel.Width = 260;
+            Controls.Add(SidePanel);
             SidePanel.Init();
 
             ItemManager = definition.ItemNodes.First().ItemManager;

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -16,7 +19,11 @@ namespace Selmenex.Tests
 
         static WinFormsThread()
         {
-            var thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            var thread = new Thread(() =>
+            {
+                CloseMessageBoxes();
+                foreach (Action action in work.GetConsumingEnumerable()) action();
+            }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
         }
@@ -52,26 +59,33 @@ namespace Selmenex.Tests
             return true;
         }
 
+        private static readonly List<string> messageBoxes = new List<string>();
+
         /// <summary>
-        /// Closes the next message box that opens and gives back its text.
+        /// Closes every message box that opens, as a user would, and keeps its text.
         /// </summary>
-        public static Func<string> CatchMessageBox()
+        private static void CloseMessageBoxes()
         {
-            string text = null;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form form in Application.OpenForms)
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
-                    if (form.GetType().Name != "MessageBoxForm") continue;
-                    text = (string)form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(form) ?? form.Text;
-                    timer.Stop();
+                    lock (messageBoxes) messageBoxes.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) ?? form.Text);
                     form.Close();
-                    break;
                 }
             };
             timer.Start();
-            return () => text;
+        }
+
+        /// <summary>
+        /// The text of the next message box that opens after this call, or null while none has.
+        /// </summary>
+        public static Func<string> CatchMessageBox()
+        {
+            int seen;
+            lock (messageBoxes) seen = messageBoxes.Count;
+            return () => { lock (messageBoxes) return messageBoxes.Count > seen ? messageBoxes[seen] : null; };
         }
     }
 }

@@ -78,8 +78,9 @@ namespace Selmenex.Commons.Service
             {
                 if (mRunnerThread != null) {
                     // A reconnect runs on the socket's own thread once its stream closed; that
-                    // thread ends by itself when this returns, so it is not aborted.
-                    if (mRunnerThread != Thread.CurrentThread)
+                    // thread ends by itself when this returns, so it is not aborted. Another runner
+                    // ends as the stopped socket's read returns; only one that does not is aborted.
+                    if (mRunnerThread != Thread.CurrentThread && !mRunnerThread.Join(300))
                         mRunnerThread.Abort();
                     mRunnerThread = null;
                 }

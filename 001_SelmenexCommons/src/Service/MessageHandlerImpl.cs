@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using Selmenex.Commons.Dao;
 using Selmenex.Commons.Dao.Impl;
 using Selmenex.Commons.Session;
@@ -11,9 +10,10 @@ using Selmenex.Commons.Xml.Parser;
 namespace Selmenex.Commons.Service
 {
     /// <summary>
-    /// Takes each text the socket receives and handles it on one worker, in the order received:
+    /// Handles each text the socket receives, on the socket's thread and in the order received:
     /// parses it, lets each message's DAO write it into the session's database, then publishes the
-    /// message to the observers. Failures go to the error listener.
+    /// message to the observers. Failures go to the error listener. A message is done before the
+    /// socket reads on, so a Disconnect has shut the session down before the stream's end is seen.
     /// </summary>
     public class MessageHandlerImpl : IMessageHandler, IObservable<IMessage>, IObserver<List<IMessage>>
     {
@@ -22,15 +22,12 @@ namespace Selmenex.Commons.Service
         /// </summary>
         private const string MESSAGE_START = "<Message>";
 
-        private const int START_WAIT_MILLIS = 5 * 1000;
-
         private readonly IApiErrorListener mErrorListener;
         private readonly IInternalSession mSession;
         private readonly List<IObserver<IMessage>> mObservers = new List<IObserver<IMessage>>();
         private MessageParserImpl mParser;
         private IMessageFactoryDao mDaoFactory;
-        private SingleThreadExecutor<string> mExecutor;
-        private Thread mWorker;
+        private volatile bool mRunning;
 
         /// <summary>
         /// Throws InvalidCastException unless the session also implements IInternalSession.
@@ -46,46 +43,36 @@ namespace Selmenex.Commons.Service
             mParser = new MessageParserImpl(mErrorListener);
             mParser.Subscribe(this);
             mDaoFactory = new MessageFactoryDaoImpl(mSession.Database, mSession);
-            mExecutor = new SingleThreadExecutor<string>(handle);
         }
 
         public bool start()
         {
-            mExecutor.Start();
-            return SpinWait.SpinUntil(() => mExecutor.Ready, START_WAIT_MILLIS);
+            mRunning = mParser != null;
+            return mRunning;
         }
 
-        /// <summary>
-        /// A message handled here may end the session itself; the worker then stops after that
-        /// message rather than wait for itself.
-        /// </summary>
         public void stop()
         {
-            if (Thread.CurrentThread == mWorker)
-                ThreadPool.QueueUserWorkItem(_ => mExecutor.Stop());
-            else
-                mExecutor?.Stop();
+            mRunning = false;
         }
 
         /// <summary>
         /// Text without a message, such as the blank lines the socket's liveness checks bring, is
-        /// dropped.
+        /// dropped, and so is any text once the handler is stopped.
         /// </summary>
         public void onMessage(string message)
         {
             int start = message == null ? -1 : message.IndexOf(MESSAGE_START, StringComparison.Ordinal);
-            if (start >= 0)
+            if (start < 0 || !mRunning)
             {
-                mExecutor.Submit(message.Substring(start));
+                return;
             }
-        }
-
-        private void handle(string message)
-        {
-            mWorker = Thread.CurrentThread;
             try
             {
-                mParser.parse(message);
+                lock (mParser)
+                {
+                    mParser.parse(message.Substring(start));
+                }
             }
             catch (ServiceException e)
             {
