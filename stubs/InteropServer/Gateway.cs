@@ -202,6 +202,7 @@ namespace Selmenex.Stubs.InteropServer
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }
+            catch (System.Xml.XmlException) { }
             finally
             {
                 Close();

@@ -71,7 +71,7 @@ namespace Selmenex.Stubs.InteropServer
                 while (true)
                 {
                     TcpClient client = mListener.AcceptTcpClient();
-                    ThreadPool.QueueUserWorkItem(_ => Serve(client));
+                    new Thread(() => Serve(client)) { IsBackground = true, Name = "HttpStandInRequest" }.Start();
                 }
             }
             catch (SocketException) { }

@@ -20,6 +20,15 @@ namespace Selmenex.Tests
     {
         public readonly InteropServer Server;
 
+        /// <summary>
+        /// The library and the plug-in wait on pool threads in many places; several sessions in
+        /// one test process need more of them at once than the pool starts with.
+        /// </summary>
+        static ServerStandIn()
+        {
+            ThreadPool.SetMinThreads(64, 64);
+        }
+
         public ServerStandIn(Action<ServerData> change = null)
         {
             ServerData data = ServerData.Load("server-data.json");

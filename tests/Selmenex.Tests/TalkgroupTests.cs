@@ -1,9 +1,11 @@
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using Selmenex.Commons;
 using Selmenex.Commons.Dao;
 using Selmenex.Commons.Data;
 using Selmenex.Commons.Http;
+using Selmenex.Commons.Http.Message;
 using Selmenex.Commons.Session;
 using Xunit;
 
@@ -56,7 +58,13 @@ namespace Selmenex.Tests
                 var byEndpoint = new TalkgroupEndpointOrderBy().orderByEndpointName(OrderBy.ASCENDING);
                 Assert.Equal(new[] { "Alice", "Bob", "Carol", "Engine 1", "Unit 7" }, talkgroups.getAllEndpointsInTalkgroup(harbor, byEndpoint).Select(e => e.Name));
                 Assert.Equal(new[] { "Fire", "Police" }, talkgroups.getAllAgenciesInTalkgroup(harbor, null).Select(a => a.Label).OrderBy(a => a));
+                Assert.Equal(new[] { "Bob", "Unit 7" }, talkgroups.getAllEndpointsInAgencyInTalkgroup(harbor, "Police", byEndpoint).Select(e => e.Name));
                 Assert.Equal(new[] { "Unit 7" }, talkgroups.findBlockedEndpoints(null).Select(e => e.Name));
+
+                var outcomes = new Outcomes();
+                talkgroups.refreshManagedTalkgroups(outcomes);
+                Assert.Null(outcomes.Next());
+                Assert.Equal(new[] { "Harbor Ops" }, talkgroups.getManagedTalkgroups(ByName).Select(t => t.Name));
             }
             finally
             {
@@ -85,6 +93,10 @@ namespace Selmenex.Tests
                 talkgroups.takeAdhocOffline(dock, outcomes);
                 Assert.Null(outcomes.Next());
                 Assert.False(mStandIn.Server.Data.Talkgroup("Dock Crew").Active);
+
+                talkgroups.takeAllAdhocOffline(outcomes);
+                Assert.Null(outcomes.Next());
+                Assert.False(mStandIn.Server.Data.Talkgroup("Fire Team").Active);
 
                 talkgroups.deleteAdhoc(dock, outcomes);
                 Assert.Null(outcomes.Next());
@@ -120,6 +132,19 @@ namespace Selmenex.Tests
                 talkgroups.removeMember(fireTeam, medic, outcomes);
                 Assert.Null(outcomes.Next());
                 Assert.DoesNotContain("chan/EMS/Medic 3", mStandIn.Server.Data.Talkgroup("Fire Team").Members);
+
+                Endpoint dan = carol.EndpointManager.getEndpointById("iws/EMS/Dan");
+                talkgroups.addMembers(new List<Endpoint> { medic, dan }, fireTeam, outcomes);
+                Assert.Null(outcomes.Next());
+                Assert.Subset(new HashSet<string>(mStandIn.Server.Data.Talkgroup("Fire Team").Members), new HashSet<string> { "chan/EMS/Medic 3", "iws/EMS/Dan" });
+                TalkgroupEndpoint danInTeam = new TalkgroupEndpoint { EndpointId = dan.EndpointId, Agency = dan.Agency, EndpointName = dan.Name };
+                talkgroups.removeMember(fireTeam, danInTeam, outcomes);
+                Assert.Null(outcomes.Next());
+                Assert.DoesNotContain("iws/EMS/Dan", mStandIn.Server.Data.Talkgroup("Fire Team").Members);
+                Incident teamIncident = carol.IncidentManager.getAllIncidents().Single(i => i.IncidentNetName == "Fire Team");
+                talkgroups.addMember(dan, teamIncident, outcomes);
+                Assert.Null(outcomes.Next());
+                Assert.Contains("iws/EMS/Dan", mStandIn.Server.Data.Talkgroup("Fire Team").Members);
 
                 talkgroups.unBlockEndpoint(talkgroups.findBlockedEndpoints(null).Single(), outcomes);
                 Assert.Null(outcomes.Next());

@@ -99,11 +99,16 @@ namespace Selmenex.Commons.Service
         {
             bool retVal = false;
             // Returns false without writing when stopped; WriteLine appends a line terminator.
-            if (Running && mOut != null)
+            // The read loop's liveness check and the send queue write from two threads; a lock
+            // keeps one message whole.
+            lock (this)
             {
-                mOut.WriteLine(message);
-                mOut.Flush();
-                retVal = true;
+                if (Running && mOut != null)
+                {
+                    mOut.WriteLine(message);
+                    mOut.Flush();
+                    retVal = true;
+                }
             }
             return retVal;
         }
