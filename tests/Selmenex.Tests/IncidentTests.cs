@@ -133,6 +133,9 @@ namespace Selmenex.Tests
             bobHarbor.audioTxTransmission(false);
             Assert.True(danHears.Saw("quiet Bob"));
             Assert.Null(mStandIn.Server.Data.Incident("tg-harbor-ops").Talker);
+            // An instance keeps its listener, which the session holds only weakly.
+            System.GC.KeepAlive(bobHarbor);
+            System.GC.KeepAlive(danHarbor);
         }
 
         [Fact]
