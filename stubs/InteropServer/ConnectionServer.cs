@@ -101,7 +101,8 @@ namespace Selmenex.Stubs.InteropServer
                     new JProperty("port", mServer.Gateway.Port),
                     new JProperty("username", user.Name),
                     new JProperty("password", mServer.Gateway.IssuePassword(user.Name)),
-                    new JProperty("endpoint", user.Name + "@" + address))),
+                    new JProperty("endpoint", user.Name + "@" + address),
+                    new JProperty("ivnic", "vnic-" + user.Name))),
                 new JProperty("tim", new JObject(
                     new JProperty("ip", address),
                     new JProperty("port", mServer.TimPort))));

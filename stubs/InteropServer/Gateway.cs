@@ -284,7 +284,8 @@ namespace Selmenex.Stubs.InteropServer
                 new XElement("Type", endpoint.Type),
                 new XElement("Agency", endpoint.Agency),
                 new XElement("Name", endpoint.Name),
-                new XElement("Status", endpoint.Status));
+                new XElement("Status", endpoint.Status),
+                new XElement("Controllable", endpoint.Controllable ? "true" : "false"));
         }
 
         internal IncidentMessages Incidents => mGateway.Incidents;

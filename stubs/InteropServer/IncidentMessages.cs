@@ -22,7 +22,7 @@ namespace Selmenex.Stubs.InteropServer
         internal void Handle(GatewaySession from, XElement message)
         {
             EndpointData sender = Data.Endpoint(from.User.EndpointId);
-            IncidentData incident = Data.Incident((string)message.Element("IncidentNetId") ?? (string)message.Element("SourceIncident"));
+            IncidentData incident = Data.Incident((string)message.Element("IncidentNetId") ?? (string)message.Element("SourceIncidentNetId"));
             switch (message.Name.LocalName)
             {
                 case "CreateIncidentNet":
@@ -83,7 +83,13 @@ namespace Selmenex.Stubs.InteropServer
                         mGateway.Broadcast(Flow(incident, sender, conduit, new XElement("RxActive", tx == true ? "true" : "false")), from);
                     }
                     var rx = (bool?)message.Element("RxEnable");
-                    if (rx != null) from.Send(Flow(incident, sender, conduit, new XElement("RxEnable", rx == true ? "true" : "false")));
+                    if (rx != null && incident.Conduits.ContainsKey(conduit))
+                    {
+                        // A video stream asked for or given up by a viewer.
+                        if (rx == true) from.Send(Conduit(incident, conduit));
+                        else from.Send(Flow(incident, sender, conduit, new XElement("flowState", "idle"), new XElement("RxEnable", "false")));
+                    }
+                    else if (rx != null) from.Send(Flow(incident, sender, conduit, new XElement("RxEnable", rx == true ? "true" : "false")));
                     break;
                 case "ConduitAssociateControl" when incident != null:
                 case "ConduitDisassociateControl" when incident != null:
@@ -92,10 +98,8 @@ namespace Selmenex.Stubs.InteropServer
                     break;
                 case "CreateIncidentNetConduit" when incident != null:
                     string conduitName = (string)message.Element("Name") ?? sender.Name + " video";
-                    incident.Conduits[conduitName] = (string)message.Element("Type") ?? "video";
-                    mGateway.Broadcast(new XElement("UpdateIncidentNetConduit", new XElement("name", conduitName), new XElement("incidentNetId", incident.Id),
-                        new XElement("endpointId", sender.Id), new XElement("type", incident.Conduits[conduitName]),
-                        new XElement("flow", (string)message.Element("Flow") ?? (string)message.Element("SDP"))), null);
+                    incident.Conduits[conduitName] = sender.Id;
+                    mGateway.Broadcast(Conduit(incident, conduitName), null);
                     break;
                 case "DeleteIncidentNetConduit" when incident != null:
                     string deleted = (string)message.Element("Name");
@@ -107,10 +111,20 @@ namespace Selmenex.Stubs.InteropServer
             }
         }
 
-        private static XElement Flow(IncidentData incident, EndpointData endpoint, string conduit, XElement state)
+        private static XElement Flow(IncidentData incident, EndpointData endpoint, string conduit, params XElement[] state)
         {
             return new XElement("ConduitFlowStatus", new XElement("incidentNetId", incident.Id), new XElement("endpointId", endpoint.Id),
                 new XElement("conduit", conduit), state);
+        }
+
+        /// <summary>
+        /// A video conduit and where its stream is served.
+        /// </summary>
+        private XElement Conduit(IncidentData incident, string name)
+        {
+            return new XElement("UpdateIncidentNetConduit", new XElement("name", name), new XElement("incidentNetId", incident.Id),
+                new XElement("endpointId", incident.Conduits[name]), new XElement("type", "video"),
+                new XElement("flow", "rtsp://" + mGateway.Server.Address + ":8554/" + Uri.EscapeDataString(name)));
         }
 
         /// <summary>

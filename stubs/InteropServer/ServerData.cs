@@ -22,6 +22,11 @@ namespace Selmenex.Stubs.InteropServer
         public string Agency { get; set; }
         public string Type { get; set; }
         public string Status { get; set; }
+
+        /// <summary>
+        /// A channel (radio resource) that may be moved between incidents.
+        /// </summary>
+        public bool Controllable { get; set; }
     }
 
     /// <summary>
@@ -41,7 +46,7 @@ namespace Selmenex.Stubs.InteropServer
         public List<string> Invited { get; set; } = new List<string>();
 
         /// <summary>
-        /// Its conduits by name, each with its type (video, ...).
+        /// Its video conduits by name, each with the endpoint that shares it.
         /// </summary>
         public Dictionary<string, string> Conduits { get; set; } = new Dictionary<string, string>();
 

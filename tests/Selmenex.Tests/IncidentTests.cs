@@ -38,7 +38,7 @@ namespace Selmenex.Tests
         /// <summary>
         /// Records what an incident, or one incident instance, tells its listener.
         /// </summary>
-        class Heard : ICreateIncidentListener, IIncidentListener, IIncidentInstanceListener
+        class Heard : ICreateIncidentListener, IIncidentListener, IIncidentInstanceListener, IVideoShareListener, IVideoReceiveListener
         {
             public readonly BlockingCollection<string> Events = new BlockingCollection<string>();
 
@@ -67,6 +67,9 @@ namespace Selmenex.Tests
             public void OnRemoveMember(IncidentMember member) { Events.Add("gone " + member.EndpointId); }
             public void OnIncidentDeleted() { Events.Add("deleted"); }
             public void OnRequestExternalChannel(Endpoint endpoint, List<ChannelSelection> channels) { }
+            public void onStreamReady(string stream) { Events.Add("ready " + stream); }
+            public void onVideoStart(string uri) { Events.Add("watching " + uri); }
+            public void onVideoStop() { Events.Add("stopped watching"); }
         }
 
         [Fact]
@@ -111,6 +114,19 @@ namespace Selmenex.Tests
             Assert.True(ServerStandIn.Eventually(() => !dock.getMembers().Any(m => m.EndpointId == "iws/EMS/Dan")));
             Assert.DoesNotContain("iws/EMS/Dan", mStandIn.Server.Data.Incident(dockId).Members);
             Assert.DoesNotContain("iws/EMS/Dan", mStandIn.Server.Data.Incident(dockId).Invited);
+
+            mBob.IncidentManager.getIncidentInstance("in-harbor", null).moveMember("chan/Fire/Engine 1", dockId);
+            Assert.True(ServerStandIn.Eventually(() => mStandIn.Server.Data.Incident(dockId).Members.Contains("chan/Fire/Engine 1")));
+            Assert.DoesNotContain("chan/Fire/Engine 1", mStandIn.Server.Data.Incident("in-harbor").Members);
+
+            dock.inviteEndpointToIncident("iws/EMS/Dan");
+            mDan.IncidentManager.acceptInvite(mDanHears.Next<Invitation>());
+            Assert.True(ServerStandIn.Eventually(() => mStandIn.Server.Data.Incident(dockId).Members.Contains("iws/EMS/Dan")));
+            mDan.IncidentManager.getIncidentInstance(dockId, null).leaveIncident();
+            Assert.True(ServerStandIn.Eventually(() => !mStandIn.Server.Data.Incident(dockId).Members.Contains("iws/EMS/Dan")));
+
+            dock.inviteTnicToIncident("chan/Police/Unit 7", "5551234");
+            Assert.True(ServerStandIn.Eventually(() => mStandIn.Server.Data.Incident(dockId).Invited.Contains("chan/Police/Unit 7")));
         }
 
         [Fact]
@@ -142,6 +158,45 @@ namespace Selmenex.Tests
         public void TheSipAddressArrivesAfterSignIn()
         {
             Assert.Equal("sip:bob@127.0.0.1:5060", mBobHears.Next<SipAddrReceived>().SipUri);
+        }
+    
+        [Fact]
+        public void VideoIsSharedWatchedAndWithdrawn()
+        {
+            var bobHears = new Heard();
+            var danHears = new Heard();
+            IIncidentInstance bobHarbor = mBob.IncidentManager.getIncidentInstance("tg-harbor-ops", bobHears);
+            IIncidentInstance danHarbor = mDan.IncidentManager.getIncidentInstance("tg-harbor-ops", danHears);
+
+            bobHarbor.startVideoTransmission("v=0", bobHears);
+            Assert.True(bobHears.Saw("ready rtsp://127.0.0.1:8554/vnic-bob"));
+            Assert.True(danHears.Saw("video vnic-bob"));
+            // Both sessions of this process write the one cache, so the conduit may stand twice.
+            UpdateIncidentNetConduit conduit = danHarbor.getConduitsWithType(IncidentConduitType.VIDEO).First(c => c.Name == "vnic-bob");
+            Assert.Contains(danHarbor.getConduits(), c => c.Name == "vnic-bob");
+
+            var watcher = new Heard();
+            danHarbor.videoRequestStream(conduit, watcher);
+            Assert.True(watcher.Saw("watching rtsp://127.0.0.1:8554/vnic-bob"));
+            bobHarbor.stopVideoTransmission();
+            Assert.True(watcher.Saw("stopped watching"));
+            Assert.True(danHears.Saw("no video vnic-bob"));
+            Assert.True(ServerStandIn.Eventually(() => !danHarbor.getConduits().Any(c => c.Name == "vnic-bob")));
+            System.GC.KeepAlive(bobHarbor);
+        }
+
+        [Fact]
+        public void RadioControlsReachTheServer()
+        {
+            IIncidentInstance harbor = mBob.IncidentManager.getIncidentInstance("tg-harbor-ops", new Heard());
+            harbor.sendRadioMonitorRequest("chan/Police/Unit 7", true);
+            harbor.sendDtmfDigit("chan/Police/Unit 7", "5");
+            harbor.muteTxAudio(true);
+
+            var received = mStandIn.Server.Gateway.Received;
+            Assert.True(ServerStandIn.Eventually(() => received.Any(m => m.Name.LocalName == "SendDTMFDigits" && (string)m.Element("ToneSequence") == "5")));
+            Assert.Contains(received, m => m.Name.LocalName == "DeviceControlRequest" && m.ToString().Contains("RadioMonitor"));
+            Assert.Contains(received, m => m.Name.LocalName == "ConduitFlowStatus" && (string)m.Element("RxEnable") == "false");
         }
     }
 }

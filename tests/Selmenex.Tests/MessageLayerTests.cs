@@ -61,6 +61,9 @@ namespace Selmenex.Tests
                 IncidentNetId = "in-1", SourceEndpointId = "ep-1", Conduit = "text", Datagram = "Größe & <Ordnung>"
             };
             Assert.Equal(datagram, RoundTrip(datagram));
+
+            var dtmf = new SendDtmfDigits { IncidentNetId = "in-1", EndpointId = "ep-1", ToneSequence = "5#" };
+            Assert.Equal(dtmf, RoundTrip(dtmf));
         }
 
         [Fact]

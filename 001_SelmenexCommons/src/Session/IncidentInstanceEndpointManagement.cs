@@ -201,7 +201,7 @@ namespace Selmenex.Commons.Session
         public List<UpdateIncidentNetConduit> getConduits() {
             try {
                 return mSession.Database.getIncidentDatabaseWorker().findIncidentNetConduits(mIncidentNetId, 
-                        IncidentConduitType.NULL);
+                        IncidentConduitType.ALL);
             } catch (ServiceException e) {
                 throw new IncidentException("Unable to get conduits for incident: " + mIncidentNetId, e, 
                         IncidentException.EType.NO_CONNECTION);

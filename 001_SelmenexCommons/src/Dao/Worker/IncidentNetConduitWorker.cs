@@ -123,8 +123,8 @@ namespace Selmenex.Commons.Dao.Worker {
         }
 
         /// <summary>
-        /// With IncidentConduitType.ALL no type filter is added; otherwise the enum's name is
-        /// matched against the type column as text.
+        /// With IncidentConduitType.ALL no type filter is added; otherwise the enum's name, in the
+        /// lower case conduits carry ("video"), is matched against the type column as text.
         /// </summary>
         public List<UpdateIncidentNetConduit> findConduits(string incidentNetId, IncidentConduitType type) {
             if (string.IsNullOrWhiteSpace(incidentNetId)) {
@@ -143,7 +143,7 @@ namespace Selmenex.Commons.Dao.Worker {
                     PreparedStatement preparedStatement = new PreparedStatement(connection, cmd);
                     preparedStatement.AddParameter(incidentNetId);
                     if (type != IncidentConduitType.ALL)
-                        preparedStatement.AddParameter(type.ToString());
+                        preparedStatement.AddParameter(type.ToString().ToLowerInvariant());
                     using (IDatabaseReader databaseReader = preparedStatement.ExecuteQuery()) {
                         while (databaseReader.Read())
                             incidentNetConduitList.Add(new UpdateIncidentNetConduit(databaseReader));

@@ -833,7 +833,7 @@ public override int GetHashCode()
         }
     }
 
-    [XmlRoot]
+    [XmlRoot("SendDTMFDigits")]
     public class SendDtmfDigits : IMessage, Marshall.IEpswMarshallable
     {
         public string IncidentNetId { get; set; }
