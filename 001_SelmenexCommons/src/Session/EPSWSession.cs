@@ -528,7 +528,8 @@ namespace Selmenex.Commons.Session
                 // Clean up DB to make room for new connections
                 Database.getIncidentDatabaseWorker().cleanUpIncidentTables();
                 Database.getEndpointDatabaseWorker().cleanUpEndpointTables();
-                // The clean-up drops the tables; the new connection's messages refill them.
+                // The clean-up drops the tables; they are made again, empty, for the new
+                // connection's messages to fill.
                 Database.init();
 
                 establishSocketConnection();

@@ -128,8 +128,8 @@ namespace Selmenex.Commons.Util
 
                 ErrorResponse = HwRpns.StatusDescription;
 
-                // The body is read only for 2xx; for other codes the status description is kept in
-                // ErrorResponse.
+                // The body is read only for 2xx; for other codes reaching here the status
+                // description is kept in ErrorResponse (an error status keeps its body, below).
                 if (ResponseCode >= HttpStatusCode.OK && ResponseCode < HttpStatusCode.MultipleChoices)
                 {
                     using (StreamReader SrReadData = new StreamReader(HwRpns.GetResponseStream()))
