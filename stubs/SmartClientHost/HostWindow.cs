@@ -45,15 +45,7 @@ namespace Selmenex.Stubs.SmartClientHost
                 }, new MessageIdFilter(id)));
             }
 
-            OptionsDialogPlugin options = definition.OptionsDialogPlugins.First();
-            options.Init();
-            OptionsPage = options.GenerateUserControl();
-            OptionsPage.Dock = DockStyle.Fill;
-            var save = new Button { Text = "Save options", Dock = DockStyle.Bottom };
-            save.Click += (s, e) => { OptionsPage.Close(); options.SaveChanges(); };
-            AddTab(tabs, options.Name + " options", OptionsPage, save);
-            OptionsPage.Init();
-
+            // As a Smart Client does, the side panel starts with the host, before any page opens.
             SidePanelPlugin side = definition.SidePanelPlugins.First();
             side.Init();
             // The side panel stays in view beside the pages, as in the Live workspace.
@@ -62,6 +54,15 @@ namespace Selmenex.Stubs.SmartClientHost
             SidePanel.Width = 260;
             Controls.Add(SidePanel);
             SidePanel.Init();
+
+            OptionsDialogPlugin options = definition.OptionsDialogPlugins.First();
+            options.Init();
+            OptionsPage = options.GenerateUserControl();
+            OptionsPage.Dock = DockStyle.Fill;
+            var save = new Button { Text = "Save options", Dock = DockStyle.Bottom };
+            save.Click += (s, e) => { OptionsPage.Close(); options.SaveChanges(); };
+            AddTab(tabs, options.Name + " options", OptionsPage, save);
+            OptionsPage.Init();
 
             ItemManager = definition.ItemNodes.First().ItemManager;
             AdminPage = ItemManager.GenerateDetailUserControl();
