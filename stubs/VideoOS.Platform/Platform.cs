@@ -49,19 +49,17 @@ namespace VideoOS.Platform
 
     public class SecurityAction
     {
-        public string Id { get; set; }
-        public string Name { get; set; }
     }
 
-    public enum Category { Unknown, Text, VideoIn, VideoOut, Server, SystemDefinedHidden }
+    public enum Category { SystemDefinedHidden }
 
-    public enum ItemsAllowed { None, One, Many }
+    public enum ItemsAllowed { One, Many }
 
-    public enum HasChildren { No, Yes, Maybe }
+    public enum HasChildren { No, Yes }
 
     public enum FolderType { No, SystemDefined, UserDefined }
 
-    public enum EnvironmentType { SmartClient, Administration, Service, Standalone }
+    public enum EnvironmentType { SmartClient, Administration }
 
     /// <summary>
     /// A kind of item the plug-in defines, with the manager that edits its items.
@@ -119,8 +117,6 @@ namespace VideoOS.Platform
             public const string MultiWindowCommand = "SmartClient.MultiWindowCommand";
             public const string SetSelectedViewItemCommand = "SmartClient.SetSelectedViewItemCommand";
             public const string SmartClientMessageCommand = "SmartClient.SmartClientMessageCommand";
-            public const string SelectedCameraChangedIndication = "SmartClient.SelectedCameraChangedIndication";
-            public const string SmartClientMessageRemovedIndication = "SmartClient.SmartClientMessageRemovedIndication";
         }
     }
 
