@@ -21,6 +21,7 @@ namespace Selmenex.Stubs.InteropServer
         private readonly ConcurrentDictionary<string, string> mPasswords = new ConcurrentDictionary<string, string>();
         private readonly List<GatewaySession> mSessions = new List<GatewaySession>();
         internal readonly IncidentMessages Incidents;
+        internal readonly FileMessages Files;
         private int mKeepAliveRequests;
 
         /// <summary>
@@ -37,6 +38,7 @@ namespace Selmenex.Stubs.InteropServer
         {
             Server = server;
             Incidents = new IncidentMessages(this);
+            Files = new FileMessages(this);
             mListener = new TcpListener(address, port);
             mListener.Start();
             new Thread(Accept) { IsBackground = true, Name = "Gateway" + Port }.Start();
@@ -58,11 +60,13 @@ namespace Selmenex.Stubs.InteropServer
         }
 
         /// <summary>
-        /// A fresh gateway password for the user's next ChallengeResponse.
+        /// A fresh gateway password for the user's next ChallengeResponse, and for its FTP sign-in.
         /// </summary>
         public string IssuePassword(string user)
         {
-            return mPasswords[user] = Guid.NewGuid().ToString("N");
+            string password = mPasswords[user] = Guid.NewGuid().ToString("N");
+            Server.Ftp.SetPassword(user, password);
+            return password;
         }
 
         internal bool CheckResponse(string user, string nonce, string response)
@@ -270,6 +274,9 @@ namespace Selmenex.Stubs.InteropServer
             foreach (EndpointData endpoint in Data.Endpoints.ToArray()) Send(DefineEndpoint("DefineEndpoint", endpoint));
             foreach (IncidentData incident in Data.Incidents.ToArray().Where(i => i.Active)) Send(DefineIncidentNet(incident, Data));
             Send(new XElement("DatabaseTransferComplete"));
+            // Where the session's files go: its folder on the FTP server.
+            Send(new XElement("CreateGlobalConduit", new XElement("Name", "ftp"), new XElement("Type", "file"),
+                new XElement("Flow", "ftp://" + Uri.EscapeDataString(user.Name) + "@" + mGateway.Server.Address + ":" + mGateway.Server.Ftp.Port + "/")));
             // Where the session's audio goes: a SIP address of this server for its endpoint.
             Send(new XElement("CreateGlobalConduit", new XElement("Name", "sip"), new XElement("Type", "audio"),
                 new XElement("Flow", "sip:" + Uri.EscapeDataString(user.Name) + "@" + mGateway.Server.Address + ":5060;udp")));

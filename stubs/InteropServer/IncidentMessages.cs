@@ -1,6 +1,6 @@
 // Part of the interoperability server stand-in (see Program.cs): what the gateway does with the
 // incident messages a signed-in client sends. It keeps incidents, members, invitations, conduits
-// and text messages in the server's state and tells every signed-in session of each change.
+// and text messages (files: FileMessages.cs) in the server's state and tells every signed-in session of each change.
 using System;
 using System.Linq;
 using System.Net;
@@ -68,6 +68,9 @@ namespace Selmenex.Stubs.InteropServer
                     Removed(incident, moved, "Moved");
                     if (!destination.Members.Contains(moved)) destination.Members.Add(moved);
                     Member(destination, Data.Endpoint(moved), "ACCEPTED");
+                    break;
+                case "ConduitDatagram" when incident != null && (string)message.Element("Conduit") == "file":
+                    mGateway.Files.Handle(from, incident, message);
                     break;
                 case "ConduitDatagram" when incident != null:
                     incident.Texts.Add(sender.Id + ": " + WebUtility.UrlDecode((string)message.Element("Datagram")));

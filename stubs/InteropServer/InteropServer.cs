@@ -1,6 +1,7 @@
 // Part of the interoperability server stand-in (see Program.cs): its parts on their ports, over
 // one state.
 using System;
+using System.Linq;
 using System.Net;
 
 namespace Selmenex.Stubs.InteropServer
@@ -12,11 +13,13 @@ namespace Selmenex.Stubs.InteropServer
         public readonly Gateway Gateway;
         public readonly ConnectionServer ConnectionServer;
         public readonly TimService Tim;
+        public readonly FtpServer Ftp;
 
         public InteropServer(ServerData data)
         {
             Data = data;
             Address = IPAddress.Parse(data.Address);
+            Ftp = new FtpServer(Address, data.FtpPort, data.Users.Select(u => u.Name));
             Gateway = new Gateway(this, Address, data.GatewayPort);
             Tim = new TimService(this, Address, data.TimPort);
             ConnectionServer = new ConnectionServer(this, Address, data.ConnectionServerPort);
@@ -34,6 +37,7 @@ namespace Selmenex.Stubs.InteropServer
             ConnectionServer.Dispose();
             Tim.Dispose();
             Gateway.Dispose();
+            Ftp.Dispose();
         }
     }
 }

@@ -59,6 +59,21 @@ namespace Selmenex.Stubs.InteropServer
         /// The endpoint talking on its radio conduit now, or null.
         /// </summary>
         public string Talker { get; set; }
+
+        /// <summary>
+        /// The files shared in it, by identifier.
+        /// </summary>
+        public Dictionary<string, FileData> Files { get; set; } = new Dictionary<string, FileData>();
+    }
+
+    /// <summary>
+    /// A shared file: where it lies in the FTP folder of the endpoint that shared it, and its length.
+    /// </summary>
+    public class FileData
+    {
+        public string Path { get; set; }
+        public string Owner { get; set; }
+        public long Length { get; set; }
     }
 
     /// <summary>
@@ -76,6 +91,12 @@ namespace Selmenex.Stubs.InteropServer
         public int ConnectionServerPort { get; set; }
         public int GatewayPort { get; set; }
         public int TimPort { get; set; }
+        public int FtpPort { get; set; }
+
+        /// <summary>
+        /// How long the server takes to make a shared file ready for a download, in milliseconds.
+        /// </summary>
+        public int FilePreparation { get; set; } = 300;
         public bool MailConfigured { get; set; }
         public int KeepAliveWait { get; set; } = 30;
         public int KeepAliveTimeout { get; set; } = 10;

@@ -38,7 +38,7 @@ namespace Selmenex.Tests
         /// <summary>
         /// Records what an incident, or one incident instance, tells its listener.
         /// </summary>
-        class Heard : ICreateIncidentListener, IIncidentListener, IIncidentInstanceListener, IVideoShareListener, IVideoReceiveListener
+        internal class Heard : ICreateIncidentListener, IIncidentListener, IIncidentInstanceListener, IVideoShareListener, IVideoReceiveListener
         {
             public readonly BlockingCollection<string> Events = new BlockingCollection<string>();
 
@@ -54,8 +54,8 @@ namespace Selmenex.Tests
             public void OnIncidentAdded(Incident incident) { Events.Add("added " + incident.IncidentNetName); }
             public void OnIncidentRemoved(Incident incident) { Events.Add("removed " + incident.IncidentNetId); }
             public void OnNewTextMessage(TextMessage textMessage) { Events.Add("text " + textMessage.Message); }
-            public void OnFileAvailable(IncidentFile file) { }
-            public void OnFileUnavailable(string identifier) { }
+            public void OnFileAvailable(IncidentFile file) { Events.Add("file " + file.Identifier); }
+            public void OnFileUnavailable(string identifier) { Events.Add("no file " + identifier); }
             public void OnFileUpdate(IncidentFile file) { }
             public void OnVideoAvailable(UpdateIncidentNetConduit conduit) { Events.Add("video " + conduit.Name); }
             public void OnVideoUnavailable(string name) { Events.Add("no video " + name); }

@@ -64,6 +64,7 @@ namespace Selmenex.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
             }
         }
     }

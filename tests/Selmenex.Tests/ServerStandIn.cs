@@ -32,7 +32,7 @@ namespace Selmenex.Tests
         public ServerStandIn(Action<ServerData> change = null)
         {
             ServerData data = ServerData.Load("server-data.json");
-            data.ConnectionServerPort = data.GatewayPort = data.TimPort = 0;
+            data.ConnectionServerPort = data.GatewayPort = data.TimPort = data.FtpPort = 0;
             change?.Invoke(data);
             Server = new InteropServer(data);
         }

@@ -68,16 +68,26 @@ namespace Selmenex.Commons.Ftp
         }
 
         /// <summary>
-        /// Called to indicated new file download from ftp server. Ensuring download has completed.
+        /// Called when the server has the file ready. A local instance finds it in place already; a
+        /// remote one fetches it from the ftp server on the pool and reports how that ended.
         /// </summary>
         public void onReady(IncidentFile file)
         {
-            // Only notify session locally
-            //
             if(mSession.Connection.LocalInstance)
             {
                 file.State = IncidentFile.EState.DOWNLOAD_COMPLETE;
                 mClientManager.updateFileState(file, mFileProgress);
+            }
+            else
+            {
+                mFtpThreadPool.addProcessAndExecute(() =>
+                {
+                    file.State = IncidentFile.EState.DOWNLOADING;
+                    mClientManager.updateFileState(file, mFileProgress);
+                    bool retrieved = mClientManager.getFtpClient().retrieveFile(file, new System.IO.FileInfo(mDestinationFile), mFileProgress);
+                    file.State = retrieved ? IncidentFile.EState.DOWNLOAD_COMPLETE : IncidentFile.EState.DOWNLOAD_FAILED;
+                    mClientManager.updateFileState(file, mFileProgress);
+                });
             }
         }
     }

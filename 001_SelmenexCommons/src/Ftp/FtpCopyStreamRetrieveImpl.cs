@@ -13,7 +13,7 @@ namespace Selmenex.Commons.Ftp
         private IFileProgress mFileProgress;
         private IncidentFile mIncidentFile;
 
-        private FtpCopyStreamRetrieveImpl(IncidentFile incidentFile, IFileProgress fileProgress)
+        internal FtpCopyStreamRetrieveImpl(IncidentFile incidentFile, IFileProgress fileProgress)
         {
             if (LOG == null)
             {

@@ -14,7 +14,7 @@ namespace Selmenex.Commons.Ftp
         private IncidentFile mIncidentFile;
         private IFileProgress mFileProgress;
 
-        private FtpCopyStreamShareImpl(string file, IncidentFile incidentFile, IFileProgress fileProgress)
+        internal FtpCopyStreamShareImpl(string file, IncidentFile incidentFile, IFileProgress fileProgress)
         {
             mFile = file;
             mIncidentFile = incidentFile;

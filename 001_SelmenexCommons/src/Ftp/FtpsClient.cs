@@ -12,6 +12,8 @@ namespace Selmenex.Commons.Ftp
 
         private static readonly string TEMP_EXT = ".tmp";
 
+        private const int BUFFER_SIZE = 8192;
+
         private FtpWebRequest mClient;
         private Uri mUrl;
         private string mPassword;
@@ -37,8 +39,18 @@ namespace Selmenex.Commons.Ftp
             FileStream outputStream = null;
             try
             {
-                connect();
+                // The file goes under its own name into the user's folder on the server.
+                FtpWebRequest client = connect(file.Name, WebRequestMethods.Ftp.UploadFile);
                 outputStream = file.OpenRead();
+                FtpCopyStreamShareImpl progress = new FtpCopyStreamShareImpl(file.FullName, incidentFile, fileProgress);
+                using (Stream ftpStream = client.GetRequestStream())
+                {
+                    copy(outputStream, ftpStream, outputStream.Length, progress.bytesTransferred);
+                }
+                using (FtpWebResponse response = (FtpWebResponse)client.GetResponse())
+                {
+                    isReceived = response.StatusCode == FtpStatusCode.ClosingData;
+                }
             }
             catch (Exception e)
             {
@@ -69,10 +81,18 @@ namespace Selmenex.Commons.Ftp
             FileInfo file = new FileInfo(Path.Combine(destinationFile.Directory.FullName, incidentFile.Identifier + TEMP_EXT));
             try
             {
-                connect();
+                // The server names the file's place for this download in its Location.
+                FtpWebRequest client = connect(incidentFile.Location, WebRequestMethods.Ftp.DownloadFile);
                 outputStream = file.OpenWrite();
+                FtpCopyStreamRetrieveImpl progress = new FtpCopyStreamRetrieveImpl(incidentFile, fileProgress);
+                using (FtpWebResponse response = (FtpWebResponse)client.GetResponse())
+                using (Stream ftpStream = response.GetResponseStream())
+                {
+                    copy(ftpStream, outputStream, response.ContentLength, progress.bytesTransferred);
+                }
+                isRetrieved = true;
             }
-            catch (IOException e)
+            catch (Exception e)
             {
                 LOG.Write(Selmenex.Util.LogLevel.Error, "FtpClient failed to download file!", e);
             }
@@ -87,14 +107,16 @@ namespace Selmenex.Commons.Ftp
                 }
                 catch (IOException) { }
                 disconnect();
-                // The temp file is moved only when an existing destination file has been deleted
-                // first; a destination that does not yet exist gets no move.
-                if (isRetrieved && destinationFile.Exists)
+                // A finished download replaces an existing destination file, or takes its place.
+                if (isRetrieved)
                 {
-                    destinationFile.Delete();
-                    if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.Info))
+                    if (destinationFile.Exists)
                     {
-                        LOG.Write(Selmenex.Util.LogLevel.Info, "destination file already exists. Removing for new file", null);
+                        destinationFile.Delete();
+                        if (Selmenex.Util.Log.IsLevelEnabled(Selmenex.Util.LogLevel.Info))
+                        {
+                            LOG.Write(Selmenex.Util.LogLevel.Info, "destination file already exists. Removing for new file", null);
+                        }
                     }
                     System.IO.File.Move(file.FullName, destinationFile.FullName);
                 }
@@ -102,13 +124,44 @@ namespace Selmenex.Commons.Ftp
             return isRetrieved;
         }
 
-        private FtpWebRequest connect()
+        /// <summary>
+        /// A request for one transfer of a file on the server, signed in as the user the address
+        /// names, with the password of the registration and the explicit FTPS the constructor set.
+        /// The control connection closes once the transfer ends.
+        /// </summary>
+        private FtpWebRequest connect(string path, string method)
         {
+            bool enableSsl = mClient.EnableSsl;
+            mClient = (FtpWebRequest)(WebRequest.Create(new Uri(mUrl, path)));
+            mClient.EnableSsl = enableSsl;
+            mClient.Credentials = new NetworkCredential(Uri.UnescapeDataString(mUrl.UserInfo), mPassword);
+            mClient.Method = method;
+            mClient.KeepAlive = false;
             return mClient;
         }
 
+        /// <summary>
+        /// Closes what a transfer that failed part way left open; after a finished one it does nothing.
+        /// </summary>
         private void disconnect()
         {
+            mClient.Abort();
+        }
+
+        /// <summary>
+        /// Copies the stream in blocks and reports each block with the running total.
+        /// </summary>
+        private static void copy(Stream source, Stream destination, long streamSize, Action<long, int, long> bytesTransferred)
+        {
+            byte[] buffer = new byte[BUFFER_SIZE];
+            long totalTransferred = 0;
+            int count;
+            while ((count = source.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                destination.Write(buffer, 0, count);
+                totalTransferred += count;
+                bytesTransferred(totalTransferred, count, streamSize);
+            }
         }
     }
 }

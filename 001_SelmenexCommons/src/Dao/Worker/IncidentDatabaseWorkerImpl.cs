@@ -47,14 +47,16 @@ namespace Selmenex.Commons.Dao.Worker {
                               + "agency VARCHAR(1000), endpoint_name VARCHAR(1000), endpointId VARCHAR(1000), "
                               + "incident_net_id VARCHAR(1000), message VARCHAR(1000000) );");
 
-            // Every column, including size and time_stamp, is text, so sorting or comparing them
-            // works on strings, not numbers or dates.
+            // Every column but auto_timestamp, including size and time_stamp, is text, so sorting
+            // or comparing them works on strings, not numbers or dates. auto_timestamp is filled by
+            // SQLite on insert and set by the worker on each update.
             sqlStatements.Add("create table if not exists file_messages("
                               + "id VARCHAR(1000), incident_net_id VARCHAR(1000), "
                               + "title VARCHAR(1000), size VARCHAR(1000), time_stamp VARCHAR(1000), "
                               + "location VARCHAR(1000), state VARCHAR(1000), download_state VARCHAR(1000), "
                               + "status VARCHAR(1000), file_progress VARCHAR(1000), description VARCHAR(1000), "
-                              + "endpointId VARCHAR(1000), destination VARCHAR(1000) );");
+                              + "endpointId VARCHAR(1000), destination VARCHAR(1000), "
+                              + "auto_timestamp DATETIME DEFAULT CURRENT_TIMESTAMP );");
 
             // Rows are found by incident_net_id plus name, which the conduit worker treats as the
             // row's identity.

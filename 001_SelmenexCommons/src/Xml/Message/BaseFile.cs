@@ -22,7 +22,7 @@ namespace Selmenex.Commons.Xml.Message
     [XmlInclude(typeof(Client.FileUnavailableNotification))]
     [XmlInclude(typeof(Client.FileUnshareRequest))]
     [XmlInclude(typeof(Client.FileUnshareResponse))]
-    public abstract class BaseFile : IMessage
+    public abstract class BaseFile : IMessage, IXmlSerializable
     {
         /// <summary>
         /// UNKNOWN is the default value and is never written by WriteXml.
