@@ -2,7 +2,6 @@
 // datagrams on the "file" conduit. A share names a file the client has uploaded to its FTP folder;
 // the other members hear of it. A download is a copy into the downloader's FTP folder under the
 // name the request gives, ready after the server's preparation time unless it is cancelled first.
-using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
