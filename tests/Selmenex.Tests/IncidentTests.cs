@@ -194,9 +194,9 @@ namespace Selmenex.Tests
             harbor.muteTxAudio(true);
 
             var received = mStandIn.Server.Gateway.Received;
-            Assert.True(ServerStandIn.Eventually(() => received.Any(m => m.Name.LocalName == "SendDTMFDigits" && (string)m.Element("ToneSequence") == "5")));
-            Assert.Contains(received, m => m.Name.LocalName == "DeviceControlRequest" && m.ToString().Contains("RadioMonitor"));
-            Assert.Contains(received, m => m.Name.LocalName == "ConduitFlowStatus" && (string)m.Element("RxEnable") == "false");
+            Assert.True(ServerStandIn.Eventually(() => received.Any(m => m.Name.LocalName == "SendDTMFDigits" && (string)m.Element("ToneSequence") == "5")
+                && received.Any(m => m.Name.LocalName == "DeviceControlRequest" && m.ToString().Contains("RadioMonitor"))
+                && received.Any(m => m.Name.LocalName == "ConduitFlowStatus" && (string)m.Element("RxEnable") == "false")));
         }
     }
 }
