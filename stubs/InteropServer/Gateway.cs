@@ -125,13 +125,14 @@ namespace Selmenex.Stubs.InteropServer
         }
 
         /// <summary>
-        /// Closes every client socket without a goodbye, as a failing network would.
+        /// Closes every client socket without a goodbye, as a failing network would; with reset,
+        /// the client sees the connection reset rather than closed.
         /// </summary>
-        public void DropConnections()
+        public void DropConnections(bool reset = false)
         {
             GatewaySession[] sessions;
             lock (mSessions) sessions = mSessions.ToArray();
-            foreach (GatewaySession session in sessions) session.Close();
+            foreach (GatewaySession session in sessions) session.Close(reset);
         }
 
         private void Accept()
@@ -323,9 +324,18 @@ namespace Selmenex.Stubs.InteropServer
             }
         }
 
-        internal void Close()
+        /// <summary>
+        /// With reset, the socket closes at once with no linger (the stream's close would first
+        /// shut it down in order).
+        /// </summary>
+        internal void Close(bool reset = false)
         {
             mGateway.Remove(this);
+            if (reset)
+            {
+                mClient.Client.LingerState = new LingerOption(true, 0);
+                mClient.Client.Close();
+            }
             mClient.Close();
             UserData user = User;
             User = null;

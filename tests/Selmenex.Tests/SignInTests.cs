@@ -4,6 +4,7 @@ using Selmenex.Commons;
 using Selmenex.Commons.Dao;
 using Selmenex.Commons.Data;
 using Selmenex.Commons.Listeners;
+using Selmenex.Commons.Service;
 using Selmenex.Commons.Session;
 using Xunit;
 
@@ -137,6 +138,34 @@ namespace Selmenex.Tests
                     Assert.True(ServerStandIn.Eventually(() => { lock (listener.Statuses) return listener.Statuses.Contains(SessionStatus.RECONNECTING); }));
                     Assert.True(ServerStandIn.Eventually(() => bob.SessionStatus == SessionStatus.CONNECTED && standIn.Server.Gateway.SignedIn.Contains("bob")));
                     Assert.True(ServerStandIn.Eventually(() => bob.EndpointManager.getEndpointById("chan/Police/Unit 7") != null));
+                }
+                finally
+                {
+                    bob.shutdown();
+                }
+            }
+        }
+
+        class ErrorListener : IApiErrorListener
+        {
+            public readonly List<int> Types = new List<int>();
+
+            public void OnError(int type, string message, ServiceException serviceException) { lock (Types) Types.Add(type); }
+        }
+
+        [Fact]
+        public void ReportsAResetSocketAndReconnectsAtOnce()
+        {
+            // The default keep-alive (30 s, then 10 s) cannot end the session within the waits.
+            using (var standIn = new ServerStandIn())
+            {
+                var errors = new ErrorListener();
+                IEPSession bob = standIn.SignIn("bob", "bob-pw", Role.COMMAND, null, errors);
+                try
+                {
+                    standIn.Server.Gateway.DropConnections(reset: true);
+                    Assert.True(ServerStandIn.Eventually(() => { lock (errors.Types) return errors.Types.Contains(6); }));
+                    Assert.True(ServerStandIn.Eventually(() => bob.SessionStatus == SessionStatus.CONNECTED && standIn.Server.Gateway.SignedIn.Contains("bob")));
                 }
                 finally
                 {

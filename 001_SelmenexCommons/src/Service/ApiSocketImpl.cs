@@ -199,7 +199,7 @@ namespace Selmenex.Commons.Service
         protected void checkTraceReportError(Exception e)
         {
             var ex = new ServiceException(e);
-            var stackTrace = ex.StackTrace;
+            var stackTrace = e.ToString();
             // Nothing is reported once Running is false, so errors caused by stop() stay silent.
             if (Running && stackTrace != null)
             {
