@@ -114,6 +114,7 @@ namespace Selmenex.Stubs.InteropServer
         internal void Announce(IncidentData incident)
         {
             Broadcast(GatewaySession.DefineIncidentNet(incident, Server.Data), null);
+            foreach (XElement member in IncidentMessages.Members(incident, Server.Data)) Broadcast(member, null);
         }
 
         /// <summary>
@@ -232,7 +233,7 @@ namespace Selmenex.Stubs.InteropServer
                 case "ChallengeResponse":
                     if (mGateway.CheckResponse(mUserName, mNonce, (string)message.Element("Response")))
                     {
-                        Register(Data.User(mUserName), mCapabilities);
+                        lock (Data) Register(Data.User(mUserName), mCapabilities);
                     }
                     else
                     {
@@ -273,7 +274,11 @@ namespace Selmenex.Stubs.InteropServer
                 new XElement("ApiVersion", "1.0")));
             Send(new XElement("DatabaseTransferBegin"));
             foreach (EndpointData endpoint in Data.Endpoints.ToArray()) Send(DefineEndpoint("DefineEndpoint", endpoint));
-            foreach (IncidentData incident in Data.Incidents.ToArray().Where(i => i.Active)) Send(DefineIncidentNet(incident, Data));
+            foreach (IncidentData incident in Data.Incidents.ToArray().Where(i => i.Active))
+            {
+                Send(DefineIncidentNet(incident, Data));
+                foreach (XElement member in IncidentMessages.Members(incident, Data)) Send(member);
+            }
             Send(new XElement("DatabaseTransferComplete"));
             // Where the session's files go: its folder on the FTP server.
             Send(new XElement("CreateGlobalConduit", new XElement("Name", "ftp"), new XElement("Type", "file"),
@@ -305,7 +310,7 @@ namespace Selmenex.Stubs.InteropServer
                 new XElement("Agency", incident.Agency),
                 new XElement("EndpointName", data.Endpoint(incident.Creator)?.Name),
                 new XElement("IncidentNetName", Uri.EscapeDataString(incident.Name)),
-                new XElement("Secure", "false"),
+                new XElement("Secure", incident.Secure ? "true" : "false"),
                 new XElement("Talkgroup", incident.Talkgroup ? "true" : "false"));
         }
 

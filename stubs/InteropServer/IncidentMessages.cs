@@ -2,6 +2,7 @@
 // incident messages a signed-in client sends. It keeps incidents, members, invitations, conduits
 // and text messages (files: FileMessages.cs) in the server's state and tells every signed-in session of each change.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Xml.Linq;
@@ -33,11 +34,11 @@ namespace Selmenex.Stubs.InteropServer
                             new XElement("Text", "Incident name already in use: " + name)));
                         return;
                     }
-                    var created = new IncidentData { Id = "in-" + Guid.NewGuid().ToString("N").Substring(0, 8), Name = name, Agency = sender.Agency, Creator = sender.Id };
+                    var created = new IncidentData { Id = "in-" + Guid.NewGuid().ToString("N").Substring(0, 8), Name = name, Agency = sender.Agency, Creator = sender.Id,
+                        Secure = (bool?)message.Element("Secured") ?? false };
                     created.Members.Add(sender.Id);
                     Data.Incidents.Add(created);
                     mGateway.Announce(created);
-                    Member(created, sender, "ACCEPTED");
                     break;
                 case "InviteMember" when incident != null:
                     string invitedId = (string)message.Element("EndpointId");
@@ -135,9 +136,24 @@ namespace Selmenex.Stubs.InteropServer
         /// </summary>
         private void Member(IncidentData incident, EndpointData endpoint, string status)
         {
-            mGateway.Broadcast(new XElement("UpdateIncidentNetMember", new XElement("IncidentNetId", incident.Id), new XElement("endpointId", endpoint.Id),
+            mGateway.Broadcast(MemberUpdate(incident, endpoint, status), null);
+        }
+
+        private static XElement MemberUpdate(IncidentData incident, EndpointData endpoint, string status)
+        {
+            return new XElement("UpdateIncidentNetMember", new XElement("IncidentNetId", incident.Id), new XElement("endpointId", endpoint.Id),
                 new XElement("type", endpoint.Type), new XElement("agency", endpoint.Agency), new XElement("name", endpoint.Name),
-                new XElement("Status", status)), null);
+                new XElement("Status", status));
+        }
+
+        /// <summary>
+        /// An incident's members and invited endpoints, each with its status, as sent after its
+        /// definition.
+        /// </summary>
+        internal static IEnumerable<XElement> Members(IncidentData incident, ServerData data)
+        {
+            return incident.Members.Select(m => MemberUpdate(incident, data.Endpoint(m), "ACCEPTED"))
+                .Concat(incident.Invited.Select(m => MemberUpdate(incident, data.Endpoint(m), "INVITED")));
         }
 
         private void Removed(IncidentData incident, string endpointId, string reason)

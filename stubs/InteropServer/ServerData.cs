@@ -40,6 +40,7 @@ namespace Selmenex.Stubs.InteropServer
         public string Agency { get; set; }
         public string Creator { get; set; }
         public bool Talkgroup { get; set; }
+        public bool Secure { get; set; }
         public string Type { get; set; }
         public bool Active { get; set; } = true;
         public List<string> Members { get; set; } = new List<string>();

@@ -78,11 +78,12 @@ namespace Selmenex.Tests
             var danHears = new Heard();
             mDan.IncidentManager.addIncidentCallback(danHears);
             var bobHears = new Heard();
-            mBob.IncidentManager.createIncident("Dock Fire", false, bobHears);
+            mBob.IncidentManager.createIncident("Dock Fire", true, bobHears);
             Assert.True(bobHears.Saw("created Dock Fire"));
             Assert.True(danHears.Saw("added Dock Fire"));
             Incident dock = mBob.IncidentManager.getAllIncidents().Single(i => i.IncidentNetName == "Dock Fire");
             Assert.Equal(Incident.EType.INCIDENT, mBob.IncidentManager.getIncidentById(dock.IncidentNetId).Type);
+            Assert.True(mBob.IncidentManager.getIncidentById(dock.IncidentNetId).Secure);
 
             var tooLong = Assert.Throws<IncidentException>(() => mBob.IncidentManager.createIncident(new string('x', 21), false, bobHears));
             Assert.Equal(IncidentException.EType.INVALID_INCIDENT, tooLong.ErrorCode);

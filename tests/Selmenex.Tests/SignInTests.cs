@@ -77,6 +77,7 @@ namespace Selmenex.Tests
                 Assert.Subset(new HashSet<string>(endpoints.getAllAgencies().Select(a => a.Label)), new HashSet<string> { "Fire", "Police", "EMS" });
                 Assert.Equal("Police", Assert.Single(endpoints.advancedSearchAgencies(new List<string> { "po" }, null)).Label);
                 Assert.Contains(bob.IncidentManager.getAllIncidents(), i => i.IncidentNetName == "Harbor Fire");
+                Assert.Equal("chan/Fire/Engine 1", Assert.Single(bob.IncidentManager.getIncidentInstance("in-harbor", null).getMembers()).EndpointId);
 
                 var listener = new EndpointListener();
                 endpoints.addEndpointCallback(listener);
