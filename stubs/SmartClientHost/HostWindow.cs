@@ -126,9 +126,12 @@ namespace Selmenex.Stubs.SmartClientHost
                 ItemManager.ClearUserControl();
                 ShowShares(null);
             };
+            // The detail control is cleared before it is filled with the chosen share.
             mShares.SelectedIndexChanged += (s, e) =>
             {
-                if (mShares.SelectedItem != null) ItemManager.FillUserControl(ItemManager.GetItem(((Choice)mShares.SelectedItem).Item.FQID));
+                if (mShares.SelectedItem == null) return;
+                ItemManager.ClearUserControl();
+                ItemManager.FillUserControl(ItemManager.GetItem(((Choice)mShares.SelectedItem).Item.FQID));
             };
             panel.Controls.Add(mShares);
             panel.Controls.Add(save);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -38,6 +39,11 @@ namespace Selmenex.Tests
             return (T)parent.Controls.Find(name, true).Single();
         }
 
+        private static IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
         [Fact]
         public void LoadsItsPagesAndClosesThem()
         {
@@ -69,32 +75,45 @@ namespace Selmenex.Tests
                 HostWindow window = OpenHost();
                 try
                 {
-                    var manager = window.ItemManager;
-                    var cameras = Configuration.Instance.GetItemsByKind(Kind.Camera);
-                    Item first = manager.CreateItem(cameras[0], new FQID(ShareDefinition.ShareKind, Guid.NewGuid()));
-                    manager.FillUserControl(manager.GetItem(first.FQID));
-                    Find<TextBox>(window.AdminPage, "textTalkgroupName").Text = "Harbor Ops";
-                    manager.ValidateAndSaveUserControl();
-
-                    var saved = new ShareItem(manager.GetItem(first.FQID));
-                    Assert.Equal("Harbor Gate ", saved.CameraLabel);
-                    Assert.Equal("Harbor Gate ", saved.Name);
-                    Assert.Equal("Harbor Ops", saved.Talkgroup);
-                    Assert.Equal(cameras[0].FQID.ObjectId, saved.CameraId.ObjectId);
-
-                    Item second = manager.CreateItem(cameras[2], new FQID(ShareDefinition.ShareKind, Guid.NewGuid()));
-                    manager.FillUserControl(manager.GetItem(second.FQID));
-                    Find<TextBox>(window.AdminPage, "textCameraLabel").Text = "Pier";
+                    // The admin tab in view, used through the host's camera choice and buttons.
+                    var tab = (TabPage)window.AdminPage.Parent;
+                    ((TabControl)tab.Parent).SelectedTab = tab;
+                    Application.DoEvents();
+                    var cameras = All(tab).OfType<ComboBox>().Single();
+                    var rows = Find<ListView>(window.AdminPage, "listOrdering");
                     var order = Find<VScrollBar>(window.AdminPage, "vScrollBar");
-                    order.Value = 0;
-                    typeof(ScrollBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(order, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, 0) });
-                    manager.ValidateAndSaveUserControl();
+                    Action<string> click = text => All(tab).OfType<Button>().Single(b => b.Text == text).PerformClick();
+                    Action<int, ScrollEventType> scroll = (value, type) =>
+                    {
+                        order.Value = value;
+                        typeof(ScrollBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(order, new object[] { new ScrollEventArgs(type, value) });
+                    };
+                    Func<string[]> saved = () => window.ItemManager.GetItems().Select(i => new ShareItem(i)).OrderBy(s => s.CellPosition).Select(s => s.CameraLabel).ToArray();
 
-                    Assert.Equal(new[] { "Pier", "Harbor Gate " },
-                        manager.GetItems().Select(i => new ShareItem(i)).OrderBy(s => s.CellPosition).Select(s => s.CameraLabel));
-                    manager.DeleteItem(manager.GetItem(first.FQID));
-                    manager.DeleteItem(manager.GetItem(second.FQID));
+                    cameras.SelectedIndex = 0;
+                    click("New share of camera");
+                    Find<TextBox>(window.AdminPage, "textTalkgroupName").Text = "Harbor Ops";
+                    click("Save share");
+                    var first = new ShareItem(window.ItemManager.GetItems().Single());
+                    Assert.Equal("Harbor Gate ", first.CameraLabel);
+                    Assert.Equal("Harbor Gate ", first.Name);
+                    Assert.Equal("Harbor Ops", first.Talkgroup);
+                    Assert.Equal(Configuration.Instance.GetItemsByKind(Kind.Camera)[0].FQID.ObjectId, first.CameraId.ObjectId);
+
+                    cameras.SelectedIndex = 2;
+                    click("New share of camera");
+                    Assert.Equal(2, rows.Items.Count);
+                    Find<TextBox>(window.AdminPage, "textCameraLabel").Text = "Pier";
+                    scroll(0, ScrollEventType.SmallDecrement);
+                    click("Save share");
+                    Assert.Equal(new[] { "Pier", "Harbor Gate " }, saved());
+
+                    scroll(1, ScrollEventType.SmallIncrement);
+                    click("Save share");
+                    Assert.Equal(new[] { "Harbor Gate ", "Pier" }, saved());
+                    Assert.Equal(new[] { "Harbor Gate ", "Pier" }, rows.Items.Cast<ListViewItem>().Select(r => r.Text));
+                    foreach (Item share in window.ItemManager.GetItems()) window.ItemManager.DeleteItem(share);
                 }
                 finally
                 {

@@ -247,9 +247,12 @@ namespace Selmenex.Milestone.Sharing.Admin
             if (lvi != null && lvi.Index != index)
             {
                 // Removing first means index is counted without this row. Because Maximum is Count
-                // - 1, every Value is a valid insert position.
+                // - 1, every Value is a valid insert position. The row is out of the list between
+                // the two, so the selection handler is detached around them.
+                listOrdering.SelectedIndexChanged -= ListOrdering_SelectedIndexChanged;
                 lvi.Remove();
                 listOrdering.Items.Insert(index, lvi);
+                listOrdering.SelectedIndexChanged += ListOrdering_SelectedIndexChanged;
                 lvi.Selected = true;
                 lvi.EnsureVisible();
                 listOrdering.Select(); //needed to retain selection
