@@ -112,7 +112,7 @@ namespace Selmenex.Tests
                 Func<string> refused = WinFormsThread.CatchMessageBox();
                 Options<Button>("buttonLogin").PerformClick();
                 Assert.True(WinFormsThread.PumpUntil(() => refused() != null));
-                Assert.StartsWith(nameof(LoginException) + Resources.Colon, refused());
+                Assert.Equal(Resources.BadServerSpecs, refused());
                 Assert.Null(ShareSidePanelPlugin.Session);
 
                 EnterSignIn("bob", "bob-pw");

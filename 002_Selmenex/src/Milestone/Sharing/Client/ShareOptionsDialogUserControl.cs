@@ -37,9 +37,10 @@ namespace Selmenex.Milestone.Sharing.Client
                     labelStatus.Text = Resources.labelStatus;
                     Cursor = Cursors.Default;
                     EnvironmentManager.Instance.Log(true, Resources.MessageBoxCaption, Resources.LoginFailure + args.Error);
-                    // A WebException whose message contains "401" gets the server-details message.
+                    // A LoginException whose message contains "401" (the server refused the user
+                    // name or password) gets the server-details message.
                     // Any other error shows as type name, Colon resource, then message.
-                    string message = args.Error is System.Net.WebException && args.Error.Message.Contains("401")
+                    string message = args.Error is Selmenex.Commons.Session.LoginException && args.Error.Message.Contains("401")
                                    ? Resources.BadServerSpecs
                                    : args.Error.GetType().Name + Resources.Colon + args.Error.Message;
                     MessageBox.Show(this, message, Resources.MessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
