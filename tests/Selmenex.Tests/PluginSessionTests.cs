@@ -134,7 +134,9 @@ namespace Selmenex.Tests
                 Assert.True(WinFormsThread.PumpUntil(() => Tiles().Select(t => t.TalkgroupName).SequenceEqual(new[] { "Harbor Ops" })));
                 mStandIn.Server.Tim.Online("Pier Watch");
                 Assert.True(WinFormsThread.PumpUntil(() => Tiles().Count == 2));
-                PluginTests.Find<Button>(mWindow.SidePanel, "buttonRefresh").PerformClick();
+                var refresh = PluginTests.Find<Button>(mWindow.SidePanel, "buttonRefresh");
+                Assert.True(TextRenderer.MeasureText(refresh.Text, refresh.Font).Width < refresh.Width);
+                refresh.PerformClick();
                 Assert.Equal(2, Tiles().Count);
 
                 Options<Button>("buttonLogin").PerformClick();
