@@ -155,7 +155,7 @@ namespace Selmenex.Commons.Service
         {
             lock (this)
             {
-                // Messages with no payload or of UNKNOWN type reach only unfiltered listeners.
+                // Messages with no payload or of None type reach only unfiltered listeners.
                 if (message.Message != null && message.Message.getMessageType() != MessageType.None)
                 {
                     List<WeakReference<IXmlMessageEventListener>> listeners = null;

@@ -186,7 +186,7 @@ namespace Selmenex.Commons.Session
 				sb.Append("@Command(Dispatch)/");
 		    }
 			else {
-			  // Command takes priority over Team when the requested role is NONE.
+			  // Command takes priority over Team when the requested role is ANY.
 			  if (availableRoles.Command && (mRequestedRole == Role.COMMAND || mRequestedRole == Role.ANY)) { 
 				     sb.Append("@Command/");
 			  } else if (availableRoles.Team && (mRequestedRole == Role.TEAM || mRequestedRole == Role.ANY)) { 
@@ -206,7 +206,7 @@ namespace Selmenex.Commons.Session
 		    List<Role> r = modes.getRoles();
 		    if (r != null) {
 			    foreach (Role rt in r) {
-				    // A requested role of NONE matches any role the user has, but an empty role
+				    // A requested role of ANY matches any role the user has, but an empty role
 				    // list still fails.
 				    if (rt == mRequestedRole || mRequestedRole == Role.ANY) {
 					    found = false;

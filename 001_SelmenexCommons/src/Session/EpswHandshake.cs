@@ -88,7 +88,7 @@ namespace Selmenex.Commons.Session {
         // Used to publish a successful or unsuccessful login event to the 
         // queue.
         public void Publish(bool success, int msTimeout = 1000) {            
-            // msTimeout is in milliseconds. Queuing SUCCESS or ERROR ends the wait in handshake.
+            // msTimeout is in milliseconds. Queuing COMPLETED or ERROR ends the wait in handshake.
             mQueue.TryAdd(success 
                 ? HandshakeState.COMPLETED 
                 : HandshakeState.ERROR, msTimeout);

@@ -196,7 +196,7 @@ namespace Selmenex.Commons.Session
         }
 
         /// <summary>
-        /// IncidentConduitType.NULL is passed as the type, in contrast to getConduitsWithType.
+        /// IncidentConduitType.ALL is passed as the type, in contrast to getConduitsWithType.
         /// </summary>
         public List<UpdateIncidentNetConduit> getConduits() {
             try {

@@ -26,14 +26,14 @@ namespace Selmenex.Commons.Session.Listeners
         /// The session holds its listeners weakly; a listener waiting for its reply is kept here
         /// until the reply arrives.
         /// </summary>
-        private static readonly HashSet<CreateIncidentMessageListener> waiting = new HashSet<CreateIncidentMessageListener>();
+        private static readonly HashSet<CreateIncidentMessageListener> WAITING = new HashSet<CreateIncidentMessageListener>();
 
         public CreateIncidentMessageListener(IEPSession session, ICreateIncidentListener listener, string incidentName)
         {
             mSession = (IInternalSession)session;
             mReference = new WeakReference(listener);
             mIncidentName = incidentName;
-            lock (waiting) waiting.Add(this);
+            lock (WAITING) WAITING.Add(this);
         }
 
         public IMessageFilter Filter()
@@ -67,7 +67,7 @@ namespace Selmenex.Commons.Session.Listeners
                 // Removed before the callback is invoked, so a callback that throws or fires again
                 // still cannot deliver twice.
                 mSession.removeListener(this);
-                lock (waiting) waiting.Remove(this);
+                lock (WAITING) WAITING.Remove(this);
                 try
                 {
                     if (mReference.Target is ICreateIncidentListener listener)
@@ -89,7 +89,7 @@ namespace Selmenex.Commons.Session.Listeners
             if (message.Type.Equals("Error", StringComparison.OrdinalIgnoreCase))
             {
                 mSession.removeListener(this);
-                lock (waiting) waiting.Remove(this);
+                lock (WAITING) WAITING.Remove(this);
                 try
                 {
                     if (mReference.Target is ICreateIncidentListener listener)

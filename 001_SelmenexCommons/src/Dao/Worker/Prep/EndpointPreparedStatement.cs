@@ -48,7 +48,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 		/// <summary>
 		/// Must add parameters under exactly the same conditions and in the same order as
 		/// createUpdateEndpointSchema. Otherwise the '?' count or positions no longer match the SET
-		/// clause. Null or empty strings, NONE enums and null flags are skipped, so those columns
+		/// clause. Null or empty strings, UNKNOWN enums and null flags are skipped, so those columns
 		/// keep their stored value.
 		/// </summary>
 		internal PreparedStatement createUpdatePreparedStatement(IDatabaseConnection con, String startSql) {
@@ -233,7 +233,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 			statement.AddParameter(mEndpoint.EndpointId);
 			statement.AddParameter(mEndpoint.Agency);
 			statement.AddParameter(mEndpoint.Name);
-			// NONE is stored as NULL, not as the text "NONE".
+			// UNKNOWN is stored as NULL, not as the text "UNKNOWN".
 			statement.AddParameter(mEndpoint.Status == Endpoint.EStatus.UNKNOWN ? null : mEndpoint.Status.ToString());
 			statement.AddParameter(mEndpoint.IconIndex);
 			// Nullable booleans are stored as 1, 0 or NULL.

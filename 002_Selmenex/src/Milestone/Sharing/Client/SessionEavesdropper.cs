@@ -56,7 +56,7 @@ namespace Selmenex.Milestone.Sharing.Client
             if (suggestedMessage != "User requested disconnection")
             {
                 // Notifies only when the account was taken elsewhere and the disconnect is
-                // intentional.
+                // the server's message (EPSW_MESSAGE).
                 if (suggestedMessage.Contains("connected from elsewhere") && reason == Commons.DisconnectReason.EPSW_MESSAGE) // account taken while user logged in here
                 {
                     // Runs off this thread so the notification does not delay LogOff and

@@ -58,7 +58,7 @@ namespace Selmenex.Milestone.Sharing.Client
                 if (ShareSidePanelPlugin.Session.SessionStatus == SessionStatus.CONNECTED)
                 {
                     Cursor = Cursors.WaitCursor;
-                    // The side panel is prepared only for a Ready session. The wait cursor stays
+                    // The side panel is prepared only for a CONNECTED session. The wait cursor stays
                     // until paneInitWorker completes.
                     paneInitWorker.RunWorkerAsync();
                 }
@@ -93,7 +93,7 @@ namespace Selmenex.Milestone.Sharing.Client
         {
             set
             {
-                // Known states map to progress texts, e.g. Reconnect gives "Reconnecting...". Any
+                // Known states map to progress texts, e.g. RECONNECTING gives "Reconnecting...". Any
                 // other value shows its enum name.
                 var text = value == SessionStatus.RECONNECTING   ? "Reconnecting..."
                          : value == SessionStatus.CONNECTING     ? "Connecting..."
