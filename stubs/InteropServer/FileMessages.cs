@@ -42,7 +42,7 @@ namespace Selmenex.Stubs.InteropServer
                         from.Send(Datagram(incident, sender, "FileShareResponse", id, new XElement("Status", "failed")));
                         return;
                     }
-                    shared = incident.Files[id] = new FileData { Path = uploaded.FullName, Owner = sender, Length = uploaded.Length };
+                    shared = incident.Files[id] = new FileData { Path = uploaded.FullName, Owner = sender };
                     from.Send(Datagram(incident, sender, "FileShareResponse", id, new XElement("Status", "completed")));
                     // The size goes in whole kilobytes, rounded up.
                     ToMembers(incident, from, Datagram(incident, sender, "FileAvailableNotification", id,

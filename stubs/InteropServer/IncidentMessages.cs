@@ -1,6 +1,7 @@
 // Part of the interoperability server stand-in (see Program.cs): what the gateway does with the
-// incident messages a signed-in client sends. It keeps incidents, members, invitations, conduits
-// and text messages (files: FileMessages.cs) in the server's state and tells every signed-in session of each change.
+// incident messages a signed-in client sends. It keeps incidents, members, invitations and
+// conduits (files: FileMessages.cs) in the server's state, passes text messages on, and tells
+// every signed-in session of each change.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -74,7 +75,6 @@ namespace Selmenex.Stubs.InteropServer
                     mGateway.Files.Handle(from, incident, message);
                     break;
                 case "ConduitDatagram" when incident != null:
-                    incident.Texts.Add(sender.Id + ": " + WebUtility.UrlDecode((string)message.Element("Datagram")));
                     mGateway.Broadcast(new XElement(message), from);
                     break;
                 case "ConduitFlowStatus" when incident != null:

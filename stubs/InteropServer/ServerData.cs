@@ -52,11 +52,6 @@ namespace Selmenex.Stubs.InteropServer
         public Dictionary<string, string> Conduits { get; set; } = new Dictionary<string, string>();
 
         /// <summary>
-        /// The text messages sent in it, "sender: text".
-        /// </summary>
-        public List<string> Texts { get; set; } = new List<string>();
-
-        /// <summary>
         /// The endpoint talking on its radio conduit now, or null.
         /// </summary>
         public string Talker { get; set; }
@@ -68,13 +63,12 @@ namespace Selmenex.Stubs.InteropServer
     }
 
     /// <summary>
-    /// A shared file: where it lies in the FTP folder of the endpoint that shared it, and its length.
+    /// A shared file: where it lies in the FTP folder of the endpoint that shared it.
     /// </summary>
     public class FileData
     {
         public string Path { get; set; }
         public string Owner { get; set; }
-        public long Length { get; set; }
     }
 
     /// <summary>

@@ -51,14 +51,13 @@ namespace Selmenex.Stubs.SipController
             Current = this;
         }
 
-        public bool Created { get; private set; }
         public bool Running { get; private set; }
         public byte InCall { get; private set; }
         public bool Muted { get; private set; } = true;
         public string LocalIP { get; private set; }
         public string RemoteIP { get; private set; }
 
-        public void Create() { Created = true; }
+        public void Create() { }
 
         public void Start(string localIP)
         {
@@ -100,7 +99,7 @@ namespace Selmenex.Stubs.SipController
             Running = false;
         }
 
-        public void Destroy() { Created = false; }
+        public void Destroy() { }
 
         public void add_InviteStateChanged(Delegate handler) { mInviteHandlers.Add(handler); }
         public void remove_InviteStateChanged(Delegate handler) { mInviteHandlers.Remove(handler); }

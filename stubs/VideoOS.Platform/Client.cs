@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 namespace VideoOS.Platform.Client
 {
-    public enum WorkSpaceState { Normal, Setup }
+    public enum WorkSpaceState { Normal }
 
     public class SidePanelPlaceDefinition
     {
@@ -33,14 +33,10 @@ namespace VideoOS.Platform.Client
     }
 
     /// <summary>
-    /// A page of the host's options dialog. Its properties are a bag the host keeps for it.
+    /// A page of the host's options dialog.
     /// </summary>
     public abstract class OptionsDialogPlugin
     {
-        private static readonly Dictionary<string, Dictionary<string, string>> stored = new Dictionary<string, Dictionary<string, string>>();
-
-        protected Dictionary<string, string> Properties { get; private set; } = new Dictionary<string, string>();
-
         public abstract Guid Id { get; }
         public abstract string Name { get; }
         public abstract void Init();
@@ -49,15 +45,12 @@ namespace VideoOS.Platform.Client
         public abstract bool SaveChanges();
         public virtual string GetLastSaveError() => string.Empty;
 
-        protected void LoadProperties(bool userPrivate)
-        {
-            lock (stored) Properties = stored.TryGetValue(Id + "/" + userPrivate, out var bag) ? new Dictionary<string, string>(bag) : new Dictionary<string, string>();
-        }
+        /// <summary>
+        /// The host's property bag for the page: nothing reads it, so these keep nothing.
+        /// </summary>
+        protected void LoadProperties(bool userPrivate) { }
 
-        protected void SaveProperties(bool userPrivate)
-        {
-            lock (stored) stored[Id + "/" + userPrivate] = new Dictionary<string, string>(Properties);
-        }
+        protected void SaveProperties(bool userPrivate) { }
     }
 
     public class OptionsDialogUserControl : UserControl

@@ -47,7 +47,7 @@ namespace VideoOS.Platform.Messaging
         public int LayoutIndex { get; set; }
     }
 
-    public enum SmartClientMessageDataType { Info, Warning }
+    public enum SmartClientMessageDataType { Warning }
 
     public class SmartClientMessageData
     {

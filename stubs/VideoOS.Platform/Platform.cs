@@ -53,13 +53,13 @@ namespace VideoOS.Platform
 
     public enum Category { SystemDefinedHidden }
 
-    public enum ItemsAllowed { One, Many }
+    public enum ItemsAllowed { Many }
 
     public enum HasChildren { No, Yes }
 
-    public enum FolderType { No, SystemDefined, UserDefined }
+    public enum FolderType { No, UserDefined }
 
-    public enum EnvironmentType { SmartClient, Administration }
+    public enum EnvironmentType { SmartClient }
 
     /// <summary>
     /// A kind of item the plug-in defines, with the manager that edits its items.
@@ -70,29 +70,13 @@ namespace VideoOS.Platform
             Category category, bool includeInExport, ItemsAllowed itemsAllowed, ItemManager itemManager, List<ItemNode> children)
         {
             Kind = kind;
-            ParentKind = parentKind;
-            Name = name;
-            Image = image;
             NamePlural = namePlural;
-            ImagePlural = imagePlural;
-            Category = category;
-            IncludeInExport = includeInExport;
-            ItemsAllowed = itemsAllowed;
             ItemManager = itemManager;
-            Children = children ?? new List<ItemNode>();
         }
 
         public Guid Kind { get; }
-        public Guid ParentKind { get; }
-        public string Name { get; }
-        public Image Image { get; }
         public string NamePlural { get; }
-        public Image ImagePlural { get; }
-        public Category Category { get; }
-        public bool IncludeInExport { get; }
-        public ItemsAllowed ItemsAllowed { get; }
         public ItemManager ItemManager { get; }
-        public List<ItemNode> Children { get; }
     }
 
     /// <summary>
