@@ -83,7 +83,7 @@ namespace Selmenex.Tests
         public void ASharedFileReachesTheOtherMember()
         {
             var progress = new Progress();
-            IncidentFile heard = Share(progress);
+            Share(progress);
 
             Assert.Equal(100, progress.Percents.Last());
             Assert.Single(mStandIn.Server.Data.Incident("tg-harbor-ops").Files);

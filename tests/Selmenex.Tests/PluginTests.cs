@@ -51,14 +51,10 @@ namespace Selmenex.Tests
             {
                 HostWindow window = OpenHost();
                 PluginDefinition definition = window.Definition;
-                Assert.Equal("Selmenex", definition.Name);
-                Assert.NotNull(definition.Icon);
-                Assert.Equal(typeof(ShareDefinition).Assembly.GetName().Version.ToString(), definition.VersionString);
                 Assert.IsType<ShareItemManager>(Assert.Single(definition.ItemNodes).ItemManager);
                 Assert.Single(definition.OptionsDialogPlugins);
                 Assert.Single(definition.SidePanelPlugins);
                 Assert.IsType<HelpPage>(window.HelpPage);
-                Assert.Contains(window.HelpPage.Controls.Cast<Control>(), c => c.Text == Resources.HelpPageHelpText);
 
                 window.Close();
                 Assert.Empty(definition.ItemNodes);

@@ -13,8 +13,10 @@ namespace Selmenex.Tests
     /// Runs the controller against the VPN CLI stand-in (stubs/VpnCli), built beside the tests, whose
     /// vpncli.settings holds the gateway and account used here. A program names the CLI in its
     /// .config; Mono reads application settings from the entry program's .config (here the
-    /// console runner's), so the tests set the value as that file would.
+    /// console runner's), so the tests set the value as that file would. They run one at a time
+    /// with the plug-in's tests, whose VPN sign-in starts the same CLI.
     /// </summary>
+    [Collection("Database")]
     public class VpnTests
     {
         public VpnTests()
