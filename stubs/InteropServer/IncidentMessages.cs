@@ -148,12 +148,12 @@ namespace Selmenex.Stubs.InteropServer
 
         /// <summary>
         /// An incident's members and invited endpoints, each with its status, as sent after its
-        /// definition.
+        /// definition; one that the directory does not hold is left out.
         /// </summary>
         internal static IEnumerable<XElement> Members(IncidentData incident, ServerData data)
         {
-            return incident.Members.Select(m => MemberUpdate(incident, data.Endpoint(m), "ACCEPTED"))
-                .Concat(incident.Invited.Select(m => MemberUpdate(incident, data.Endpoint(m), "INVITED")));
+            return incident.Members.Select(data.Endpoint).Where(e => e != null).Select(e => MemberUpdate(incident, e, "ACCEPTED"))
+                .Concat(incident.Invited.Select(data.Endpoint).Where(e => e != null).Select(e => MemberUpdate(incident, e, "INVITED")));
         }
 
         private void Removed(IncidentData incident, string endpointId, string reason)

@@ -13,7 +13,10 @@ namespace Selmenex.Tests
     [Collection("Database")]
     public class SignInTests : System.IDisposable
     {
-        private readonly ServerStandIn mStandIn = new ServerStandIn();
+        /// <summary>
+        /// Harbor Fire also lists a member that the endpoint directory does not hold.
+        /// </summary>
+        private readonly ServerStandIn mStandIn = new ServerStandIn(data => data.Incident("in-harbor").Members.Add("chan/Fire/Engine 9"));
 
         class EndpointListener : IEndpointListener
         {
