@@ -34,7 +34,8 @@ namespace Selmenex.Util
         {
             // The same string always gives the same bytes, since both the encoding and the hash
             // are fixed.
-            return MD5.Create().ComputeHash( Encoding.UTF8.GetBytes(value) );
+            using( MD5 md5 = MD5.Create() )
+                return md5.ComputeHash( Encoding.UTF8.GetBytes(value) );
         }
     }
 }
