@@ -44,6 +44,11 @@ namespace Selmenex.Vpn.Controller
     private volatile bool mPauseNotifications;
 
     /// <summary>
+    /// Set by a login failure or an error that releases the startup wait, so connect returns false.
+    /// </summary>
+    private volatile bool mStartupFailed;
+
+    /// <summary>
     /// Daemon thread that restarts the CLI after a fixed interval. Must start and stop this daemon
     /// to track state.
     /// </summary>
@@ -106,7 +111,7 @@ namespace Selmenex.Vpn.Controller
     /// <summary>
     /// Returns false when the CLI process is not alive or the status is not DISCONNECTED after the
     /// cleanup steps. Also returns false when startup was released by a login failure or an error.
-    /// A timeout kills the process and reports VPN_CONNECTION_TIMEOUT but still returns true.
+    /// A timeout kills the process, reports VPN_CONNECTION_TIMEOUT and returns false.
     /// </summary>
     public bool connect(VpnConnectionSettings vpnConnectionSettings, int timeout)
     {
@@ -123,6 +128,7 @@ namespace Selmenex.Vpn.Controller
         // Reset before the connect command is queued. A Set from an earlier attempt would
         // otherwise release the wait at once.
         mStartupLatch.Reset();
+        mStartupFailed = false;
 
         if (!mVpnCliProcess.isAlive())
         {
@@ -189,8 +195,9 @@ namespace Selmenex.Vpn.Controller
               // Gave up waiting for connection - killing process
               mVpnCliProcess.stop();
               notifyError(VpnError.VPN_CONNECTION_TIMEOUT);
+              success = false;
             }
-            else if (VpnStatus.CONNECTED == getStatus() || VpnStatus.CONNECTING == getStatus())
+            else if (!mStartupFailed && (VpnStatus.CONNECTED == getStatus() || VpnStatus.CONNECTING == getStatus()))
             {
               // VPN is now ready to use. We check for CONNECTING as
               // this may occur if the countdown was triggered by
@@ -347,16 +354,16 @@ namespace Selmenex.Vpn.Controller
     }
 
     /// <summary>
-    /// Sets the shutdown latch before publishing the status. A thread waiting on the latch then
-    /// checks a status that is updated moments later, not before.
+    /// Publishes the status before setting the shutdown latch, so a thread waiting on the latch
+    /// then reads DISCONNECTED.
     /// </summary>
     public void onDisconnected()
     {
+      notifyStatus(VpnStatus.DISCONNECTED);
       if (mShutdownLatch != null)
       {
         mShutdownLatch.Set();
       }
-      notifyStatus(VpnStatus.DISCONNECTED);
     }
 
     public void onReconnecting()
@@ -390,10 +397,11 @@ namespace Selmenex.Vpn.Controller
     }
 
     /// <summary>
-    /// Releases the startup wait first, so connect sees a non-connected status and returns false.
+    /// Marks the startup failed and releases the startup wait first, so connect returns false.
     /// </summary>
     public void onLoginFailed()
     {
+      mStartupFailed = true;
       countDownStartup();
       notifyError(VpnError.VPN_LOGIN_FAILED);
       mVpnCliProcess.stop();
@@ -404,6 +412,7 @@ namespace Selmenex.Vpn.Controller
     /// </summary>
     public void onError(VpnError vpnError)
     {
+      mStartupFailed = true;
       countDownStartup();
       notifyError(vpnError);
       mVpnCliProcess.stop();

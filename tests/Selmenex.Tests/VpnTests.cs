@@ -68,15 +68,16 @@ namespace Selmenex.Tests
         }
 
         [Theory]
-        [InlineData("wrong", "https://127.0.0.1/selmenex", VpnError.VPN_LOGIN_FAILED)]
-        [InlineData("vpnpass", "https://127.0.0.9/selmenex", VpnError.VPN_NO_GATEWAY)]
-        public void RefusedConnectionIsReported(string password, string url, VpnError expected)
+        [InlineData("wrong", "https://127.0.0.1/selmenex", VpnError.VPN_LOGIN_FAILED, 30000)]
+        [InlineData("vpnpass", "https://127.0.0.9/selmenex", VpnError.VPN_NO_GATEWAY, 30000)]
+        [InlineData("vpnpass", "https://127.0.0.1/selmenex", VpnError.VPN_CONNECTION_TIMEOUT, 0)]
+        public void RefusedConnectionIsReported(string password, string url, VpnError expected, int timeout)
         {
             IVpnClient client = VpnClientFactory.create(LogType.Trace);
             var listener = new Listener();
             client.addVpnInfoListener(listener);
 
-            Assert.False(client.connect(new VpnConnectionSettings("vpnuser", password, url)));
+            Assert.False(client.connect(new VpnConnectionSettings("vpnuser", password, url), timeout));
             // The controller releases connect before it tells the listeners of the error.
             Assert.True(ServerStandIn.Eventually(() => { lock (listener) return listener.Errors.Contains(expected); }));
             Assert.NotEqual(VpnStatus.CONNECTED, client.getStatus());

@@ -287,11 +287,13 @@ namespace Selmenex.Vpn.Controller.Process
       // Initialize the input and output streams
       StreamWriter vpnOutputStream = null;
       bool queueQuitCommand = true;
+      bool started = false;
 
       try
       {
         // Start the VPN process
-        if (cliProcess.Start())
+        started = cliProcess.Start();
+        if (started)
         {
           LOG.Debug("Launched the VPN CLI process");
 
@@ -319,6 +321,12 @@ namespace Selmenex.Vpn.Controller.Process
       catch (IOException e)
       {
         LOG.Error("An error occurred writing to the VPN CLI process output stream", e);
+        queueQuitCommand = false;
+      }
+      catch (System.ComponentModel.Win32Exception e)
+      {
+        // The executable could not be started, for example because the file is missing.
+        LOG.Error("Failed to start a VPN CLI process", e);
         queueQuitCommand = false;
       }
       finally
@@ -351,7 +359,11 @@ namespace Selmenex.Vpn.Controller.Process
           }
         }
 
-        killProcess(cliProcess);
+        // A process that never started has nothing to kill.
+        if (started)
+        {
+          killProcess(cliProcess);
+        }
 
         setCliStatus(CliStatus.STOPPED);
         LOG.Debug("Finished shutting down " + mVpnCliProcess.Name);

@@ -245,7 +245,7 @@ namespace Selmenex.Vpn.Controller.Process
 			if (iIndex >= 0) 
 			{
 				iIndex += preString.Length;
-				int eIndex = basis.IndexOf(postString);
+				int eIndex = basis.IndexOf(postString, iIndex);
 				if (eIndex >= 0) 
 				{
 					return basis.Substring(iIndex, eIndex - iIndex);
