@@ -47,7 +47,7 @@ namespace Selmenex.Stubs.InteropServer
                     if (invited == null || incident.Members.Contains(invitedId)) return;
                     if (!incident.Invited.Contains(invitedId)) incident.Invited.Add(invitedId);
                     Member(incident, invited, "INVITED");
-                    mGateway.SessionOf(invitedId)?.Send(new XElement("InviteMember", new XElement("EndpointId", sender.Id),
+                    mGateway.SessionOf(invitedId)?.Send(new XElement("InviteMember", new XElement("EndpointId", invitedId),
                         new XElement("IncidentNetId", incident.Id), new XElement("InvitingEndpointId", sender.Id)));
                     break;
                 case "AcceptInvitation" when incident != null && incident.Invited.Remove(sender.Id):

@@ -5,6 +5,7 @@ using Selmenex.Commons;
 using Selmenex.Commons.Data;
 using Selmenex.Commons.Listeners;
 using Selmenex.Commons.Session;
+using Selmenex.Commons.Xml;
 using Selmenex.Commons.Xml.Message;
 using Selmenex.Commons.Xml.Message.Client;
 using Xunit;
@@ -72,6 +73,18 @@ namespace Selmenex.Tests
             public void onVideoStop() { Events.Add("stopped watching"); }
         }
 
+        /// <summary>
+        /// Invitations that a session passes on to the rest of the program.
+        /// </summary>
+        class PassedOn : IXmlMessageEventListener
+        {
+            public readonly BlockingCollection<Invitation> Invitations = new BlockingCollection<Invitation>();
+
+            public IMessageFilter Filter() { return new BasicMessageFilter().addMessageType(MessageType.G_INVITATION); }
+            public void OnMessage(XmlEventMessage message) { Invitations.Add((Invitation)message.Message); }
+            public void Shutdown(string reason) { }
+        }
+
         [Fact]
         public void CreatedIncidentsReachEverySession()
         {
@@ -98,10 +111,14 @@ namespace Selmenex.Tests
             string dockId = mBob.IncidentManager.getAllIncidents().Single(i => i.IncidentNetName == "Pier Fire").IncidentNetId;
             IIncidentInstance dock = mBob.IncidentManager.getIncidentInstance(dockId, bobHears);
 
+            var passedOn = new PassedOn();
+            mDan.registerListener(passedOn);
             dock.inviteEndpointToIncident("iws/EMS/Dan");
             Invitation invitation = mDanHears.Next<Invitation>();
             Assert.Equal("Pier Fire", invitation.Incident.IncidentNetName);
             Assert.Equal("Bob", invitation.InvitingEndpoint.Name);
+            Assert.True(passedOn.Invitations.TryTake(out Invitation passed, 10000));
+            Assert.Equal("Bob", passed.InvitingEndpoint.Name);
             mDan.IncidentManager.acceptInvite(invitation);
             Assert.True(bobHears.Saw("member iws/EMS/Dan ACCEPTED"));
             Assert.Contains(dock.getMembers(), m => m.EndpointId == "iws/EMS/Dan" && m.Status == IncidentMember.EStatus.ACCEPTED);
@@ -113,12 +130,16 @@ namespace Selmenex.Tests
             dock.inviteEndpointToIncident("iws/EMS/Dan");
             mDan.IncidentManager.rejectInvite(mDanHears.Next<Invitation>());
             Assert.True(ServerStandIn.Eventually(() => !dock.getMembers().Any(m => m.EndpointId == "iws/EMS/Dan")));
-            Assert.DoesNotContain("iws/EMS/Dan", mStandIn.Server.Data.Incident(dockId).Members);
-            Assert.DoesNotContain("iws/EMS/Dan", mStandIn.Server.Data.Incident(dockId).Invited);
+            // The stand-in changes its lists under its data lock, so they are read under it.
+            lock (mStandIn.Server.Data)
+            {
+                Assert.DoesNotContain("iws/EMS/Dan", mStandIn.Server.Data.Incident(dockId).Members);
+                Assert.DoesNotContain("iws/EMS/Dan", mStandIn.Server.Data.Incident(dockId).Invited);
+            }
 
             mBob.IncidentManager.getIncidentInstance("in-harbor", null).moveMember("chan/Fire/Engine 1", dockId);
             Assert.True(ServerStandIn.Eventually(() => mStandIn.Server.Data.Incident(dockId).Members.Contains("chan/Fire/Engine 1")));
-            Assert.DoesNotContain("chan/Fire/Engine 1", mStandIn.Server.Data.Incident("in-harbor").Members);
+            lock (mStandIn.Server.Data) Assert.DoesNotContain("chan/Fire/Engine 1", mStandIn.Server.Data.Incident("in-harbor").Members);
 
             dock.inviteEndpointToIncident("iws/EMS/Dan");
             mDan.IncidentManager.acceptInvite(mDanHears.Next<Invitation>());

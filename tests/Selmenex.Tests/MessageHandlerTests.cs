@@ -64,7 +64,7 @@ namespace Selmenex.Tests
                 Assert.Equal("Fire", endpoint.Agency);
 
                 handler.onMessage(Framed("<Message><UpdateEndpoint><EndpointId>cache-ep</EndpointId><Name>Engine 2</Name>" +
-                    "</UpdateEndpoint></Message>"));
+                    "<Location>0, 0</Location></UpdateEndpoint></Message>"));
                 Assert.Equal(MessageType.UpdateEndpoint, observer.Next().getMessageType());
                 Assert.Equal("Engine 2", database.getEndpointDatabaseWorker().findEndpoint("cache-ep").Name);
 

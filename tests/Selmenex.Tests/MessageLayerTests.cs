@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using Selmenex.Commons.Dao;
 using Selmenex.Commons.Data;
 using Selmenex.Commons.Service;
 using Selmenex.Commons.Xml;
 using Selmenex.Commons.Xml.Marshall;
 using Selmenex.Commons.Xml.Message;
+using Selmenex.Commons.Xml.Message.Client;
 using Selmenex.Commons.Xml.Parser;
 using Xunit;
 
@@ -75,6 +78,32 @@ namespace Selmenex.Tests
 
             Assert.Throws<XMLException>(() => Parse("<Message><KeepAliveRequest>"));
             Assert.Throws<XMLException>(() => Parse("<Other/>"));
+
+            var channels = (RequestExternalChannelSelection)Assert.Single(Parse("<Message><RequestExternalChannelSelection>" +
+                "<Channels>7:Fire%20Ops  8:Dock </Channels></RequestExternalChannelSelection></Message>").Messages);
+            Assert.Equal(new[] { "7|Fire Ops", "8|Dock" }, channels.Channels.Select(c => c.Channel + "|" + c.Name));
+
+            var parser = new XmlPullParser();
+            parser.SetInput("<Other><Title>t</Title></Other>");
+            parser.NextTag();
+            Assert.Throws<ServiceException>(() => Parser.getReaderInstance("UserMessage").Read(parser));
+        }
+
+        [Fact]
+        public void MessagesCompareByTheirContent()
+        {
+            Assert.NotEqual(new CreateIncidentNet { IncidentNetName = "Pier" }, new CreateIncidentNet { IncidentNetName = "Dock" });
+            Assert.NotEqual(new UpdateIncidentNetMember { EndpointId = "ep-1" }, new UpdateIncidentNetMember { EndpointId = "ep-2" });
+            Assert.False(new Endpoint().Equals(null));
+            Assert.False(new Incident().Equals("in-1"));
+
+            var serializer = new XmlSerializer(typeof(FileShareRequest));
+            var text = new StringWriter();
+            using (var writer = System.Xml.XmlWriter.Create(text))
+                serializer.Serialize(writer, new FileShareRequest { Identifier = "f-1", Title = "Plan" });
+            var read = (FileShareRequest)serializer.Deserialize(new StringReader(text.ToString()));
+            Assert.Equal("f-1", read.Identifier);
+            Assert.Equal("Plan", read.Title);
         }
 
         [Fact]
@@ -104,6 +133,13 @@ namespace Selmenex.Tests
                 .addAgencyFilter("north", FilterMatcher.ANY, Operator.AND)
                 .addEndpointNameFilter("bravo", FilterMatcher.EXACT, Operator.AND);
             Assert.Equal("q-1", Assert.Single(endpoints.findAllEndpoints(anyNorthAndName, null)).EndpointId);
+
+            IIncidentDatabaseWorker incidents = database.getIncidentDatabaseWorker();
+            incidents.updateIncidentFile(new IncidentFile { Identifier = "q-file", IncidentId = "q-in", Title = "Plan", Location = "plan.pdf" });
+            incidents.updateIncidentFile(new IncidentFile { Identifier = "q-file", Title = "", Location = "plan-2.pdf" });
+            IncidentFile file = incidents.findIncidentFile("q-file");
+            Assert.Equal("Plan", file.Title);
+            Assert.Equal("plan-2.pdf", file.Location);
         }
     }
 }

@@ -79,6 +79,7 @@ namespace Selmenex.Tests
                 Assert.Equal(Endpoint.EStatus.UP, endpoints.getEndpointById("iws/Police/Bob").Status);
                 Assert.Subset(new HashSet<string>(endpoints.getAllAgencies().Select(a => a.Label)), new HashSet<string> { "Fire", "Police", "EMS" });
                 Assert.Equal("Police", Assert.Single(endpoints.advancedSearchAgencies(new List<string> { "po" }, null)).Label);
+                Assert.Subset(new HashSet<string>(endpoints.advancedSearchAgencies(null, null).Select(a => a.Label)), new HashSet<string> { "Fire", "Police", "EMS" });
                 Assert.Contains(bob.IncidentManager.getAllIncidents(), i => i.IncidentNetName == "Harbor Fire");
                 Assert.Equal("chan/Fire/Engine 1", Assert.Single(bob.IncidentManager.getIncidentInstance("in-harbor", null).getMembers()).EndpointId);
 

@@ -13,6 +13,8 @@ namespace Selmenex.Commons.Dao
 
 		private static IDatabase mDatabase;
 
+		private static readonly object mLock = new object();
+
 		private DatabaseFactoryImpl() { /* no instantiation permitted */ }
 
 		/// <summary>
@@ -21,12 +23,17 @@ namespace Selmenex.Commons.Dao
 		/// </summary>
 		public static IDatabase getDatabase(string user)
 		{
-			if(mDatabase == null)
+			// One caller at a time, and the database is kept only once init() succeeded.
+			lock (mLock)
 			{
-				mDatabase = DotNetDbFactory.getInstance(user);
-				mDatabase.init();
+				if(mDatabase == null)
+				{
+					IDatabase database = DotNetDbFactory.getInstance(user);
+					database.init();
+					mDatabase = database;
+				}
+				return mDatabase;
 			}
-			return mDatabase;
 		}
 
 		/// <summary>

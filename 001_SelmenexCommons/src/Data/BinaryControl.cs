@@ -93,9 +93,10 @@ namespace Selmenex.Commons.Data
 
         public void ReadXml(XmlReader reader)
         {
-            // Moves past the wrapper start element. An empty reader or an empty element stops
-            // here.
-            if (!reader.Read()) return;
+            // Moves past the wrapper start element. An empty reader stops here, and an empty
+            // wrapper is consumed whole.
+            bool isEmpty = reader.IsEmptyElement;
+            if (!reader.Read() || isEmpty) return;
             while (reader.IsStartElement())
             {
                 if (!reader.IsEmptyElement)
@@ -108,15 +109,19 @@ namespace Selmenex.Commons.Data
                         case "Val":
                             Val = reader.ReadElementContentAsString();
                             break;
+                        default:
+                            reader.Skip();
+                            break;
                     }
                     // ReadElementContentAsString has already moved the reader forward, so the loop
                     // continues without reading again.
                     continue;
                 }
-                // Empty elements are skipped one by one. A non-empty element with an unknown name
-                // is not consumed here.
+                // Empty elements are skipped one by one, as non-empty ones with an unknown name
+                // are above.
                 reader.ReadStartElement();
             }
+            reader.ReadEndElement();
         }
 
         public void WriteXml(XmlWriter writer)

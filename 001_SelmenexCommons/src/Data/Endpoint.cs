@@ -199,7 +199,7 @@ namespace Selmenex.Commons.Data
 			Endpoint endpoint = o as Endpoint;
 			// Identity is the EndpointId alone, so two copies of the same endpoint with different
 			// fields compare equal. GetHashCode uses the same key.
-			return string.Equals(EndpointId, endpoint?.EndpointId);
+			return endpoint != null && string.Equals(EndpointId, endpoint.EndpointId);
 		}
 
 		public override int GetHashCode()

@@ -269,7 +269,7 @@ namespace Selmenex.Commons.Data
 
 			Incident incident = o as Incident;
 			// Identity is the IncidentNetId alone, and GetHashCode uses the same key.
-			return string.Equals(IncidentNetId, incident?.IncidentNetId);
+			return incident != null && string.Equals(IncidentNetId, incident.IncidentNetId);
 		}
 
 		public override int GetHashCode()

@@ -68,13 +68,14 @@ namespace Selmenex.Commons.Ftp
                     IncidentNetId = incidentFile.IncidentId
                 };
                 // A local instance announces the full path and skips the FTP upload; a remote one
-                // uploads first and announces only the file name.
+                // uploads first and, once that succeeds, announces only the file name.
                 if (!mSession.Connection.LocalInstance)
                 {
                     if (!mFtpClient.sendFile(file, incidentFile, fileShareProgress))
                     {
                         incidentFile.State = IncidentFile.EState.UPLOAD_FAILED;
                         updateFileState(incidentFile, fileShareProgress);
+                        return;
                     }
                     fileShareRequest.Object = new FileShareRequest
                     {
@@ -160,6 +161,7 @@ namespace Selmenex.Commons.Ftp
         {
             if (disposing && canceller != null)
             {
+                canceller.Cancel();
                 canceller.Dispose();
             }
             // The source is cleared even when not disposing, so a later shutdown does nothing.

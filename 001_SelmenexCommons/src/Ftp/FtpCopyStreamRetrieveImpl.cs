@@ -40,9 +40,9 @@ namespace Selmenex.Commons.Ftp
         #region FtpCopyStreamInterface Implementation
         public void bytesTransferred(long totalTransferred, int bytesTransferred, long streamSize)
         {
-            // With a size of 0, the float division gives infinity or NaN, and the cast to int does
-            // not yield a meaningful percentage. e.g. 1536 of 3072 bytes gives 50.
-            var progress = (int)((totalTransferred * 100) / mFileSize);
+            // An unknown size (0) gives no percentage and stays at 0. e.g. 1536 of 3072 bytes
+            // gives 50.
+            var progress = mFileSize > 0 ? (int)((totalTransferred * 100) / mFileSize) : 0;
 
             // Progress is reported only when the integer percent changes, so many small chunks
             // produce at most about 100 calls.

@@ -145,9 +145,8 @@ namespace Selmenex.Commons.Http
 
         public override int GetHashCode()
         {
-            // The base hash is mixed in, so two equal instances can still produce different hash
-            // codes.
-            return base.GetHashCode() ^ mUrl.GetHashCode();
+            // The parsed Uri's hash, as Equals compares the parsed Uris.
+            return Url.GetHashCode();
         }
 
         private string decorateHttp(string url)

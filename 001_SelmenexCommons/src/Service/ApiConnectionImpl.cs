@@ -115,10 +115,12 @@ namespace Selmenex.Commons.Service
                 mExecutor = new SingleThreadExecutor<string>((msg) =>
                 {
                     // mApiSocket is read when each message runs, not when it is queued, so
-                    // messages still queued after cleanup are dropped.
-                    if (mApiSocket != null) {
+                    // messages still queued after cleanup are dropped; it is read once, as cleanup
+                    // may clear it meanwhile.
+                    IApiSocket socket = mApiSocket;
+                    if (socket != null) {
                         msg = stripExtraXml(msg);
-                        mApiSocket.sendMessage(msg);
+                        socket.sendMessage(msg);
                     }
                 });
             }

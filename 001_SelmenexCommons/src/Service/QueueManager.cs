@@ -79,12 +79,15 @@ namespace Selmenex.Commons.Service
         {
             lock (this)
             {
+                // Copies are iterated, so a listener may remove itself from inside Shutdown; one
+                // filtered on several types is told once.
+                var told = new HashSet<IXmlMessageEventListener>();
                 if (mMessageListeners != null)
                 {
-                    foreach (WeakReference<IXmlMessageEventListener> reference  in mMessageListeners)
+                    foreach (WeakReference<IXmlMessageEventListener> reference  in mMessageListeners.ToArray())
                     {
                         IXmlMessageEventListener listener = null;
-                        if (reference.TryGetTarget(out listener))
+                        if (reference.TryGetTarget(out listener) && told.Add(listener))
                         {
                             // Shutdown is called inside the lock, so a listener that calls back
                             // into this object re-enters the same lock.
@@ -98,14 +101,14 @@ namespace Selmenex.Commons.Service
                     var values = mTypeMessageListeners.Values;
                     if (values != null && values.Count() > 0)
                     {
-                        foreach (List<WeakReference<IXmlMessageEventListener>> groups in values)
+                        foreach (List<WeakReference<IXmlMessageEventListener>> groups in values.ToArray())
                         {
                             if (groups != null && groups.Count > 0)
                             {
-                                foreach (WeakReference<IXmlMessageEventListener> reference in groups)
+                                foreach (WeakReference<IXmlMessageEventListener> reference in groups.ToArray())
                                 {
                                     IXmlMessageEventListener listener = null;
-                                    if (reference.TryGetTarget(out listener))
+                                    if (reference.TryGetTarget(out listener) && told.Add(listener))
                                     {
                                         listener.Shutdown(reason);
                                     }
@@ -217,8 +220,8 @@ namespace Selmenex.Commons.Service
                         List<WeakReference<IXmlMessageEventListener>> groups = null;
                         // Dead references are removed only from the list for this message's type;
                         // dead entries in other type lists stay until a message of that type
-                        // arrives. A null Message throws here and the catch skips the cleanup.
-                        if (mTypeMessageListeners.TryGetValue(message.Message.getMessageType(), out groups))
+                        // arrives. A message with no payload has no type list.
+                        if (message.Message != null && mTypeMessageListeners.TryGetValue(message.Message.getMessageType(), out groups))
                         {
                             if (groups != null)
                             {

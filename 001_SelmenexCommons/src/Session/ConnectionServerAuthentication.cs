@@ -57,7 +57,7 @@ namespace Selmenex.Commons.Session
                     JObject o = JObject.Parse(connection.ErrorResponse);
                     var token = o.Properties().FirstOrDefault(p => p.Name == "message");
                     var msg = token?.Value.ToString();
-                    // If the body has no message field, the method returns without throwing.
+                    // A body with no message field is an unexpected response.
                     if (msg != null)
                     {
                         if (msg.Contains("Could not find user"))
@@ -66,6 +66,7 @@ namespace Selmenex.Commons.Session
                             throw new PasswordResetException(PasswordResetException.Code.SERVER_NOT_CONFIGURED_FOR_EMAIL, msg);
                         throw new PasswordResetException(PasswordResetException.Code.UNKNOWN, msg);
                     }
+                    throw new PasswordResetException(PasswordResetException.Code.UNEXPECTED_RESPONSE, "no message in response");
                 }
             }
             catch (WebException e)
@@ -142,7 +143,7 @@ namespace Selmenex.Commons.Session
                 return new ConnectionInfoBuilder
                 {
                     JsonConfig = jsonConfig,
-                    UserAgent = mUsername
+                    UserAgent = userAgent
                 }.createConnectionInfo();
             }
             catch (JsonReaderException e)

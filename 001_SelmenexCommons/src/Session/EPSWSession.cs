@@ -154,6 +154,7 @@ namespace Selmenex.Commons.Session
         private Listeners.SessionMessageListener mSessionMessageListener = null;
         private Listeners.InvitationMessageListener mInvitationMessageListener = null;
         private Listeners.DefineIncidentMessageListener mDefineIncidentListener = null;
+        private KeepAliveListener mKeepAliveListener = null;
 
         internal List<IXmlMessageEventListener> InitialClientMessageListeners { private get; set; }
         private ISessionListener mSessionListener = null;
@@ -512,9 +513,15 @@ namespace Selmenex.Commons.Session
 				mListenersAdded = true;
             }
 
-            // Outside the guard, so every handshake, including after a reconnect, registers
-            // another KeepAliveListener.
-            registerListener(new KeepAliveListener(this));
+            // Outside the guard, so every handshake, including after a reconnect, registers a
+            // new KeepAliveListener in place of the one before.
+            if (mKeepAliveListener != null)
+            {
+                mKeepAliveListener.stop();
+                removeListener(mKeepAliveListener);
+            }
+            mKeepAliveListener = new KeepAliveListener(this);
+            registerListener(mKeepAliveListener);
         }
 
         /// <summary>

@@ -67,6 +67,9 @@ namespace Selmenex.Commons.Session {
                         }
                         mQueue.CompleteAdding();
                     }
+                } catch (ObjectDisposedException) {
+                    // Dispose ended the wait and freed the queue: a quiet return as above.
+                    return;
                 } catch(Exception e) {
                     throw new ServiceException(
                         "The login had a problem and was interrupted, please check your settings!",  
@@ -88,10 +91,13 @@ namespace Selmenex.Commons.Session {
         // Used to publish a successful or unsuccessful login event to the 
         // queue.
         public void Publish(bool success, int msTimeout = 1000) {            
-            // msTimeout is in milliseconds. Queuing COMPLETED or ERROR ends the wait in handshake.
-            mQueue.TryAdd(success 
-                ? HandshakeState.COMPLETED 
-                : HandshakeState.ERROR, msTimeout);
+            // msTimeout is in milliseconds. Queuing COMPLETED or ERROR ends the wait in handshake;
+            // an outcome after the queue was closed or disposed is dropped.
+            try {
+                mQueue.TryAdd(success 
+                    ? HandshakeState.COMPLETED 
+                    : HandshakeState.ERROR, msTimeout);
+            } catch (InvalidOperationException) { }
         }
 
         public void Dispose() {                       

@@ -452,11 +452,12 @@ namespace Selmenex.Commons.Session
 
         /// <summary>
         /// The listener is registered before the request is sent, so a reply that arrives at once
-        /// is not missed. If the send fails, the listener stays registered.
+        /// is not missed. If the send fails, the listener is removed again.
         /// </summary>
         private void videoRequestStream(string conduitName, IVideoReceiveListener callback) {
+            VideoReceiveMessageListener listener = null;
             if (callback != null) {
-                var listener = new VideoReceiveMessageListener(
+                listener = new VideoReceiveMessageListener(
                     mSession, 
                     callback, mIncidentNetId, conduitName, this);
                 mListeners.Add(listener);
@@ -473,6 +474,10 @@ namespace Selmenex.Commons.Session
                 };
                 mSession.sendMessage(conduitFlowStatus);
             } catch (ServiceException e) {
+                if (listener != null) {
+                    mListeners.Remove(listener);
+                    mSession.removeListener(listener);
+                }
                 throw new IncidentException("Unable to send videoRequestStream to EPSW", e,
                         IncidentException.EType.NO_CONNECTION);
             }

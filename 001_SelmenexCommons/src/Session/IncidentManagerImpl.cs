@@ -132,9 +132,9 @@ namespace Selmenex.Commons.Session
                 throw new IncidentException(String.Format("The incident name '{0}' is null, empty or longer than 20 characters.", incidentName),
                                             2);
             }
+            CreateIncidentMessageListener listener = null;
             try
             {
-                CreateIncidentMessageListener listener = null;
                 // The listener is registered before the duplicate check and the send, so a fast
                 // reply is not missed.
                 if (callback != null)
@@ -164,11 +164,13 @@ namespace Selmenex.Commons.Session
             catch (DaoException de)
             {
                 // Database failures map to code 6 and send failures to code 4, matching the other
-                // methods in this class.
+                // methods in this class; either way the listener registered above is removed.
+                mSession.removeListener(listener);
                 throw new IncidentException("Error communicating with database.",de, 6);
             }
             catch (ServiceException se)
             {
+                mSession.removeListener(listener);
                 throw new IncidentException("Unable to send CreateIncidentNet to epsw.", se, 4);
             }
         }

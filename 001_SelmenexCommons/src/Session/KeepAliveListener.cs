@@ -119,6 +119,9 @@ namespace Selmenex.Commons.Session
                 {
                     if (mRetryTimes > 0)
                     {
+                        // Counted before the request goes out, so a reply during the sleep below
+                        // restores all 3 retries.
+                        mRetryTimes--;
                         try
                         {
                             mSession.ApiConnection.sendMessage(mSession.Marshaller.marshall(new KeepAliveRequest()));
@@ -133,7 +136,6 @@ namespace Selmenex.Commons.Session
                                 mSession.ErrorController.OnError(10, "An error occured sending keep alive to EPSW!", new ServiceException(ex));
                             }
                         }
-                        mRetryTimes--;
                     }
                     else
                     {
@@ -161,7 +163,8 @@ namespace Selmenex.Commons.Session
             if (mKeepAliveThread != null)
                 mKeepAliveThread.stop();
 
-            if ((mRunner != null) && mRunner.IsAlive)
+            // The timer thread stopping itself ends its loop by the flag alone.
+            if ((mRunner != null) && mRunner.IsAlive && mRunner != Thread.CurrentThread)
             {
                 // Waits up to about 600 ms for the thread to finish its loop before forcing it to
                 // end.
@@ -195,7 +198,7 @@ namespace Selmenex.Commons.Session
             {
                 IEndpointSessionData data = mSession.SessionData;
                 // The timer starts only when the server supplied both keep-alive values.
-                if (data.KeepAliveWait.HasValue &&
+                if (data != null && data.KeepAliveWait.HasValue &&
                     data.KeepAliveTimeout.HasValue)
                 {
                     mKeepAliveThread = new KeepAliveThread(this);

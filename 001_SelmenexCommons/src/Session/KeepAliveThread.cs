@@ -11,10 +11,10 @@ namespace Selmenex.Commons.Session
         private IKeepAliveTimer mTimer;
 
         /// <summary>
-        /// Starts true so isStop reports stopped until run begins; volatile because stop is called
+        /// Starts false, so a stop before run begins is kept; volatile because stop is called
         /// from another thread.
         /// </summary>
-        private volatile bool mStop = true;
+        private volatile bool mStop = false;
 
         public KeepAliveThread(IKeepAliveTimer timer)
         {
@@ -23,7 +23,6 @@ namespace Selmenex.Commons.Session
 
         public void run()
         {
-            mStop = false;
             while ( !mStop )
             {
                 if (mTimer != null)

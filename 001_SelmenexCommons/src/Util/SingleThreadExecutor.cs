@@ -40,11 +40,10 @@ namespace Selmenex.Commons.Util
 			{
 				collection = new BlockingCollection<T>();
 
-			    // Active is set inside the task, so Ready can be false for a short time after
-			    // Start returns.
+			    // Active is set before the task starts, so a second Start or an early Stop sees it.
+			    active = true;
 			    task = Task.Factory.StartNew(() =>
 			    {
-			        active = true;
 			        try
 			        {
 			            while (true)
@@ -54,7 +53,8 @@ namespace Selmenex.Commons.Util
 			                    T message = collection.Take();
 			                    toDo(message);
 			                }
-			                catch (OperationCanceledException)
+			                // A work item's own cancellation is logged below and the loop goes on.
+			                catch (OperationCanceledException) when (collection.IsCompleted)
 			                {
 			                    break;
 			                }
@@ -80,7 +80,7 @@ namespace Selmenex.Commons.Util
 			{
 				throw new ObjectDisposedException("SingleThreadExecutor", "Object has been disposed.");
 			}
-			// Items are refused until the worker task has started.
+			// Items are refused until Start is called.
 			if (!active)
 			{
 				throw new InvalidOperationException("You can't sumit an item until Start is called, and even then, you might have to wait a few milliseconds before you can Submit. The Ready property will tell you when the queue is ready.");

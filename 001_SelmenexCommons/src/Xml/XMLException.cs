@@ -1,15 +1,17 @@
 using System;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
+using System.Xml;
 
 namespace Selmenex.Commons.Xml
 {
     /// <summary>
     /// Parsing failures reach callers as this type: parse wraps every exception in it, and Require
-    /// throws it for a wrong node type or name.
+    /// throws it for a wrong node type or name. It is an XmlException, so the readers' catch of
+    /// XmlException turns it into a ServiceException as it does the framework's parse errors.
     /// </summary>
     [Serializable]
-    public class XMLException : Exception
+    public class XMLException : XmlException
     {
         /// <summary> 
         /// Initializes a new instance of the 

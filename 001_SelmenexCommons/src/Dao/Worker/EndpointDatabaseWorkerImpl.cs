@@ -474,9 +474,11 @@ namespace Selmenex.Commons.Dao.Worker
             try
             {
                 // This selects agency and type, so an agency can appear once for each type; the
-                // type is fixed to IWS, so in practice one row per agency. buildClassicSearch must
-                // return a non-empty condition, because the SQL always joins it with AND.
-                string sql = "SELECT DISTINCT agency,type FROM endpoints WHERE type = ? AND " + buildClassicSearch(textSearch, iconId) + buildOrderCriteria(orderBy);
+                // type is fixed to IWS, so in practice one row per agency. With no search terms the
+                // clause is blank, so AND is only added when there is a condition to join.
+                string searchCriteria = buildClassicSearch(textSearch, iconId);
+                string sql = "SELECT DISTINCT agency,type FROM endpoints WHERE type = ?" +
+                    (string.IsNullOrWhiteSpace(searchCriteria) ? "" : AND + searchCriteria) + buildOrderCriteria(orderBy);
 
                 using (IDatabaseConnection con = db.GetNewConnection())
                 {

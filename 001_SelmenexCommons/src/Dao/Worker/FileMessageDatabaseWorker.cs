@@ -86,7 +86,7 @@ namespace Selmenex.Commons.Dao.Worker
 
                     if (recordExists)
                     {
-                        // The SET list and its parameters are built from the same null checks, so
+                        // The SET list and its parameters are built from the same emptiness checks, so
                         // each placeholder gets one value and the id in the WHERE clause is bound
                         // last.
                         var statement = createFileMessagePreparedStatement(con,
@@ -331,22 +331,20 @@ namespace Selmenex.Commons.Dao.Worker
             // that createFileMessageSchema always writes first.
             statement.AddParameter(DateTime.UtcNow);
 
-            // These tests check for null, but createFileMessageSchema tests IsNullOrEmpty. For an
-            // empty string a value is bound here with no matching column in the SET list, so every
-            // later parameter shifts one place.
-            if (incidentFile.Identifier != null)
+            // These tests match createFileMessageSchema's, so each value has its placeholder.
+            if (!String.IsNullOrEmpty(incidentFile.Identifier))
             {
                 statement.AddParameter(incidentFile.Identifier);
             }
-            if (incidentFile.IncidentId != null)
+            if (!String.IsNullOrEmpty(incidentFile.IncidentId))
             {
                 statement.AddParameter(incidentFile.IncidentId);
             }
-            if (incidentFile.Title != null)
+            if (!String.IsNullOrEmpty(incidentFile.Title))
             {
                 statement.AddParameter(incidentFile.Title);
             }
-            if (incidentFile.Size != null)
+            if (!String.IsNullOrEmpty(incidentFile.Size))
             {
                 statement.AddParameter(incidentFile.Size);
             }
@@ -356,7 +354,7 @@ namespace Selmenex.Commons.Dao.Worker
             {
                 statement.AddParameter(incidentFile.Timestamp);
             }
-            if (incidentFile.Location != null)
+            if (!String.IsNullOrEmpty(incidentFile.Location))
             {
                 statement.AddParameter(incidentFile.Location);
             }
@@ -366,7 +364,7 @@ namespace Selmenex.Commons.Dao.Worker
             {
                 statement.AddParameter(incidentFile.DownloadState.ToString());
             }
-            if (incidentFile.Status != null)
+            if (!String.IsNullOrEmpty(incidentFile.Status))
             {
                 statement.AddParameter(incidentFile.Status);
             }
@@ -374,19 +372,19 @@ namespace Selmenex.Commons.Dao.Worker
             {
                 statement.AddParameter(incidentFile.State.ToString());
             }
-            if (incidentFile.Progress != null)
+            if (!String.IsNullOrEmpty(incidentFile.Progress))
             {
                 statement.AddParameter(incidentFile.Progress);
             }
-            if (incidentFile.Description != null)
+            if (!String.IsNullOrEmpty(incidentFile.Description))
             {
                 statement.AddParameter(incidentFile.Description);
             }
-            if (incidentFile.SourceEndpointId != null)
+            if (!String.IsNullOrEmpty(incidentFile.SourceEndpointId))
             {
                 statement.AddParameter(incidentFile.SourceEndpointId);
             }
-            if (incidentFile.Destination != null)
+            if (!String.IsNullOrEmpty(incidentFile.Destination))
             {
                 statement.AddParameter(incidentFile.Destination);
             }

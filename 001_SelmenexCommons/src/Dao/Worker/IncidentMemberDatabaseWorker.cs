@@ -42,9 +42,10 @@ namespace Selmenex.Commons.Dao.Worker {
                 throw new DaoException("IncidentMember has invalid IDs",
                     new ArgumentException("incidentMember", "Fields IncidentNetId or EndpointId are null or blank"));
             try {
-                // The count and the write run on one connection but with no transaction, so two
-                // concurrent callers can both see zero and both insert.
+                // The count and the write run on one connection with no transaction; saves take
+                // the database's lock, so two concurrent callers cannot both see zero and insert.
                 bool flag;
+                lock (db)
                 using (IDatabaseConnection connection = db.GetNewConnection()) {
                     using (IDatabaseCommand command = connection.CreateCommand()) {
                         command.CommandText = string.Format("SELECT count(*) FROM {0} WHERE {1} = ? and {2} = ?", "incident_members",

@@ -154,7 +154,7 @@ namespace Selmenex.Commons.Dao.Worker {
                     new ArgumentNullException("incident"));
             if (string.IsNullOrEmpty(incident.IncidentNetId))
                 throw new DaoException("incident.IncidentNetID is invalid",
-                    new ArgumentException("incident", "Parameter's ID is null or blank"));
+                    new ArgumentException("Parameter's ID is null or blank", "incident"));
         }
     }
 }

@@ -17,8 +17,8 @@ namespace Selmenex.Commons.Session.Listeners
     {
         private IInternalSession mSession;
         /// <summary>
-        /// This is a plain list with no locking. Adding or removing a callback while a message is
-        /// being dispatched can throw from the enumerator.
+        /// Changed under its own lock; dispatch runs over a copy, so a callback may be added or
+        /// removed while a message is being dispatched.
         /// </summary>
         private List<WeakReference<IEndpointListener>> mReference = new List<WeakReference<IEndpointListener>>();
 
@@ -29,13 +29,19 @@ namespace Selmenex.Commons.Session.Listeners
 
         public void addCallback(IEndpointListener listener)
         {
-            mReference.Add(new WeakReference<IEndpointListener>(listener));
+            lock (mReference) mReference.Add(new WeakReference<IEndpointListener>(listener));
+        }
+
+        private WeakReference<IEndpointListener>[] callbacks()
+        {
+            lock (mReference) return mReference.ToArray();
         }
 
         public void removeCallback(IEndpointListener listener)
         {
             // Only a live target can match. Removing inside the foreach is allowed only because of
             // the break right after it.
+            lock (mReference)
             foreach (WeakReference<IEndpointListener> reference in mReference)
             {
                 if (reference.TryGetTarget(out IEndpointListener target))
@@ -76,7 +82,7 @@ namespace Selmenex.Commons.Session.Listeners
 
         private void handleUpdateEndpoint(ProducedUpdateEndpoint endpoint)
         {
-            foreach (WeakReference<IEndpointListener> reference in mReference)
+            foreach (WeakReference<IEndpointListener> reference in callbacks())
             {
                 IEndpointListener target = null;
                 if (reference.TryGetTarget(out target))
@@ -100,7 +106,7 @@ namespace Selmenex.Commons.Session.Listeners
 
         private void handleRemoveEndpoint(ProducedRemoveEndpoint endpoint)
         {
-            foreach (WeakReference<IEndpointListener> reference in mReference)
+            foreach (WeakReference<IEndpointListener> reference in callbacks())
             {
                 IEndpointListener target = null;
                 if (reference.TryGetTarget(out target))
@@ -121,7 +127,7 @@ namespace Selmenex.Commons.Session.Listeners
 
         private void handleDefineEndpoint(DefineEndpoint endpoint)
         {
-            foreach(WeakReference<IEndpointListener> reference in mReference)
+            foreach(WeakReference<IEndpointListener> reference in callbacks())
             {
                 IEndpointListener target = null;
                 if (reference.TryGetTarget(out target))

@@ -38,7 +38,7 @@ namespace Selmenex.Commons.Session.Listeners
 
                     Incident incident = mSession.Database.getIncidentDatabaseWorker().findIncident(inviteMsg.IncidentNetId);
                     // The inviting endpoint may be null; the invitation is still built with it.
-                    Endpoint invitingEndpoint = mSession.Database.getEndpointDatabaseWorker().findEndpoint(inviteMsg.EndpointId);
+                    Endpoint invitingEndpoint = mSession.Database.getEndpointDatabaseWorker().findEndpoint(inviteMsg.InvitingEndpointId);
                     // Invitations to an incident not in the local database are dropped.
                     if (incident != null)
                     {

@@ -96,17 +96,24 @@ namespace Selmenex.Commons.Xml.Message
         }
 
         /// <summary>
-        /// Reads until the end of the whole reader, not just this element, matching child elements
-        /// by name at any depth. Empty elements are skipped, so their properties keep their current
-        /// values.
+        /// Reads this element through its end tag, matching child elements by name at any depth.
+        /// Empty elements are skipped, so their properties keep their current values.
         /// </summary>
         public virtual void ReadXml(XmlReader reader)
         {
-            while (reader.Read())
+            XmlReader outer = reader;
+            reader = outer.ReadSubtree();
+            bool more = reader.Read();
+            while (more)
             {
                 if (reader.IsStartElement() && !reader.IsEmptyElement)
                 {
-                    switch (reader.Name)
+                    string name = reader.Name;
+                    // Onto the element's content: the text that the cases below read, or a child
+                    // element, which the next round reads.
+                    more = reader.Read();
+                    if (reader.NodeType == XmlNodeType.Element) continue;
+                    switch (name)
                     {
                         case "Identifier":
                             Identifier = reader.ReadContentAsString();
@@ -155,7 +162,10 @@ namespace Selmenex.Commons.Xml.Message
                             break;
                     }
                 }
+                more = reader.Read();
             }
+            reader.Close();
+            outer.Read();
         }
 
         /// <summary>

@@ -25,7 +25,12 @@ namespace Selmenex.Commons.Xml.Message
         {
             if (this == o) return true;
 
-            return o as CreateIncidentNet != null;
+            CreateIncidentNet that = o as CreateIncidentNet;
+            // Every Incident field counts; the id, which the hash uses, through base.Equals.
+            return that != null && base.Equals(o) && Agency == that.Agency && EndpointName == that.EndpointName &&
+                IncidentNetName == that.IncidentNetName && Secure == that.Secure && Location == that.Location &&
+                Member == that.Member && ConduitXml == that.ConduitXml && Talkgroup == that.Talkgroup &&
+                Type == that.Type && Creator == that.Creator;
         }
 
         public override String ToString()

@@ -1061,7 +1061,7 @@ public override int GetHashCode()
 
         public override bool Equals(object o)
         {
-            return o is UpdateIncidentNetMember;
+            return o is UpdateIncidentNetMember && base.Equals(o);
         }
 
         public override string ToString()

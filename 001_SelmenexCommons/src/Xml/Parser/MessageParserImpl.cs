@@ -87,11 +87,11 @@ namespace Selmenex.Commons.Xml.Parser
 
         public void notifyObservers(List<IMessage> data)
         {
-            // If an observer subscribes or unsubscribes during OnNext, the loop ends and the
-            // exception is swallowed, so later observers miss this list.
+            // Iterates over a copy, so an observer may subscribe or unsubscribe during OnNext and
+            // every observer still gets this list.
             try
             {
-                foreach (var item in observers) { item.OnNext(data); }
+                foreach (var item in observers.ToArray()) { item.OnNext(data); }
             }
             catch (InvalidOperationException e) when (e.Message.StartsWith("Collection was modified"))
             {

@@ -106,7 +106,7 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 				statement.AddParameter(mEndpoint.GroupName);
 			}
 
-			if (mEndpoint.Location != null && mEndpoint.Location.Length > 0) {
+			if (mEndpoint.IsLocationValid()) {
 				statement.AddParameter(mEndpoint.Location);
 			}
 

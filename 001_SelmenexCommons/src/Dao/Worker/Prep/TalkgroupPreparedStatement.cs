@@ -64,7 +64,8 @@ namespace Selmenex.Commons.Dao.Worker.Prep {
 		protected PreparedStatement createUpdatePreparedStatement(IDatabaseConnection con, String startSql) {
 			PreparedStatement statement = new PreparedStatement(con, startSql);
 
-			if (mTalkgroup.Name != null && mTalkgroup.Name.Length > 0) {
+			// The SET clause always names talkgroup_name, so the name is bound even when empty.
+			if (mTalkgroup.Name != null) {
 				statement.AddParameter(mTalkgroup.Name);
 			}
 

@@ -32,7 +32,7 @@ namespace Selmenex.Commons.Xml.Parser.Readers
                     }
                 }
                 parser.Require(XmlPullParser.NodeType.EndTag, MessageType.AcceptInvitation.ToString());
-            } catch ( XMLException e ) {
+            } catch ( XmlException e ) {
                 throw new ServiceException(e);
             } catch ( IOException e ) {
                 throw new ServiceException(e);

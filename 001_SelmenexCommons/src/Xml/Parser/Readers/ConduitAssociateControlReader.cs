@@ -218,9 +218,9 @@ namespace Selmenex.Commons.Xml.Parser.Readers
                 }
                 else if ("Timestamp".Equals(name, StringComparison.OrdinalIgnoreCase))
                 {
-                    // The timestamp is parsed with the current culture, so the same text may read
-                    // differently on machines with other regional settings.
-                    obj.Timestamp = DateTime.Parse(Parser.ReadText(parser));
+                    // The timestamp is parsed with the invariant culture, so the same text reads
+                    // alike whatever the machine's regional settings.
+                    obj.Timestamp = DateTime.Parse(Parser.ReadText(parser), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if ("SourceEndpointId".Equals(name, StringComparison.OrdinalIgnoreCase))
                 {

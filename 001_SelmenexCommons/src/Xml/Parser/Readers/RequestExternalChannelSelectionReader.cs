@@ -43,9 +43,9 @@ namespace Selmenex.Commons.Xml.Parser.Readers
                         try
                         {
                             List<ChannelSelection> channels = new List<ChannelSelection>();
-                            // Splitting on single spaces means a doubled, leading or trailing
-                            // space gives an empty entry, and that entry fails on kvp[1].
-                            foreach (String pair in text.Split(' '))
+                            // Empty entries from doubled, leading or trailing spaces are dropped,
+                            // so an empty list gives no channels.
+                            foreach (String pair in text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 String[] kvp = pair.Split(':');
                                 // "7:Fire%20Ops" gives id "7" and name "Fire Ops". An entry with
