@@ -128,6 +128,7 @@ namespace Selmenex.Tests
                 var reopened = mWindow.Definition.OptionsDialogPlugins[0].GenerateUserControl();
                 reopened.Init();
                 Assert.Equal("bob-pw", PluginTests.Find<TextBox>(reopened, "passwordText").Text);
+                Assert.DoesNotContain("bob-pw", Configuration.Instance.GetOptionsConfiguration(ShareDefinition.ShareOptionsDialog, true).OuterXml);
                 Assert.Equal(Resources.LogoutButton, PluginTests.Find<Button>(reopened, "buttonLogin").Text);
 
                 mStandIn.Server.Tim.Offline("Pier Watch");

@@ -89,7 +89,10 @@ namespace Selmenex.Tests
 
                     cameras.SelectedIndex = 0;
                     click("New share of camera");
+                    bool changed = false;
+                    window.ItemManager.ConfigurationChangedByUser += (s, e) => changed = true;
                     Find<TextBox>(window.AdminPage, "textTalkgroupName").Text = "Harbor Ops";
+                    Assert.True(changed);
                     click("Save share");
                     var first = new ShareItem(window.ItemManager.GetItems().Single());
                     Assert.Equal("Harbor Gate ", first.CameraLabel);

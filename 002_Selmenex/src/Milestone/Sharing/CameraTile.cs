@@ -200,7 +200,8 @@ namespace Selmenex.Milestone.Sharing {
                     Invoke(new Action(()=>
                     {
                         // The first tick comes after 1000 ms. Blinker_Tick then alternates 750 ms
-                        // shown and 250 ms hidden.
+                        // shown and 250 ms hidden. A blinker from an earlier signal is stopped first.
+                        blinker?.Dispose();
                         blinker = new System.Windows.Forms.Timer();
                         blinker.Interval = 1000;
                         blinker.Tick += Blinker_Tick;
@@ -213,7 +214,7 @@ namespace Selmenex.Milestone.Sharing {
                     ));
 
                     //Request to open the camera that we are receiving audio from
-                    this.Component_DoubleClick("audio", EventArgs.Empty);
+                    Invoke(new Action(() => this.Component_DoubleClick("audio", EventArgs.Empty)));
                 }
                 else {
                     Invoke(new Action(() =>

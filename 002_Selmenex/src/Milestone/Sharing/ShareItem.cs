@@ -105,6 +105,8 @@ namespace Selmenex.Milestone.Sharing
             set
             {
                 share.Properties[CameraIDProperty] = value.ToXmlNode().OuterXml;
+                // The cached camera is looked up again for the new id.
+                camera = null;
 
                 if (NameSource == Field.CameraID)
                 {
@@ -136,8 +138,7 @@ namespace Selmenex.Milestone.Sharing
 
             set
             {
-                // The cached camera is replaced here, but setting CameraId alone leaves this cache
-                // pointing at the previous camera.
+                // The cached camera is replaced here; setting CameraId clears it instead.
                 camera = value;
                 // A null camera throws here after the cache has already been set to null.
                 share.Properties[CameraIDProperty] = camera.FQID.ToXmlNode().OuterXml;

@@ -236,8 +236,9 @@ namespace Selmenex.Milestone.Sharing.Admin
                 {
                     lvi.SubItems[1].Text = textTalkgroupName.Text;
                 }
-                OnUserChange(this, new EventArgs());
             }
+            // Raised whether or not the ordering list is shown, so every edit counts as a change.
+            OnUserChange(this, new EventArgs());
         }
 
         private void VScrollBar_Scroll(object sender, ScrollEventArgs e)

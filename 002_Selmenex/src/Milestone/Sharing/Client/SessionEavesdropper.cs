@@ -70,7 +70,7 @@ namespace Selmenex.Milestone.Sharing.Client
 
         public void OnInvite(Commons.Xml.Message.Client.Invitation invitation)
         {
-            Trace.WriteLine($"Test Listener heard Invitation, Name = {invitation?.Incident?.IncidentNetName}, Endpoint = {invitation?.Incident?.IncidentNetName}");
+            Trace.WriteLine($"Test Listener heard Invitation, Name = {invitation?.Incident?.IncidentNetName}, Endpoint = {invitation?.InvitingEndpoint?.EndpointId}");
         }
 
         public void OnMissedInvite(string incidentId)

@@ -73,7 +73,8 @@ namespace Selmenex.Milestone.Sharing.Client
                 catch (Exception ex)
                 {
                     EnvironmentManager.Instance.Log(nameof(ShareOptionsDialogUserControl), true, nameof(ShareSidePanelPlugin.InitializePanel), ex.ToString());
-                    MessageBox.Show(this, Resources.PanelInitError, Resources.MessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    // Shown on the control's own thread, not the worker's.
+                    Invoke(new Action(() => MessageBox.Show(this, Resources.PanelInitError, Resources.MessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error)));
                 }
             });
             paneInitWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler((sndr, args) =>

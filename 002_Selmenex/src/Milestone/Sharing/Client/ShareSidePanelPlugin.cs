@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -116,7 +118,7 @@ namespace Selmenex.Milestone.Sharing.Client
                         case "Server": ret.Server = attribute.Value; break;
                         case "AutoLogin": ret.AutoLogin = bool.Parse(attribute.Value); break;
                         case "User": ret.User = attribute.Value; break;
-                        case "Password": ret.Password = attribute.Value; break;
+                        case "Password": ret.Password = Unprotect(attribute.Value); break;
                         case "Remember": ret.Remember = bool.Parse(attribute.Value); break;
                         case "VPN": ret.VPN = attribute.Value; break;
                         case "StartVPN": ret.StartVPN = bool.Parse(attribute.Value); break;
@@ -124,7 +126,7 @@ namespace Selmenex.Milestone.Sharing.Client
                         case "VPNUser": ret.VPNUser = attribute.Value; break;
                         // Stored under the attribute name "VPNPsw", which must match the name used
                         // in SaveLogonProps.
-                        case "VPNPsw": ret.VPNPwd = attribute.Value; break;
+                        case "VPNPsw": ret.VPNPwd = Unprotect(attribute.Value); break;
                     }
                 }
             }
@@ -144,15 +146,37 @@ namespace Selmenex.Milestone.Sharing.Client
             element.SetAttribute("StartVPN", props.StartVPN.ToString());
             element.SetAttribute("VPNCreds", props.VPNCreds.ToString());
             element.SetAttribute("VPNUser", props.VPNUser);
-            // Passwords are written only when Remember is set. Otherwise they are left out of the
-            // new document, so they do not survive the save.
+            // Passwords are written only when Remember is set, protected for the current user.
+            // Otherwise they are left out of the new document, so they do not survive the save.
             if (props.Remember)
             {
-                element.SetAttribute("Password", props.Password);
-                element.SetAttribute("VPNPsw", props.VPNPwd);
+                element.SetAttribute("Password", Protect(props.Password));
+                element.SetAttribute("VPNPsw", Protect(props.VPNPwd));
             }
 
             Configuration.Instance.SaveOptionsConfiguration(ShareDefinition.ShareOptionsDialog, true, doc);
+        }
+
+        private static string Protect(string value)
+        {
+            return value == null ? null : Convert.ToBase64String(
+                ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser));
+        }
+
+        /// <summary>
+        /// A value stored before passwords were protected is read as it stands.
+        /// </summary>
+        private static string Unprotect(string value)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(
+                    ProtectedData.Unprotect(Convert.FromBase64String(value), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception e) when (e is FormatException || e is CryptographicException)
+            {
+                return value;
+            }
         }
 
         /// <summary>
@@ -273,6 +297,11 @@ namespace Selmenex.Milestone.Sharing.Client
                 }
                 catch (Exception e) { EnvironmentManager.Instance.Log(true, $"{nameof(Selmenex)} Shutdown", e.ToString()); }
             }
+            else if (Session != null)
+            {
+                // A session that is already disconnected still had SIP bound to its address.
+                Instance.SipShutdown();
+            }
             // Cleared even when shutdown threw, so later calls treat the plugin as signed out.
             Session = null;
 
@@ -327,7 +356,9 @@ namespace Selmenex.Milestone.Sharing.Client
         internal static void TakenNotification()
         {
             var message = "You have been logged out of the Selmenex Plugin because you have logged in elsewhere.\nYou may log in again from the Selmenex tab of the Options dialog.";
-            if (Instance.userControl != null)
+            // A panel whose window was never created cannot take BeginInvoke; the box is shown
+            // directly then.
+            if (Instance.userControl != null && Instance.userControl.IsHandleCreated)
             {
                 // BeginInvoke marshals the box to the panel's UI thread, since the notice can
                 // arrive from a session thread.

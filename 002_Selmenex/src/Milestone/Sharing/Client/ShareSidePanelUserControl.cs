@@ -201,6 +201,8 @@ namespace Selmenex.Milestone.Sharing.Client
                 // tiles would be duplicated.
                 cameraShares = null;
                 talkGroups.Clear();
+                // The old tiles are disposed, which also takes them out of the panel.
+                foreach (CameraTile tile in mainPanel.Controls.OfType<CameraTile>().ToArray()) tile.Dispose();
                 mainPanel.Controls.Clear();
 
                 PanelSetup();
