@@ -99,6 +99,10 @@ namespace Selmenex.Tests
                     Assert.Equal("Harbor Gate ", first.Name);
                     Assert.Equal("Harbor Ops", first.Talkgroup);
                     Assert.Equal(Configuration.Instance.GetItemsByKind(Kind.Camera)[0].FQID.ObjectId, first.CameraId.ObjectId);
+                    Item other = Configuration.Instance.GetItemsByKind(Kind.Camera)[1];
+                    Assert.NotEqual(other.Name, first.Camera.Name);
+                    first.CameraId = other.FQID;
+                    Assert.Equal(other.Name, first.Camera.Name);
 
                     cameras.SelectedIndex = 2;
                     click("New share of camera");
