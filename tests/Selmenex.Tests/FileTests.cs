@@ -82,11 +82,17 @@ namespace Selmenex.Tests
         [Fact]
         public void ASharedFileReachesTheOtherMember()
         {
+            // A file that cannot be uploaded is not announced.
+            var failed = new Progress();
+            mBobHarbor.shareFile(Path.Combine(mFolder, "no such map.bin"), failed);
+            Assert.True(failed.Reached(IncidentFile.EState.UPLOAD_FAILED));
+
             var progress = new Progress();
             Share(progress);
 
             Assert.Equal(100, progress.Percents.Last());
             Assert.Single(mStandIn.Server.Data.Incident("tg-harbor-ops").Files);
+            Assert.Single(mStandIn.Server.Gateway.Received, m => m.Descendants("FileShareRequest").Any());
             Assert.Equal(mBytes, File.ReadAllBytes(Path.Combine(mStandIn.Server.Ftp.Folder("bob"), "harbor map.bin")));
         }
 
