@@ -86,9 +86,9 @@ namespace Selmenex.Commons.Dao.Worker
 
                     if (recordExists)
                     {
-                        // The SET list and its parameters are built from the same emptiness checks, so
-                        // each placeholder gets one value and the id in the WHERE clause is bound
-                        // last.
+                        // The SET list and its parameters are built from the same emptiness
+                        // checks, so each placeholder gets one value and the id in the WHERE
+                        // clause is bound last.
                         var statement = createFileMessagePreparedStatement(con,
                                 @"UPDATE file_messages" + createFileMessageSchema(incidentFile) + WHERE_STATEMENT, incidentFile);
 
