@@ -52,7 +52,7 @@ namespace Selmenex.Vpn.Controller
     /// Daemon thread that restarts the CLI after a fixed interval. Must start and stop this daemon
     /// to track state.
     /// </summary>
-    private Copntroller.CliRestartDaemon mCliRestartDaemon;
+    private CliRestartDaemon mCliRestartDaemon;
 
     /// <summary>
     /// Latch that is counted down when the VPN is shutdown.
@@ -90,7 +90,7 @@ namespace Selmenex.Vpn.Controller
     {
       mVpnCliProcess = vpnCliProcess;
       mListeners = new List<IVpnInfoListener>();
-      mCliRestartDaemon = new Copntroller.CliRestartDaemon(mVpnCliProcess);
+      mCliRestartDaemon = new CliRestartDaemon(mVpnCliProcess);
       mCurrentVpnStatus = VpnStatus.DISCONNECTED;
       this.syncObject = new Object();
       DefaultVpnClient.LOG_TYPE = logType;

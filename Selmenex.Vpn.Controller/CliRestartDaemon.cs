@@ -3,14 +3,14 @@ using Selmenex.Util;
 using System;
 using System.Timers;
 
-namespace Selmenex.Vpn.Copntroller 
+namespace Selmenex.Vpn.Controller
 {
 	class CliRestartDaemon 
 	{
 		private static Log LOG;
 
 		private bool mIsRunning;
-		private Selmenex.Vpn.Controller.Process.IVpnCliProcess mVpnCliProcess;
+		private IVpnCliProcess mVpnCliProcess;
 		private Timer timer;
 
 		internal CliRestartDaemon(IVpnCliProcess vpnCliProcess) 
