@@ -66,7 +66,7 @@ namespace Selmenex.Vpn.Controller.Process
     /// <summary>
     /// Primary thread that organizes all of the VPN process support threads.
     /// </summary>
-    Thread mVpnCliProcess;
+    Thread mProcessThread;
 
     /// <summary>
     /// IVpnCliApiListener object that is called by output parser threads for event notification.
@@ -127,13 +127,13 @@ namespace Selmenex.Vpn.Controller.Process
           {
             mVpnCliApiListener = vpnCliApiListener;
             // Start the VPN CLI startup.
-            mVpnCliProcess = new Thread(this.run);
-            mVpnCliProcess.Name = "AnyConnectCliProcessThread";
+            mProcessThread = new Thread(this.run);
+            mProcessThread.Name = "AnyConnectCliProcessThread";
             // Set before the thread starts so the run loop sees it as true. The ready event is
             // created new each time so an earlier Set cannot release this wait.
             mIsProcessThreadRunning = true;
             mOnCliReady = new ManualResetEvent(false);
-            mVpnCliProcess.Start();
+            mProcessThread.Start();
 
             // Now wait for the ready latch to fire.
             if (!mOnCliReady.WaitOne(READY_WAIT_MILLIS))
@@ -270,7 +270,7 @@ namespace Selmenex.Vpn.Controller.Process
     public void run()
     {
       setCliStatus(CliStatus.STARTING);
-      LOG.Debug("Starting " + mVpnCliProcess.Name + "...");
+      LOG.Debug("Starting " + mProcessThread.Name + "...");
 
       // Note: Be careful with locking, you are starting a process here.
       System.Diagnostics.Process cliProcess = new System.Diagnostics.Process();
@@ -331,7 +331,7 @@ namespace Selmenex.Vpn.Controller.Process
       }
       finally
       {
-        LOG.Debug(mVpnCliProcess.Name + " is stopping...");
+        LOG.Debug(mProcessThread.Name + " is stopping...");
         setCliStatus(CliStatus.STOPPING);
         // Cleared here as well, so a thread that ended on its own reports as not alive.
         mIsProcessThreadRunning = false;
@@ -366,7 +366,7 @@ namespace Selmenex.Vpn.Controller.Process
         }
 
         setCliStatus(CliStatus.STOPPED);
-        LOG.Debug("Finished shutting down " + mVpnCliProcess.Name);
+        LOG.Debug("Finished shutting down " + mProcessThread.Name);
 
         // Always reports DISCONNECTED to the listener, even after a failed launch. This also
         // releases any waitForDisconnect.
@@ -457,7 +457,7 @@ namespace Selmenex.Vpn.Controller.Process
     private bool loopAndExecuteCliCommands(StreamWriter vpnOutputStream)
     {
       bool success = true;
-      bool mUserPassQueued = false;
+      bool userPassQueued = false;
       // Commands are taken from the queue only after onCliReady fires. Until then, queued commands
       // wait.
       if (waitForReady())
@@ -476,14 +476,14 @@ namespace Selmenex.Vpn.Controller.Process
 
             // Once credentials have been sent, each idle 1000 ms poll sends a status command.
             // Example: 10 idle seconds send about 10 status commands.
-            if (command == null & mUserPassQueued)
+            if (command == null && userPassQueued)
             {
               // We have completed a connection, requesting status info.
               command = CommandFactory.statusCommand();
             }
             else if (command!=null && CommandType.USERNAME_PASSWORD == command.getCommandType())
             {
-              mUserPassQueued = true;
+              userPassQueued = true;
             }
 
             if (command != null)

@@ -71,7 +71,6 @@ namespace Selmenex.Vpn.Controller.Process
 
 				while ((line = mInputStream.ReadLine()) != null) 
 				{
-					string originalLine = line;
 					if ((string.IsNullOrWhiteSpace(line) == false) && (line != "VPN> "))
 					{
 						// Lines that contain the password prompt are parsed but kept out of the
@@ -80,7 +79,7 @@ namespace Selmenex.Vpn.Controller.Process
 						{
 							LOG.Trace(string.Format("line from {0}: {1}", Name, line), null);
 						}
-						parseVpnCliOutput(originalLine);
+						parseVpnCliOutput(line);
 					}
 				}
 
@@ -96,7 +95,7 @@ namespace Selmenex.Vpn.Controller.Process
 				}
 				else
 				{
-					LOG.Write(LogLevel.Warning, "Error while attempting to parser VPN CLI output: " + this.toString(), e);		
+					LOG.Write(LogLevel.Warning, "Error while attempting to parser VPN CLI output: " + this, e);		
 				}
 			}
 		}
@@ -224,7 +223,7 @@ namespace Selmenex.Vpn.Controller.Process
 			}
 		}
 
-		public string toString() 
+		public override string ToString()
 		{
 			return "CliOutputParser{" +
 				"mInputStream=" + this.mInputStream +
