@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts the program as this machine has it: the plug-in (002) in the host stand-in
+# Starts the program as this machine has it: the plug-in (Selmenex) in the host stand-in
 # (stubs/SmartClientHost), with the server stand-in (stubs/InteropServer) on its loopback ports
 # beside it. The VPN CLI and SIP controller stand-ins are started by the plug-in as it needs them.
 # Without a display, run it inside xvfb-run -a.

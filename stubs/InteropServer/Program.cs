@@ -1,4 +1,4 @@
-// Stand-in for the interoperability server that Selmenex.Commons (001) signs in to, for this
+// Stand-in for the interoperability server that Selmenex.Commons signs in to, for this
 // machine's tests and start. It serves, on loopback ports, from the state in its data file
 // (server-data.json: users with passwords and roles, endpoints with agencies, incidents) and what
 // the clients send:

@@ -1,4 +1,4 @@
-// Stand-in for the video management client that hosts the Selmenex plug-in (002). It does the
+// Stand-in for the video management client that hosts the Selmenex plug-in. It does the
 // host's part and no more: it seeds its own cameras and views from host-data.xml, loads the plug-in
 // assembly named in its configuration, creates its PluginDefinition, calls Init as a Smart Client,
 // and shows in one window the plug-in's options page, side panel, admin page and help page, with
