@@ -149,7 +149,7 @@ namespace Selmenex.Commons.Dao
     }
     /// <summary>
     /// Criteria are kept in call order. fillSearchCriteria adds parameters in the same order, which
-    /// keeps them aligned with the placeholders from buildSearchCritera.
+    /// keeps them aligned with the placeholders from buildSearchCriteria.
     /// </summary>
     public class EndpointFilter
     {

@@ -5,7 +5,7 @@ namespace Selmenex.Commons.Service {
     public class CApiErrorListener {
         public const int RECOVERABLE = 0;
         public const int UNRECOVERABLE = 1;
-        public const int UNKOWN = 3;
+        public const int UNKNOWN = 3;
         public const int SEND_ERROR = 4;
         public const int SERVER_DISCONNECT = 5;
         public const int CONNECTION_RESET_BY_PEER = 6;

@@ -116,7 +116,7 @@ namespace Selmenex.Commons.Dao.Worker
 	     *            A list of {@link FilterCriteria} objects which contain the column name in the database, the keyword and the type of search.
 	     * @return A string which may be used in an SQL prepared statement.
 	     */
-        public String buildSearchCritera(List<FilterCriteria> criterias)
+        public String buildSearchCriteria(List<FilterCriteria> criterias)
         {
 			// For two criteria joined by AND the result is "(LOWER(a) LIKE ? AND LOWER(b) LIKE
 			// ?)". A null or empty list gives "", so the caller decides whether to add WHERE.

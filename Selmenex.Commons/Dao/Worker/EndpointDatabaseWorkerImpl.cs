@@ -73,7 +73,7 @@ namespace Selmenex.Commons.Dao.Worker
             {
                 // AND rather than WHERE because the base agency query already has its own WHERE
                 // clause holding the first placeholder.
-                constraints = AND + buildSearchCritera(filter.getFilters());
+                constraints = AND + buildSearchCriteria(filter.getFilters());
             }
 
             try
@@ -124,7 +124,7 @@ namespace Selmenex.Commons.Dao.Worker
             string constraints = "";
             if ((filter != null) && (filter.getFilters().Count > 0))
             {
-                constraints = AND + buildSearchCritera(filter.getFilters());
+                constraints = AND + buildSearchCriteria(filter.getFilters());
             }
 
             try
@@ -172,7 +172,7 @@ namespace Selmenex.Commons.Dao.Worker
             string constraints = "";
             if ((filter != null) && (filter.getFilters().Count > 0))
             {
-                constraints = AND + buildSearchCritera(filter.getFilters());
+                constraints = AND + buildSearchCriteria(filter.getFilters());
             }
 
             try
@@ -265,7 +265,7 @@ namespace Selmenex.Commons.Dao.Worker
             {
                 // WHERE rather than AND because the all-endpoints query carries no condition of
                 // its own.
-                constraints = WHERE + buildSearchCritera(filters.getFilters());
+                constraints = WHERE + buildSearchCriteria(filters.getFilters());
             }
 
             try
@@ -375,7 +375,7 @@ namespace Selmenex.Commons.Dao.Worker
             string constraints = "";
             if ((filter != null) && (filter.getFilters().Count > 0))
             {
-                constraints = WHERE + buildSearchCritera(filter.getFilters());
+                constraints = WHERE + buildSearchCriteria(filter.getFilters());
             }
 
             try
@@ -425,7 +425,7 @@ namespace Selmenex.Commons.Dao.Worker
             string constraints = "";
             if ((filter != null) && (filter.getFilters().Count > 0))
             {
-                constraints = AND + buildSearchCritera(filter.getFilters());
+                constraints = AND + buildSearchCriteria(filter.getFilters());
             }
 
             try

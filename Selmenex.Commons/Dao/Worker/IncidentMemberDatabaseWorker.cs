@@ -100,7 +100,7 @@ namespace Selmenex.Commons.Dao.Worker {
             // must be added after the incident id and in the same order as the clause was built.
             var str = "";
             if (filter != null && filter.getFilters().Count > 0)
-                str = AND + buildSearchCritera(filter.getFilters());
+                str = AND + buildSearchCriteria(filter.getFilters());
             try {
                 using (IDatabaseConnection databaseConnection = db.GetNewConnection()) {
                     PreparedStatement preparedStatement =

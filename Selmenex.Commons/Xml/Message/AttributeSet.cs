@@ -16,7 +16,7 @@ namespace Selmenex.Commons.Xml.Message
         /// </summary>
         public static readonly String ATTR_DND = "DnD";
 
-        public static readonly String ATTR_GEO_CORDS = "GeoCoords";
+        public static readonly String ATTR_GEO_COORDS = "GeoCoords";
 
         private Dictionary<String, String> attributes;
 

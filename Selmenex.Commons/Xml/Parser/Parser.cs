@@ -11,7 +11,7 @@ namespace Selmenex.Commons.Xml.Parser
 {
     public static class Parser
     {
-        private static readonly string ATTIBUTES       = "Attributes";
+        private static readonly string ATTRIBUTES      = "Attributes";
         private static readonly string ATTRIBUTE_SET   = "Attr";
         private static readonly string OPTIONS         = "Options";
 
@@ -302,7 +302,7 @@ namespace Selmenex.Commons.Xml.Parser
         /// it to addAttribute.
         /// </summary>
         private static AttributeSet ReadAttributeSet(XmlPullParser parser) {
-            parser.Require(XmlPullParser.NodeType.StartTag, ATTIBUTES);
+            parser.Require(XmlPullParser.NodeType.StartTag, ATTRIBUTES);
             var set = new AttributeSet();
             while ( parser.NextTag() != XmlPullParser.NodeType.EndTag ) {
                 var name = parser.GetName();
@@ -333,7 +333,7 @@ namespace Selmenex.Commons.Xml.Parser
                     Skip(parser);
                 }
             }
-            parser.Require(XmlPullParser.NodeType.EndTag, ATTIBUTES);
+            parser.Require(XmlPullParser.NodeType.EndTag, ATTRIBUTES);
             return set;
         }
     }
