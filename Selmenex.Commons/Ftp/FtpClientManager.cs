@@ -153,7 +153,7 @@ namespace Selmenex.Commons.Ftp
             }
             catch (Exception e)
             {
-                mSession.ErrorController.OnError(3, "Error updating file state for " + file, new ServiceException(e));
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, "Error updating file state for " + file, new ServiceException(e));
             }
         }
 

@@ -204,9 +204,9 @@ namespace Selmenex.Commons.Service
             if (Running && stackTrace != null)
             {
                 if (stackTrace.Contains("recvfrom failed: ECONNRESET") || stackTrace.Contains("Connection reset by peer"))
-                    setErrorListenerMessage("Peer reset the connection", ex, 6);
+                    setErrorListenerMessage("Peer reset the connection", ex, CApiErrorListener.CONNECTION_RESET_BY_PEER);
                 else
-                    setErrorListenerMessage("General Error occured", new ServiceException(e), 7);
+                    setErrorListenerMessage("General Error occured", new ServiceException(e), CApiErrorListener.SOCKET_STREAM_FAILURE);
             }
         }
 

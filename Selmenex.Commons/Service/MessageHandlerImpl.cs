@@ -76,7 +76,7 @@ namespace Selmenex.Commons.Service
             }
             catch (ServiceException e)
             {
-                mErrorListener?.OnError(8, "Unable to handle message from server: " + message, e);
+                mErrorListener?.OnError(CApiErrorListener.RECEIVE_ERROR, "Unable to handle message from server: " + message, e);
             }
         }
 
@@ -93,7 +93,7 @@ namespace Selmenex.Commons.Service
                 }
                 catch (ServiceException e)
                 {
-                    mErrorListener?.OnError(8, "Unable to store " + message.getMessageType() + " message", e);
+                    mErrorListener?.OnError(CApiErrorListener.RECEIVE_ERROR, "Unable to store " + message.getMessageType() + " message", e);
                 }
 
                 foreach (IObserver<IMessage> observer in mObservers.ToArray())

@@ -435,7 +435,7 @@ namespace Selmenex.Commons.Session
                 string message = "Critical error in SessionListener onDisconnect - skipping on disconnect";
                 if (ErrorController != null)
                 {
-                    ErrorController.OnError(3, message, new ServiceException(message, e));
+                    ErrorController.OnError(CApiErrorListener.UNKNOWN, message, new ServiceException(message, e));
                 }
             }
 
@@ -548,7 +548,7 @@ namespace Selmenex.Commons.Session
 				string message = "Socket could not reestablish even with a valid session from connection server!";
                 // ErrorController is null after cleanup, so calling reconnect on a stopped session
                 // throws NullReferenceException here.
-                ErrorController.OnError(1, message, e);
+                ErrorController.OnError(CApiErrorListener.UNRECOVERABLE, message, e);
                 internalShutdown(DisconnectReason.SOCKET_NOT_ESTABLISHED, message);
             }
 		}
@@ -577,7 +577,7 @@ namespace Selmenex.Commons.Session
         {
             // Reports with code 14 only; whether to reconnect is up to the
             // ReconnectSessionListener behind ErrorController.
-            this.ErrorController.OnError(14, message, new ServiceException(message));
+            this.ErrorController.OnError(CApiErrorListener.CONNECTION_FAILURE_DETECTED, message, new ServiceException(message));
         }
 
         public void broadcastMessage(IMessage message)

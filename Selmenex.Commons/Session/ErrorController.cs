@@ -75,7 +75,7 @@ namespace Selmenex.Commons.Session
                         EPSWSession.LOG.Fatal(errorMessage, e);
                     } else
                     {
-                        this.mSession.ErrorController.OnError(12, errorMessage, new ServiceException(errorMessage, e));
+                        this.mSession.ErrorController.OnError(CApiErrorListener.VALIDATION_FAILURE, errorMessage, new ServiceException(errorMessage, e));
                     }
                     // Shuts the session down with INVALID_SESSION, which also fires OnDisconnect
                     // on the session listener.

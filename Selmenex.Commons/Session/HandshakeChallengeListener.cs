@@ -58,7 +58,7 @@ namespace Selmenex.Commons.Session
                 {
                     // On failure the handshake is published as failed, with a 1000 argument, so
                     // the waiting connect does not hang until its timeout.
-                    mSession.ErrorController.OnError(4, "Error in sending ChallengeResponse to the server!", new ServiceException(e));
+                    mSession.ErrorController.OnError(CApiErrorListener.SEND_ERROR, "Error in sending ChallengeResponse to the server!", new ServiceException(e));
                     mHandshake.Publish(false, 1000);
                 }
 

@@ -57,7 +57,7 @@ namespace Selmenex.Commons.Session
 			}
 			else
 			{
-				mSession.ErrorController.OnError(4, "DatabaseTransferComplete did not exsist!", new ServiceException("DatabaseTransferComplete did not exsist!"));
+				mSession.ErrorController.OnError(CApiErrorListener.SEND_ERROR, "DatabaseTransferComplete did not exsist!", new ServiceException("DatabaseTransferComplete did not exsist!"));
 				mHandshake.Publish(false, 1000);
 			}
 			// One-shot: removed whatever the outcome, so a later transfer message does not publish

@@ -56,7 +56,7 @@ namespace Selmenex.Commons.Session
             {
                 // If mSession is null this line throws NullReferenceException, because the else
                 // branch also runs for a missing session.
-                mSession.ErrorController.OnError(8, "Error receiving RegisteredExtApp message!", new ServiceException("Error receiving RegisteredExtApp message!"));
+                mSession.ErrorController.OnError(CApiErrorListener.RECEIVE_ERROR, "Error receiving RegisteredExtApp message!", new ServiceException("Error receiving RegisteredExtApp message!"));
                 mHandshake.Publish(false, 1000);
             }
 

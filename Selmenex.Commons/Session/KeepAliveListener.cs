@@ -71,7 +71,7 @@ namespace Selmenex.Commons.Session
             }
             catch (Exception ex)
             {
-                mSession.ErrorController.OnError(10, "An error occured sending keep alive response to EPSW!", new ServiceException(ex));
+                mSession.ErrorController.OnError(CApiErrorListener.KEEP_ALIVE_ERROR, "An error occured sending keep alive response to EPSW!", new ServiceException(ex));
             }
         }
 
@@ -133,7 +133,7 @@ namespace Selmenex.Commons.Session
                         {
                             if (mSession.ErrorController != null)
                             {
-                                mSession.ErrorController.OnError(10, "An error occured sending keep alive to EPSW!", new ServiceException(ex));
+                                mSession.ErrorController.OnError(CApiErrorListener.KEEP_ALIVE_ERROR, "An error occured sending keep alive to EPSW!", new ServiceException(ex));
                             }
                         }
                     }
@@ -142,7 +142,7 @@ namespace Selmenex.Commons.Session
                         // Set before stopping so a later ClientReconnecting message does not stop
                         // the timer again.
                         mKeepAliveTimeout = true;
-                        mSession.ErrorController.OnError(11, "Reached limit to contact successfully the EPSW!", new ServiceException("EPSW Timeout!"));
+                        mSession.ErrorController.OnError(CApiErrorListener.KEEP_ALIVE_TIMEOUT_ERROR, "Reached limit to contact successfully the EPSW!", new ServiceException("EPSW Timeout!"));
                         this.stop();
                     }
                 }

@@ -40,11 +40,11 @@ namespace Selmenex.Commons.Session
                         SessionStatus.RECONNECTING != mEpswSession.SessionStatus)
             {
                 // Only these error types trigger a reconnect; others are ignored here.
-                if ((6 == type) ||
-                    (9 == type) ||
-                        (7 == type) ||
-                            (11 == type) ||
-                                (14 == type))
+                if ((CApiErrorListener.CONNECTION_RESET_BY_PEER == type) ||
+                    (CApiErrorListener.CRITICAL_ERROR_MESSAGE_SOCKET_INTERRUPT == type) ||
+                        (CApiErrorListener.SOCKET_STREAM_FAILURE == type) ||
+                            (CApiErrorListener.KEEP_ALIVE_TIMEOUT_ERROR == type) ||
+                                (CApiErrorListener.CONNECTION_FAILURE_DETECTED == type))
                 {
                     mIsReconnecting = true;
                     mEpswSession.SessionStatus = SessionStatus.RECONNECTING;
@@ -110,14 +110,14 @@ namespace Selmenex.Commons.Session
         private void invalidSession()
         {
             string reason = "Session is no longer valid, you will need to relogin!";
-            mEpswSession.ErrorController.OnError(12, reason, new ServiceException(reason));
+            mEpswSession.ErrorController.OnError(CApiErrorListener.VALIDATION_FAILURE, reason, new ServiceException(reason));
             mEpswSession.internalShutdown(DisconnectReason.INVALID_SESSION, reason);
         }
 
         private void invalidCouldNotReachCs()
         {
             string reason = "Could not validate session during retry period, you will need to relogin!";
-            mEpswSession.ErrorController.OnError(12, reason, new ServiceException(reason));
+            mEpswSession.ErrorController.OnError(CApiErrorListener.VALIDATION_FAILURE, reason, new ServiceException(reason));
             mEpswSession.internalShutdown(DisconnectReason.RECONNECT_TIMEOUT, reason);
         }
     }

@@ -545,7 +545,7 @@ namespace Selmenex.Commons.Session
                     // Exceptions thrown by the listener are reported with level 3 and swallowed,
                     // so they never bubble back into the try block and trigger a second, onFailure
                     // callback.
-                    mSession.ErrorController.OnError(3, error, new ServiceException(e));
+                    mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, error, new ServiceException(e));
                 }
             }
         }
@@ -565,7 +565,7 @@ namespace Selmenex.Commons.Session
                     // null controller would throw out of the pool thread.
                     if (mSession.ErrorController != null)
                     {
-                        mSession.ErrorController.OnError(3, error, new ServiceException(e));
+                        mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, error, new ServiceException(e));
                     }
                 }
             }

@@ -77,7 +77,7 @@ namespace Selmenex.Commons.Session.Listeners
                 }
                 catch (Exception e)
                 {
-                    mSession.ErrorController.OnError(3, "Critical error in CreateIncidentListener callback: " + mReference.Target, new ServiceException(e));
+                    mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, "Critical error in CreateIncidentListener callback: " + mReference.Target, new ServiceException(e));
                 }
             }
         }
@@ -99,7 +99,7 @@ namespace Selmenex.Commons.Session.Listeners
                 }
                 catch (Exception e)
                 {
-                    mSession.ErrorController.OnError(3, "Critical error in CreateIncidentListener callback: " + mReference.Target, new ServiceException(e));
+                    mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, "Critical error in CreateIncidentListener callback: " + mReference.Target, new ServiceException(e));
                 }
             }
         }

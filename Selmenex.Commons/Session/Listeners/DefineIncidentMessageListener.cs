@@ -76,7 +76,7 @@ namespace Selmenex.Commons.Session.Listeners
                 }
                 catch(ServiceException e)
                 {
-                    mSession.ErrorController.OnError(8, "IncidentListner - handleDefineIncidentNet() - Problem with communicating to TIM", new ServiceException(e));
+                    mSession.ErrorController.OnError(CApiErrorListener.RECEIVE_ERROR, "IncidentListner - handleDefineIncidentNet() - Problem with communicating to TIM", new ServiceException(e));
                 }
             }
         }

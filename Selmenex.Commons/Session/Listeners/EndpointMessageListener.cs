@@ -95,7 +95,7 @@ namespace Selmenex.Commons.Session.Listeners
                     {
                         // A failing listener is reported with level 3 and the remaining listeners
                         // are still called.
-                        mSession.ErrorController.OnError(3, "Critical error in Endpoint callback: " + target, new ServiceException(e));
+                        mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, "Critical error in Endpoint callback: " + target, new ServiceException(e));
                     }
                 }
             }
@@ -117,7 +117,7 @@ namespace Selmenex.Commons.Session.Listeners
                     }
                     catch (Exception e)
                     {
-                        mSession.ErrorController.OnError(3, "Critical error in Endpoint callback: " + target, new ServiceException(e));
+                        mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, "Critical error in Endpoint callback: " + target, new ServiceException(e));
                     }
                 }
             }
@@ -138,7 +138,7 @@ namespace Selmenex.Commons.Session.Listeners
                     }
                     catch (Exception e)
                     {
-                        mSession.ErrorController.OnError(3, "Critical error in Endpoint callback: " + target, new ServiceException(e));
+                        mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, "Critical error in Endpoint callback: " + target, new ServiceException(e));
                     }
                 }
             }

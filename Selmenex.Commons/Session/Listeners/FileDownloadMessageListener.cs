@@ -107,7 +107,7 @@ namespace Selmenex.Commons.Session.Listeners
             {
                 // Exceptions from the lookup or the callback are reported and not rethrown, so one
                 // faulty listener cannot stop message dispatch.
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     "Critical error in FileDownload callback: " + mListener, new ServiceException(err));
             }
         }

@@ -97,7 +97,7 @@ namespace Selmenex.Commons.Session.Listeners
             catch (Exception err)
             {
                 // Errors are reported and swallowed so dispatch to other listeners goes on.
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     "Critical error in FileShare callback: " + mListener, new ServiceException(err));
             }
         }

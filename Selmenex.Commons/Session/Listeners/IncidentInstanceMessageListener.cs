@@ -116,7 +116,7 @@ namespace Selmenex.Commons.Session.Listeners
             }
             catch (Exception err)
             {
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     ERROR_MSG + (mReference.Target as IIncidentInstanceListener), new ServiceException(err));
             }
         }
@@ -133,7 +133,7 @@ namespace Selmenex.Commons.Session.Listeners
             }
             catch (Exception err)
             {
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     ERROR_MSG + (mReference.Target as IIncidentInstanceListener), new ServiceException(err));
             }
         }
@@ -160,7 +160,7 @@ namespace Selmenex.Commons.Session.Listeners
                 }
                 catch (Exception err)
                 {
-                    mSession.ErrorController.OnError(3,
+                    mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                         ERROR_MSG + (mReference.Target as IIncidentInstanceListener), new ServiceException(err));
                 }
             }
@@ -187,7 +187,7 @@ namespace Selmenex.Commons.Session.Listeners
             }
             catch (Exception err)
             {
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     ERROR_MSG + (mReference.Target as IIncidentInstanceListener), new ServiceException(err));
             }
         }
@@ -222,7 +222,7 @@ namespace Selmenex.Commons.Session.Listeners
             }
             catch (Exception err)
             {
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     ERROR_MSG + (mReference.Target as IIncidentInstanceListener), new ServiceException(err));
             }
         }
@@ -284,7 +284,7 @@ namespace Selmenex.Commons.Session.Listeners
             }
             catch (Exception err)
             {
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     ERROR_MSG + (mReference.Target as IIncidentInstanceListener), new ServiceException(err));
             }
         }
@@ -325,7 +325,7 @@ namespace Selmenex.Commons.Session.Listeners
             }
             catch (Exception err)
             {
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     ERROR_MSG + (mReference.Target as IIncidentInstanceListener), new ServiceException(err));
             }
         }
@@ -351,7 +351,7 @@ namespace Selmenex.Commons.Session.Listeners
             }
             catch (Exception err)
             {
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     ERROR_MSG + (mReference.Target as IIncidentInstanceListener), new ServiceException(err));
             }
         }
@@ -373,7 +373,7 @@ namespace Selmenex.Commons.Session.Listeners
             }
             catch (Exception err)
             {
-                mSession.ErrorController.OnError(3,
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                     ERROR_MSG + (mReference.Target as IIncidentInstanceListener), new ServiceException(err));
             }
         }

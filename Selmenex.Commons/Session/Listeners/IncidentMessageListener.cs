@@ -95,7 +95,7 @@ namespace Selmenex.Commons.Session.Listeners
                     // live listener.
                     if (removeIncidentNet == null)
                     {
-                        mSession.ErrorController.OnError(3,
+                        mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                             "Warning in Incident callback: sending a NULL RemoveIncidentNet to listeners.", null);
                     }
 
@@ -107,7 +107,7 @@ namespace Selmenex.Commons.Session.Listeners
                     }
                     catch (Exception err)
                     {
-                        mSession.ErrorController.OnError(3,
+                        mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                             "Critical error in Incident callback: " + listener, new ServiceException(err));
                     }
                 }
@@ -128,7 +128,7 @@ namespace Selmenex.Commons.Session.Listeners
                     }
                     catch (Exception err)
                     {
-                        mSession.ErrorController.OnError(3,
+                        mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN,
                             "Critical error in Incident callback: " + listener, new ServiceException(err));
                     }
                 }

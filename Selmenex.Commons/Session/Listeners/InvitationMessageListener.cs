@@ -77,7 +77,7 @@ namespace Selmenex.Commons.Session.Listeners
             }
             catch (ServiceException err)
             {
-                mSession.ErrorController.OnError(1,
+                mSession.ErrorController.OnError(CApiErrorListener.UNRECOVERABLE,
                     "Service exception in Invitation listener!", err);
             }
         }

@@ -63,7 +63,7 @@ namespace Selmenex.Commons.Session.Listeners {
                         try {
                             mCallback.OnUserMessage((UserMessage)message.Message);
                         } catch (Exception e) {
-                            mSession.ErrorController.OnError(3, ERROR_MSG + mCallback, new ServiceException(e));
+                            mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, ERROR_MSG + mCallback, new ServiceException(e));
                         }
                         break;
                     case MessageType.Disconnect:
@@ -75,14 +75,14 @@ namespace Selmenex.Commons.Session.Listeners {
                         try {
                             mCallback.OnReconnecting();
                         } catch (Exception e) {
-                            mSession.ErrorController.OnError(3, ERROR_MSG + mCallback + " : onReconnecting", new ServiceException(e));
+                            mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, ERROR_MSG + mCallback + " : onReconnecting", new ServiceException(e));
                         }
                         break;
                     case MessageType.PRODUCED_ClientReconnected:
                         try {
                             mCallback.OnReconnected();
                         } catch (Exception e) {
-                            mSession.ErrorController.OnError(3, ERROR_MSG + mCallback + " : onReconnected", new ServiceException(e));
+                            mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, ERROR_MSG + mCallback + " : onReconnected", new ServiceException(e));
                         }
                         break;
                     default:
@@ -138,9 +138,9 @@ namespace Selmenex.Commons.Session.Listeners {
             } catch (Commons.Dao.DaoException e) {
                 mSession.ErrorController.OnError(6, "Database problem in SessionMessageListener handleInviteMember!", e);
             } catch (ServiceException e) {
-                mSession.ErrorController.OnError(8, "Service exception in SessionMessageListener handleInviteMember!", e);
+                mSession.ErrorController.OnError(CApiErrorListener.RECEIVE_ERROR, "Service exception in SessionMessageListener handleInviteMember!", e);
             } catch (Exception e) {
-                mSession.ErrorController.OnError(3, ERROR_MSG + mCallback, new ServiceException(e));
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, ERROR_MSG + mCallback, new ServiceException(e));
             }
         }
 
@@ -152,7 +152,7 @@ namespace Selmenex.Commons.Session.Listeners {
                     mCallback.OnConduitControlAssociation(conduit);
                 }
             } catch (Exception e) {
-                mSession.ErrorController.OnError(3, ERROR_MSG + mCallback, new ServiceException(e));
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, ERROR_MSG + mCallback, new ServiceException(e));
             }
         }
 
@@ -171,7 +171,7 @@ namespace Selmenex.Commons.Session.Listeners {
                     }
                 }
             } catch (Exception e) {
-                mSession.ErrorController.OnError(3, ERROR_MSG + mCallback, new ServiceException(e));
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, ERROR_MSG + mCallback, new ServiceException(e));
             }
         }
 
@@ -208,7 +208,7 @@ namespace Selmenex.Commons.Session.Listeners {
                 }
 
             } catch (Exception e) {
-                mSession.ErrorController.OnError(3, ERROR_MSG + mCallback, new ServiceException(e));
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, ERROR_MSG + mCallback, new ServiceException(e));
             }
         }
 

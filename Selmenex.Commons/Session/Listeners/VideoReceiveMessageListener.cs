@@ -57,7 +57,7 @@ namespace Selmenex.Commons.Session.Listeners {
             } catch (Exception e) {
                 IVideoReceiveListener target;
                 mReference.TryGetTarget(out target);
-                mSession.ErrorController.OnError(3, "Critical error in VideoReceive callback: " + target, new ServiceException(e));
+                mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, "Critical error in VideoReceive callback: " + target, new ServiceException(e));
             }
         }
 

@@ -61,7 +61,7 @@ namespace Selmenex.Commons.Session.Listeners {
                             destination.onStreamReady(conduit.Flow);
                         }
                     } catch (Exception e) {
-                        mSession.ErrorController.OnError(3, "Critical error in VideoShare callback: " + (mReference.Target as IVideoShareListener), new ServiceException(e));
+                        mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, "Critical error in VideoShare callback: " + (mReference.Target as IVideoShareListener), new ServiceException(e));
                     }
                 }
             }
@@ -78,7 +78,7 @@ namespace Selmenex.Commons.Session.Listeners {
                         destination.onError(message);
                     }
                 } catch (Exception e) {
-                    mSession.ErrorController.OnError(3, "Critical error in VideoShare callback: " + (mReference.Target as IVideoShareListener), new ServiceException(e));
+                    mSession.ErrorController.OnError(CApiErrorListener.UNKNOWN, "Critical error in VideoShare callback: " + (mReference.Target as IVideoShareListener), new ServiceException(e));
                 }
             }
         }

@@ -71,7 +71,7 @@ namespace Selmenex.Commons.Xml.Parser
                         {
                             // Skip runs while the report text is built, so the unknown element is
                             // consumed before OnError is called and the loop resumes after it.
-                            ErrorController.OnError(13, "Couldn't find reader, skipping: " + Parser.Skip(parser), new ServiceException("", e));
+                            ErrorController.OnError(CApiErrorListener.XML_PARSE_ERROR, "Couldn't find reader, skipping: " + Parser.Skip(parser), new ServiceException("", e));
                         }
                     }
                 }
