@@ -44,7 +44,7 @@ namespace Selmenex.Milestone.Sharing.Client
         private object sipLock = new object();
         private int inviteState = -1;
 
-        public ShareSidePanelPlugin() => vpnListener = new VpnInfoListener(new Action<VpnError, string>(OnVpnError), new Action<VpnStatus, string>(OnVpnStatus));
+        public ShareSidePanelPlugin() => vpnListener = new VpnInfoListener(OnVpnError, OnVpnStatus);
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Globalization", "CA1303", Justification = "used for logging")]
         public override void Init()
@@ -252,7 +252,7 @@ namespace Selmenex.Milestone.Sharing.Client
                 if (Instance.SipInitialized == false) { LogOff(); return; }
 
                 // A session still in AUTHENTICATING or CONNECTING gets 8 polls of 500 ms, about 4
-                // seconds, to reach CONNECTED. After that the login is abandoned with error 11.
+                // seconds, to reach CONNECTED. After that the login is abandoned with LOGIN_PROCESS_FAILURE.
                 if (Session.SessionStatus == SessionStatus.AUTHENTICATING || Session.SessionStatus == SessionStatus.CONNECTING)
                 {
                     for (var i = 0; i < 8; ++i)
@@ -263,13 +263,13 @@ namespace Selmenex.Milestone.Sharing.Client
                     if (Session.SessionStatus != SessionStatus.CONNECTED)
                     {
                         LogOff();
-                        throw new LoginException(11, "The login timed out in the CONNECTING state.");
+                        throw new LoginException(LoginException.LOGIN_PROCESS_FAILURE, "The login timed out in the CONNECTING state.");
                     }
                 }
                 else if (Session.SessionStatus != SessionStatus.CONNECTED)
                 {
                     LogOff();
-                    throw new LoginException(11, "The login failed.");
+                    throw new LoginException(LoginException.LOGIN_PROCESS_FAILURE, "The login failed.");
                 }
 
                 // A null displayer happens on the automatic sign-in from Init, so no status is
