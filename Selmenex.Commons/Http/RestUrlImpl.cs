@@ -139,8 +139,8 @@ namespace Selmenex.Commons.Http
             {
                 return true;
             }
-            IRestURL o2 = obj as IRestURL;
-            return o2 != null && Url == o2.Url;
+            IRestURL other = obj as IRestURL;
+            return other != null && Url == other.Url;
         }
 
         public override int GetHashCode()

@@ -62,11 +62,11 @@ namespace Selmenex.Commons.Service
         {
             lock (this)
             {
-                bool result1 = removeReference(mMessageListeners, listener);
+                bool removedPlain = removeReference(mMessageListeners, listener);
                 // Both removals must run even if the first succeeds, because a listener can sit in
                 // either collection.
-                bool result2 = removeFilteredListeners(listener);
-                if (result1 || result2) { return true; }
+                bool removedFiltered = removeFilteredListeners(listener);
+                if (removedPlain || removedFiltered) { return true; }
                 else { return false; }
             }
         }
@@ -313,7 +313,7 @@ namespace Selmenex.Commons.Service
         {
             lock (this)
             {
-                bool result1 = false;
+                bool removed = false;
                 // Walking backwards keeps indexes valid while removing; every matching entry is
                 // removed, so duplicate registrations go together.
                 for (var i = list.Count - 1; i >= 0; i--)
@@ -327,11 +327,11 @@ namespace Selmenex.Commons.Service
                         if (listener == reference)
                         {
                             list.RemoveAt(i);
-                            result1 = true;
+                            removed = true;
                         }
                     }
                 }
-                return result1;
+                return removed;
             }
         }
     }

@@ -44,7 +44,7 @@ namespace Selmenex.Commons.Dao.Worker {
             try {
                 // The count and the write run on one connection with no transaction; saves take
                 // the database's lock, so two concurrent callers cannot both see zero and insert.
-                bool flag;
+                bool exists;
                 lock (db)
                 using (IDatabaseConnection connection = db.GetNewConnection()) {
                     using (IDatabaseCommand command = connection.CreateCommand()) {
@@ -52,12 +52,12 @@ namespace Selmenex.Commons.Dao.Worker {
                             "incident_net_id", "endpointId");
                         command.AddParameter(incidentMember.IncidentNetId);
                         command.AddParameter(incidentMember.EndpointId);
-                        var num = command.ExecuteScalar();
+                        var count = command.ExecuteScalar();
                         // SQLite returns count(*) as a long; any other result type counts as no
                         // row found.
-                        flag = num is long && (long) num > 0L;
+                        exists = count is long && (long) count > 0L;
                     }
-                    if (flag)
+                    if (exists)
                         new IncidentMemberPreparedStatement(incidentMember).update(connection).ExecuteNonQuery();
                     else
                         new IncidentMemberPreparedStatement(incidentMember).create(connection).ExecuteNonQuery();

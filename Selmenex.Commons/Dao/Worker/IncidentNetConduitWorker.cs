@@ -44,18 +44,18 @@ namespace Selmenex.Commons.Dao.Worker {
         public void updateIncidentNetConduit(UpdateIncidentNetConduit conduit) {
             validateConduit(conduit);
             try {
-                bool flag;
+                bool exists;
                 using (IDatabaseConnection connection = db.GetNewConnection()) {
                     using (IDatabaseCommand command = connection.CreateCommand()) {
                         command.CommandText =
                             "SELECT count(*) as rowcount FROM incident_net_conduit WHERE incident_net_id = ? AND name = ?";
                         command.AddParameter(conduit.IncidentNetId);
                         command.AddParameter(conduit.Name);
-                        var num = command.ExecuteScalar();
-                        flag = num is long && (long) num > 0L;
+                        var count = command.ExecuteScalar();
+                        exists = count is long && (long) count > 0L;
                     }
 
-                    if (flag) {
+                    if (exists) {
                         // The update writes only the fields that are set, and the WHERE id and
                         // name are bound last by fillWhere.
                         createConduitMessagePreparedStatement(connection,
@@ -135,10 +135,10 @@ namespace Selmenex.Commons.Dao.Worker {
             List<UpdateIncidentNetConduit> incidentNetConduitList =
                 new List<UpdateIncidentNetConduit>();
             try {
-                string str1 = "";
+                string typeClause = "";
                 if (type != IncidentConduitType.ALL)
-                    str1 = " AND type = ? ";
-                string cmd = "SELECT * FROM incident_net_conduit WHERE incident_net_id = ? " + str1;
+                    typeClause = " AND type = ? ";
+                string cmd = "SELECT * FROM incident_net_conduit WHERE incident_net_id = ? " + typeClause;
                 using (IDatabaseConnection connection = db.GetNewConnection()) {
                     PreparedStatement preparedStatement = new PreparedStatement(connection, cmd);
                     preparedStatement.AddParameter(incidentNetId);

@@ -51,18 +51,18 @@ namespace Selmenex.Commons.Dao.Worker {
         public void updateIncident(Incident incident) {
             validateIncident(incident);
             try {
-                bool flag;
+                bool exists;
                 using (IDatabaseConnection connection = db.GetNewConnection()) {
                     using (IDatabaseCommand command = connection.CreateCommand()) {
                         command.CommandText = string.Format("SELECT count(*) from {0} WHERE {1} = ?", "incidents",
                             "incident_net_id");
                         command.AddParameter(incident.IncidentNetId);
-                        var num = command.ExecuteScalar();
-                        flag = num is long && (long) num > 0L;
+                        var count = command.ExecuteScalar();
+                        exists = count is long && (long) count > 0L;
                     }
 
                     var incidentPreparedStatement = new IncidentPreparedStatement(incident);
-                    if (flag) {
+                    if (exists) {
                         incidentPreparedStatement.update(connection).ExecuteNonQuery();
                     }
                     else {
