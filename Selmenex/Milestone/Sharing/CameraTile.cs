@@ -22,7 +22,7 @@ namespace Selmenex.Milestone.Sharing {
 
         #region private fields
 
-        private Selmenex.Milestone.Sharing.Client.ShareSidePanelUserControl parentUc = null;
+        private ShareSidePanelUserControl           parentUc = null;
         private ShareItem                           pttVideo;
         /// <summary>
         /// talkingColor is used while audio arrives. lastTalkColor marks the tile that last

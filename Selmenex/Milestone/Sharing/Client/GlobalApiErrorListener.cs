@@ -15,7 +15,7 @@ namespace Selmenex.Milestone.Sharing.Client
         /// code-analysis unused-field warning quiet.
         /// </summary>
         [SuppressMessage("Microsoft.Performance", "CA1823", Justification = "Needed to take future actions.")]
-        private ShareSidePanelPlugin listener;
+        private ShareSidePanelPlugin hub;
 
         /// <summary>
         /// The primary constructor for the GlobalApiErrorListener class
@@ -23,7 +23,7 @@ namespace Selmenex.Milestone.Sharing.Client
         public GlobalApiErrorListener(ShareSidePanelPlugin hub)
             : base()
         {
-            listener = hub;
+            this.hub = hub;
         }
 
         #region IApiErrorListener Members

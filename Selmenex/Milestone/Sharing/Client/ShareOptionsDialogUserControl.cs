@@ -247,9 +247,9 @@ namespace Selmenex.Milestone.Sharing.Client
                     {
                         ShareSidePanelPlugin.LogOff();
                     }
-                    catch (Exception ex1)
+                    catch (Exception ex)
                     {
-                        EnvironmentManager.Instance.Log(true, nameof(ButtonLogin_Click), Resources.ShutdownFailure + ex1);
+                        EnvironmentManager.Instance.Log(true, nameof(ButtonLogin_Click), Resources.ShutdownFailure + ex);
                     }
                     buttonLogin.Text = Resources.LoginButton;
                     labelStatus.Text = SessionStatus.DISCONNECTED.ToString();

@@ -13,14 +13,14 @@ namespace Selmenex.Milestone.Sharing.Client
         /// warning.
         /// </summary>
         [SuppressMessage("Microsoft.Performance", "CA1823", Justification = "Needed to take future actions.")]
-        private ShareSidePanelPlugin listener;
+        private ShareSidePanelPlugin hub;
 
         BasicMessageFilter basicFilter = new BasicMessageFilter();
 
         public TestListener(ShareSidePanelPlugin hub)
             : base()
         {
-            listener = hub;
+            this.hub = hub;
         }
 
         /// <summary>
