@@ -64,7 +64,7 @@ namespace Selmenex.Util
             }
         }
 
-        // convert the eLog level to its corresponding Windows Event Log type
+        // convert the log level to its corresponding Windows Event Log type
         internal static EventLogEntryType mapType( LogLevel level )
         {
             switch ( level )
