@@ -190,13 +190,13 @@ namespace Selmenex.Commons.Service
 
             // A missing "Type" gives null, and any value other than MANAGED or ADHOC (matched
             // ignoring case) leaves the type as UNKNOWN.
-            String tmpstr = metadata.Property("Type")?.Value.Value<string>();
+            String type = metadata.Property("Type")?.Value.Value<string>();
             EType tgType = EType.UNKNOWN;
-            if (("MANAGED").Equals(tmpstr, StringComparison.OrdinalIgnoreCase))
+            if (("MANAGED").Equals(type, StringComparison.OrdinalIgnoreCase))
             {
                tgType = EType.TALKGROUP_MANAGED;
             }
-            else if (("ADHOC").Equals(tmpstr, StringComparison.OrdinalIgnoreCase))
+            else if (("ADHOC").Equals(type, StringComparison.OrdinalIgnoreCase))
             {
                tgType = EType.TALKGROUP_ADHOC;
             }
