@@ -30,7 +30,7 @@ namespace Selmenex.Commons.Xml.Message.Client
         /// <summary>
         /// Builds the datagram that carries an unshare request for one file over the file conduit.
         /// </summary>
-        public new class Builder
+        public class Builder
 	    {
 		    private static readonly string FILE = "file";
 		    private IEPSession mSession;
