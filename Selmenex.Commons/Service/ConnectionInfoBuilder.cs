@@ -133,9 +133,9 @@ namespace Selmenex.Commons.Service
                         if (newItems != null && newItems.Count > 0)
                         {
                             var newItem = newItems[0] as JObject;
-                            if ("tim".Equals((((JToken)newItem["key"]))?.ToString(), StringComparison.OrdinalIgnoreCase))
+                            if ("tim".Equals(newItem["key"]?.ToString(), StringComparison.OrdinalIgnoreCase))
                             {
-                                var value = (((JToken)newItem["value"]))?.ToString();
+                                var value = newItem["value"]?.ToString();
                                 var vals = value.Split(';');
                                 connectionInfo.TimUrl = "http://" + vals[0];
                             }
@@ -148,7 +148,7 @@ namespace Selmenex.Commons.Service
                         var timObj = rootObject["tim"] as JObject;
                         if (timObj != null)
                         {
-                            connectionInfo.TimUrl = string.Format("http://{0}:{1}", ((JToken)timObj["ip"]).ToString(), ((JToken)timObj["port"]).ToString());
+                            connectionInfo.TimUrl = string.Format("http://{0}:{1}", timObj["ip"].ToString(), timObj["port"].ToString());
                         }
                     }
                 }

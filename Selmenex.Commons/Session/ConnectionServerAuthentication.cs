@@ -169,8 +169,7 @@ namespace Selmenex.Commons.Session
 
                 JObject json = JObject.Parse(response);
                 JArray jsonRoles = (JArray) json["modes"];
-                Roles roles = getRolesFromJSONArray(jsonRoles);
-                return roles;
+                return getRolesFromJSONArray(jsonRoles);
             }
             catch (JsonReaderException e)
             {

@@ -42,7 +42,7 @@ namespace Selmenex.Commons.Xml
         /// </summary> 
         /// <param name="cause">The inner exception</param> 
         public XMLException(Exception cause)
-            : base((string)null, cause) { }
+            : base(null, cause) { }
 
         /// <summary>
         /// Rebuilds the exception from SerializationInfo, which [Serializable] exceptions need so

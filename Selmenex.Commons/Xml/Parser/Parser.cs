@@ -177,8 +177,7 @@ namespace Selmenex.Commons.Xml.Parser
                 }
             }
 
-            var result = xml.ToString();
-            return result;
+            return xml.ToString();
         }
 
         /// <summary>

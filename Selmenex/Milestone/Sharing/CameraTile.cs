@@ -431,7 +431,7 @@ namespace Selmenex.Milestone.Sharing {
                         {
                             multiData.Window = windows[0].FQID;
                             //Look through the windows available, selecting the one that we want.
-                            foreach (Item window in ((Item)viewGroupItem).GetChildren())
+                            foreach (Item window in viewGroupItem.GetChildren())
                             {
                                 // Matches by the name just generated, to pick the new view out of
                                 // the group's children.

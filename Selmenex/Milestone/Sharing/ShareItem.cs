@@ -98,8 +98,7 @@ namespace Selmenex.Milestone.Sharing
             {
                 // Throws KeyNotFoundException when the entry has no camera id, which can happen
                 // for an item created with the first constructor if the camera was never set.
-                var fqid = new FQID(share.Properties[CameraIDProperty]);
-                return fqid;
+                return new FQID(share.Properties[CameraIDProperty]);
             }
 
             set
