@@ -1,6 +1,6 @@
 // Stand-in for the SIP controller, a COM server outside this code base that carries the
-// talkgroups' audio for the plug-in (its interfaces are the plug-in's Commons/SIP/Interop). COM activation
-// is not to be had here, so the plug-in creates this class by the type name its host's
+// talkgroups' audio for the plug-in (its interfaces are the plug-in's Commons/SIP/Interop). COM
+// activation is not to be had here, so the plug-in creates this class by the type name its host's
 // configuration gives. The interfaces are embedded interop types, which no other assembly can
 // implement at compile time, so creating the class hands back a proxy that answers their members
 // by name from a SipControllerState. It keeps the controller's state (Running, InCall, muting)

@@ -252,7 +252,8 @@ namespace Selmenex.Milestone.Sharing.Client
                 if (Instance.SipInitialized == false) { LogOff(); return; }
 
                 // A session still in AUTHENTICATING or CONNECTING gets 8 polls of 500 ms, about 4
-                // seconds, to reach CONNECTED. After that the login is abandoned with LOGIN_PROCESS_FAILURE.
+                // seconds, to reach CONNECTED. After that the login is abandoned with
+                // LOGIN_PROCESS_FAILURE.
                 if (Session.SessionStatus == SessionStatus.AUTHENTICATING || Session.SessionStatus == SessionStatus.CONNECTING)
                 {
                     for (var i = 0; i < 8; ++i)
